@@ -1,0 +1,18 @@
+using UnityEngine;
+using BeardedManStudios.Network;
+using UnityStandardAssets.ImageEffects;
+using UnityEngine.UI;
+
+/// <summary>
+/// Start and Update are empty, so this adds nothing beyond its networked base class.
+/// </summary>
+public class LevelDetector : BeardedManStudios.Network.NetworkedMonoBehavior 
+{
+    void Start()
+    {
+    }
+
+	void Update () 
+	{
+    }
+}

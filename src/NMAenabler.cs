@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+public class NMAenabler : MonoBehaviour
+{
+    void Start()
+    {
+        NavMeshAgent nav = GetComponent<NavMeshAgent>();
+        nav.enabled = true;
+    }
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+using System.Collections;
+
+public class TimeManager : MonoBehaviour 
+{
+	public static TimeManager _timeManager;
+
+	void Start () 
+	{
+		_timeManager = this;
+
+		StartCoroutine( GetServerTime( ProcessRecievedTime ) );	
+	}
+
+	IEnumerator GetServerTime ( System.Action<string> action )
+	{
+		WWW www = new WWW("http://203.0.113.10/~timehost/gettime.php");
+		
+		yield return www;
+		
+		if(www.error != null) 
+		{
+			yield break;
+		}
+		
+		action( www.text );
+	}
+
+	private void ProcessRecievedTime(string recievedTime)
+	{
+		float parsedFloatValue = 0;
+		float.TryParse (recievedTime, out parsedFloatValue);
+
+		if(parsedFloatValue == 0)
+		{
+			Debug.LogError("Daily bonus process: RECIEVED TIME PARSE FAIL. SOURCE: " + recievedTime);
+			return;
+		}
+
+		float launchedDay = Mathf.Floor(parsedFloatValue / 86400);
+
+		PlayerPrefs.SetString(DailyBonusManager.thisLaunchedDayKey,
+		                      Assets.Scripts.Common.B64X.Encrypt(launchedDay.ToString(), DailyBonusManager.dateFormat));
+
+		PlayerPrefs.Save ();
+	}
+}
