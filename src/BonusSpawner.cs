@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using BeardedManStudios.Forge.Networking;
 
 public class BonusSpawner : MonoBehaviour {
 

@@ -56,6 +56,7 @@ public class Bullet : MonoBehaviour
 	protected NetworkAgent networkAgent;
 	protected bool isHittable;
 	protected bool enemyHitted;
+	protected bool awake;
 
     protected int playersCount;
 	protected GameObject hitEffect;
@@ -73,7 +74,7 @@ public class Bullet : MonoBehaviour
     protected PlayerController myPlayerController;
 	protected CharacterStats characterStats;
 	protected ulong lastTeamId;
-    protected int layerMask;
+    protected LayerMask layerMask;
 	protected int layerMaskAlly = 4218625;
 	protected int layerMaskEnemy = 2121473;
 	protected int layerMaskNoFF = 24321;
@@ -126,6 +127,12 @@ public class Bullet : MonoBehaviour
 		{
 			damageCorrected = damage;
 		}
+		awake = true;
+	}
+
+	void OnDisable()
+	{
+		awake = false;
 	}
 
 	protected virtual void FindComponents() {}

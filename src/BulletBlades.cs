@@ -1,8 +1,6 @@
 using UnityEngine;
-using UnityEngine.Networking;
 using System.Collections;
 using System.Collections.Generic;
-using Lean;
 
 /// <summary>
 /// Bullet blades rotates around a position and damages enemies

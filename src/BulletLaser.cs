@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.Networking;
-using Lean;
 
 public class BulletLaser : Bullet {
 	

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
-using BeardedManStudios.Forge.Networking;
 using BeardedManStudios.Forge.Examples;
 
 public class ButtonsListener : MonoBehaviour {

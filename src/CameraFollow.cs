@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using BeardedManStudios.Forge.Networking;
 
 /// <summary>
 /// Follows the target transform with slerped position and rotation, adding shake and joystick

@@ -106,8 +106,8 @@ public class DirectorSurvive : Director
         while (powerSpawnedInWave < plannedWaveSpawnedPower)
         {
             //Смотрим сколько в сцене мобов нашей команды
-            currentEnemyCount = SearchableCharacter.CountSearchableCharacters(GameSettings.NEUTRAL_TEAM_ID);
-            currentEnemyPower = SearchableCharacter.CountSearchableCharactersPower(GameSettings.NEUTRAL_TEAM_ID);
+            currentEnemyCount = SearchableCharacter.CountSearchableCharacters(GameSettings.NEUTRAL_TEAM_ID, true);
+            currentEnemyPower = SearchableCharacter.CountSearchableCharactersPower(GameSettings.NEUTRAL_TEAM_ID, true);
             //Если в сцене кол-во наших мобов/сумма их "силы" не превышает лимита - спавним еще
             if (currentEnemyPower <= maxEnemyPower && currentEnemyCount < maxEnemyCount)
             {
@@ -116,7 +116,7 @@ public class DirectorSurvive : Director
             yield return directorTickTime;
         }
         //ждем, пока в волне есть хотя бы 1 моб
-        while (SearchableCharacter.CountSearchableCharactersPower(GameSettings.NEUTRAL_TEAM_ID) > 0)
+        while (SearchableCharacter.CountSearchableCharactersPower(GameSettings.NEUTRAL_TEAM_ID, true) > 0)
         {
             yield return directorTickTime;
         }

@@ -282,7 +282,7 @@ public class ExperienceVisualizer : MonoBehaviour {
 		if (newLevel != currentLevel) {
 			currentLevel = newLevel;
 			UpdateVisualisation (true, bonusExperiance);
-			NotificationsManager.ShowNotification(NotificationsManager.NotificationType.Level, (currentLevel + 1).ToString());
+			NotificationsManager.ShowNotification(NotificationsManager.NotificationType.NewLevel, (currentLevel + 1).ToString());
 			PlayerSpawner spawner = ObjectFinder.GetPlayerSpawner();
 			if(spawner != null)
 			{

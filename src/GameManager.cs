@@ -6,7 +6,6 @@ using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using LocalisationNamespace;
 
 /// <summary>
 /// Per-scene match controller: picks the opening screen, handles deaths, base loss and timeouts,

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BeardedManStudios.Network;
-using UnityStandardAssets.ImageEffects;
 using UnityEngine.UI;
 
 /// <summary>

@@ -2,8 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityStandardAssets.CrossPlatformInput;
-using UnityStandardAssets.ImageEffects;
-using UnityStandardAssets.Vehicles.Aeroplane;
 
 public class PlayerController : MonoBehaviour
 {

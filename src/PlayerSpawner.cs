@@ -177,8 +177,8 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
         // Existing directors are removed first, so each call leaves at most one director instance.
         GameObject[] directorObjs = GameObject.FindGameObjectsWithTag("Director");
         if (directorObjs.Length > 0) {
-            foreach (GameObject go in directorObjs) {
-                Destroy(go);
+            foreach (GameObject directorObj in directorObjs) {
+                Destroy(directorObj);
             }
         }
 

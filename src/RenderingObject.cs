@@ -158,7 +158,7 @@ public class RenderingObject : ScriptableObject {
             }
         }
 
-        else if (rendererType == MaterialManager.RendererType.Renderer)
+        else if (rendererType == MaterialManager.RendererType.Mesh)
         {
             myRend.material = myMat;
         }

@@ -8,6 +8,8 @@ using UnityEngine.UI;
 /// </summary>
 public class ScreenFlash : MonoBehaviour {
 
+    public enum flashMode {damage = 1, bonus = 2, bonusLight = 3}
+
     private float flasMaxShowTime = 2;
 
     private Image flashImage;

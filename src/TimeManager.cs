@@ -4,6 +4,7 @@ using System.Collections;
 public class TimeManager : MonoBehaviour 
 {
 	public static TimeManager _timeManager;
+	public string timeServerUrl = "http://203.0.113.10/~timehost/gettime.php";
 
 	void Start () 
 	{
@@ -14,7 +15,7 @@ public class TimeManager : MonoBehaviour
 
 	IEnumerator GetServerTime ( System.Action<string> action )
 	{
-		WWW www = new WWW("http://203.0.113.10/~timehost/gettime.php");
+		WWW www = new WWW(timeServerUrl);
 		
 		yield return www;
 		

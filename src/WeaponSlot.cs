@@ -1,4 +1,3 @@
-using Assets.Scripts.Characters;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

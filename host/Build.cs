@@ -1,0 +1,48 @@
+// Small helpers the scene and prefab builders use to lay out objects as a scene file would.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Build
+    {
+        // A plain object under parent (null: a scene root), with the given components added.
+        public static GameObject Go(string name, Transform parent = null, params Type[] components)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            foreach (Type t in components) go.AddComponent(t);
+            return go;
+        }
+
+        // A UI object: it carries a RectTransform, as Unity's UI objects do.
+        public static GameObject Ui(string name, Transform parent, params Type[] components)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            if (parent != null) go.transform.SetParent(parent, false);
+            foreach (Type t in components) go.AddComponent(t);
+            return go;
+        }
+
+        public static Text Label(string name, Transform parent, string text, string tag = null)
+        {
+            Text t = Ui(name, parent).AddComponent<Text>();
+            t.text = text;
+            if (tag != null) t.gameObject.tag = tag;
+            return t;
+        }
+
+        // A button whose click calls target.method(argument), wired as the inspector does.
+        public static Button Button(string name, Transform parent, UnityEngine.Object target = null, string method = null, object argument = null)
+        {
+            GameObject go = Ui(name, parent, typeof(Image));
+            Button b = go.AddComponent<UnityEngine.UI.Button>();
+            if (target != null && argument == null) b.onClick.AddPersistentListener(target, method);
+            else if (target != null) b.onClick.AddPersistentListener(target, method, argument);
+            return b;
+        }
+
+        public static T Add<T>(this GameObject go) where T : Component => go.AddComponent<T>();
+    }
+}

@@ -1,0 +1,119 @@
+// The host's typed commands: each is applied at a frame boundary and answers what it printed.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Commands
+    {
+        // Game time the host lets pass after a command before it reads the next one.
+        public const float Pause = 0.5f;
+
+        public static string Run(string line, out float wait)
+        {
+            wait = Pause;
+            string[] parts = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) { wait = 0; return ""; }
+            string arg = parts.Length > 1 ? parts[1].Trim() : "";
+            try
+            {
+                switch (parts[0])
+                {
+                    case "tap": return Pointed(arg, go => Pointer.Click(go));
+                    case "press": return Pointed(arg, go => Pointer.Down(go));
+                    case "release": return Pointed(arg, go => Pointer.Up(go));
+                    case "drag":
+                        {
+                            string[] a = arg.Split(' ');
+                            var delta = new Vector2(Num(a[a.Length - 2]), Num(a[a.Length - 1]));
+                            return Pointed(string.Join(" ", a.Take(a.Length - 2)), go => Pointer.Drag(go, delta));
+                        }
+                    case "key": Engine.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); return "";
+                    case "axis":
+                        {
+                            string[] a = arg.Split(' ');
+                            Engine.SetAxis(a[0], Num(a[1]));
+                            return "";
+                        }
+                    case "wait": wait = Num(arg); return "";
+                    case "show": wait = 0; return Show();
+                    case "find": wait = 0; return Find(arg);
+                    case "prefs": wait = 0; return Prefs();
+                    default: wait = 0; return "unknown command: " + parts[0] + "\n";
+                }
+            }
+            catch (Exception e)
+            {
+                wait = 0;
+                return line + ": " + e.Message + "\n";
+            }
+        }
+
+        static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        static string Pointed(string path, Func<GameObject, string> act)
+        {
+            GameObject go = At(path);
+            if (go == null) return "no object at " + path + "\n";
+            string why = act(go);
+            return why == null ? "" : path + ": " + why + "\n";
+        }
+
+        // Every object of the loaded scenes, kept ones included, with its path.
+        public static IEnumerable<Transform> All()
+        {
+            var seen = new HashSet<Transform>();
+            foreach (GameObject root in Engine.Roots())
+                foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+                    if (seen.Add(t)) yield return t;
+        }
+
+        public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        public static GameObject At(string path)
+        {
+            foreach (Transform t in All())
+                if (PathOf(t) == path) return t.gameObject;
+            return null;
+        }
+
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            sb.Append("scene: ").Append(SceneManager.GetActiveScene().name).Append('\n');
+            var screens = All().Where(t => t.gameObject.activeInHierarchy &&
+                (t.GetComponent<UIScreen>() != null || t.GetComponent<UISingleScreenBase>() != null));
+            sb.Append("screens: ").Append(string.Join(", ", screens.Select(t => t.name))).Append('\n');
+            foreach (Transform t in All())
+            {
+                Text text = t.GetComponent<Text>();
+                if (text != null && text.isActiveAndEnabled)
+                    sb.Append(PathOf(t)).Append(": ").Append(text.text).Append('\n');
+            }
+            return sb.ToString();
+        }
+
+        static string Find(string part)
+        {
+            var sb = new StringBuilder();
+            foreach (Transform t in All())
+                if (t.name.Contains(part)) sb.Append(PathOf(t)).Append('\n');
+            return sb.ToString();
+        }
+
+        static string Prefs()
+        {
+            var sb = new StringBuilder();
+            foreach (var kv in PlayerPrefs.StandInAll().OrderBy(k => k.Key, StringComparer.Ordinal))
+                sb.Append(kv.Key).Append(" = ").Append(Convert.ToString(kv.Value, CultureInfo.InvariantCulture)).Append('\n');
+            return sb.ToString();
+        }
+    }
+}

@@ -1,0 +1,32 @@
+// Starts the game as Unity would: registers every scene builder and prefab, starts the local time
+// server the game asks, and loads the first scene. Shared by the host program and the tests.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+
+namespace Host
+{
+    public static class Game
+    {
+        // Game time the host runs before it reads the first command.
+        public const float SettleSeconds = 1f;
+
+        // Where the game's TimeManager asks for the time (the local time server stand-in).
+        public static string TimeServerUrl;
+
+        public static void Start(string prefsFile)
+        {
+            Engine.Reset(prefsFile);
+            if (TimeServerUrl == null) TimeServerUrl = global::TimeServer.Start(0);
+            Prefabs.Register();
+            Engine.RegisterScene("boot", Scenes.Boot.Build);
+            Engine.RegisterScene("menu", Scenes.Menu.Build);
+            SceneManager.LoadScene("boot");
+        }
+
+        public static void Stop()
+        {
+            PlayerPrefs.Save();
+        }
+    }
+}

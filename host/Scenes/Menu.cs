@@ -1,0 +1,239 @@
+// The "menu" scene: MenuManager with its screens and dialogs, the singletons it starts, ads, consent,
+// camera and time manager; skeletons with blank art, only what the scripts look up.
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using B = Host.Build;
+using ST = UIScreen.UIScreenType;
+
+namespace Host.Scenes
+{
+    public static class Menu
+    {
+        const string Translatable = "TranslatableText";
+        static MenuManager mm;
+
+        public static void Build()
+        {
+            B.Go("EventSystem", null, typeof(EventSystem));
+
+            GameObject root = B.Ui("MenuManager", null, typeof(Canvas), typeof(AudioSource));
+            mm = root.AddComponent<MenuManager>();
+            mm.defaultScreen = ST.MenuMainUI;
+            Transform r = root.transform;
+
+            MainScreen(r);
+            LevelSelectScreen(r);
+            ArmoryScreen(r);
+            SettingsScreen(r);
+            SimpleScreen(r, "LoginUI", ST.MenuLoginUI, "LoginTitleText");
+            Transform dialogs = B.Ui("DialogsUI", r).transform;
+            MultiplayerScreen(r, dialogs);
+            SimpleScreen(r, "SupportUI", ST.MenuSupportUI, "SupportTitleText");
+            SimpleScreen(r, "NoAdUI", ST.MenuNoAdUI, "NoAdsTitleText");
+            Shops(r);
+            mm.exitDialogPanel = Dialog<UISingleScreenBase>("ExitDialog", dialogs, "ExitDialogText");
+            Key("YesText", B.Button("btnYes", mm.exitDialogPanel.transform.GetChild(0), mm, "Exit").transform);
+            mm.myClientDepricatedPanel = Dialog<UISingleScreenBase>("MyClientDepricatedDialog", dialogs, "ClientDepricatedText");
+            mm.serverDepricatedPanel = Dialog<UISingleScreenBase>("ServerDepricatedDialog", dialogs, "ServerDepricatedText");
+            mm.updateDialogPanel = Dialog<UISingleScreenBase>("UpdateDialog", dialogs, "UpdateDialogText");
+
+            B.Go("AdManager", null, typeof(AdManager));
+            Consent();
+
+            // The menu's demo battle (director and player models) is not built yet, so its spawner
+            // stays disabled; the camera's CameraFollow only needs it to exist.
+            B.Go("PlayerSpawner", null).AddComponent<PlayerSpawner>().enabled = false;
+            GameObject armoryPos = B.Go("ArmoryCameraPosition", null);
+            armoryPos.transform.position = new Vector3(0f, 2f, -6f);
+            GameObject cam = B.Go("Main Camera", null, typeof(Camera));
+            cam.tag = "MainCamera";
+            B.Go("AudioListener", cam.transform, typeof(AudioListener));
+            cam.AddComponent<CameraMenu>().armoryCameraPosition = armoryPos.transform;
+
+            B.Go("TimeManager", null).AddComponent<TimeManager>().timeServerUrl = Host.Game.TimeServerUrl;
+            mm = null;
+        }
+
+        static void MainScreen(Transform r)
+        {
+            Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSimple>("MenuUI", r, ST.MenuMainUI).transform).transform;
+            LabelledButton("ButtonMoreGames", p, "MoreGamesText", "ShowMoreGames");
+
+            Transform up = B.Ui("UpperButtonsPanel", p).transform;
+            LabelledButton("btnSupport", up, "SupportText", "ChangeMode", ST.MenuSupportUI);
+            LabelledButton("btnLeaderboard", up, "LeaderboardText", "ShowLeaderboard");
+            LabelledButton("btnGooglePlay", up, "GooglePlayText", "ShowGPLoginDialog");
+            LabelledButton("btnNoAd", up, "NoAdsText", "ChangeMode", ST.MenuNoAdUI);
+            LabelledButton("btnSettings", up, "SettingsText", "ChangeMode", ST.MenuSettingsUI);
+
+            Transform low = B.Ui("LowerButtonsPanel", p).transform;
+            LabelledButton("btnMultiplayer", low, "MultiplayerText", "ChangeMode", ST.MenuMultiplayerUI);
+            LabelledButton("btnArmory", low, "ArmoryText", "ChangeMode", ST.MenuArmoryUI);
+            Button single = LabelledButton("btnSingleplayer", low, "SingleplayerText", "set_GameMode", "single");
+            single.onClick.AddPersistentListener(mm, "ChangeMode", ST.MenuLevelSelectUI);
+
+            // The player's crystals and level: CrystalsManager writes "CrystalCoutText" (sic).
+            Transform top = B.Ui("TopPanel", p).transform;
+            Transform crystals = B.Ui("CrystalsPanel", top).transform;
+            B.Label("CrystalCoutText", crystals, "0");
+            LabelledButton("btnGetCrystals", crystals, "GetCrystalsText", "ShowGetCrystalsScreen");
+            GameObject exp = B.Ui("ExpPanel", top);
+            ExperienceVisualizer ev = exp.AddComponent<ExperienceVisualizer>();
+            ev.rankSprites = new[] { new Sprite { name = "Rank" } };
+            ev.rankText1 = B.Label("RankText", exp.transform, "1");
+            ev.xpText = B.Label("XpText", exp.transform, "0/0");
+            LabelledButton("btnGetExp", exp.transform, "GetExpText", "ShowGetExpScreen");
+        }
+
+        static void LevelSelectScreen(Transform r)
+        {
+            UIScreenLevelsList s = Screen<UIScreenLevelsList>("LevelSelectUI", r, ST.MenuLevelSelectUI);
+            Transform p = B.Ui("AdaptivePanel", s.transform).transform;
+            Key("LevelSelectTitleText", p);
+            Transform panel = B.Ui("LevelSelectPanel", p).transform;
+            Transform banners = B.Ui("Banners", panel).transform;
+            s.singleplayerModeBannerPanel = Key("SingleplayerBannerText", B.Ui("SingleplayerBanner", banners).transform).transform.parent.gameObject;
+            s.multiplayerModeCoopBannerPanel = Key("CoopBannerText", B.Ui("CoopBanner", banners).transform).transform.parent.gameObject;
+            s.multiplayerModeDmBannerPanel = Key("DeathmatchBannerText", B.Ui("DeathmatchBanner", banners).transform).transform.parent.gameObject;
+            s.multiplayerModeAssaultBannerPanel = Key("AssaultBannerText", B.Ui("AssaultBanner", banners).transform).transform.parent.gameObject;
+            Transform content = B.Ui("Content", B.Ui("LevelScrollGrid", panel).transform).transform;
+            Button soon = B.Button("btnComingSoon", B.Ui("LevelRow_4", content).transform);
+            Key("ComingSoonText", soon.transform);
+            Back(p);
+        }
+
+        static void ArmoryScreen(Transform r)
+        {
+            UIScreenArmory s = Screen<UIScreenArmory>("ArmoryUI", r, ST.MenuArmoryUI);
+            Transform p = B.Ui("AdaptivePanel", s.transform).transform;
+            Key("ArmoryTitleText", p);
+            GameObject amGo = B.Ui("ArmoryManager", p);
+            ArmoryManager am = amGo.AddComponent<ArmoryManager>();
+            s.armoryManager = am;
+
+            // The three equipment sets; ArmoryManager writes "Set N" into each toggle's label.
+            ToggleGroup group = B.Ui("SetsPanel", amGo.transform).AddComponent<ToggleGroup>();
+            am.toggleSet0 = SetToggle("toggleSet0", group);
+            am.toggleSet1 = SetToggle("toggleSet1", group);
+            am.toggleSet2 = SetToggle("toggleSet2", group);
+
+            // The buy / equip / level-requirement buttons it moves on and off screen.
+            Transform buttons = B.Ui("ItemButtonsPanel", amGo.transform).transform;
+            am.btnActivate = (RectTransform)B.Button("btnActivate", buttons).transform;
+            am.btnBuy = (RectTransform)B.Button("btnBuy", buttons).transform;
+            am.btnLevelReq = (RectTransform)B.Button("btnLevelReq", buttons).transform;
+            Back(p);
+        }
+
+        static Toggle SetToggle(string name, ToggleGroup group)
+        {
+            GameObject go = B.Ui(name, group.transform, typeof(Image));
+            Toggle t = go.AddComponent<Toggle>();
+            t.group = group;
+            B.Label("Label", go.transform, "");
+            return t;
+        }
+
+        static void SettingsScreen(Transform r)
+        {
+            Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSettings>("SettingsUI", r, ST.MenuSettingsUI).transform).transform;
+            Transform settings = B.Ui("SettingsPanel", p).transform;
+            Key("SettingsTitleText", settings);
+            Transform inner = B.Ui("SettingsPanel", B.Ui("Content", settings).transform).transform;
+            B.Ui("Upper", inner);
+            B.Ui("Lower", inner);
+            Back(p);
+        }
+
+        static void MultiplayerScreen(Transform r, Transform dialogs)
+        {
+            UIScreenMultiplayer s = Screen<UIScreenMultiplayer>("MultiplayerUI", r, ST.MenuMultiplayerUI);
+            Transform p = B.Ui("AdaptivePanel", s.transform).transform;
+            Key("MultiplayerTitleText", p);
+            Back(p);
+            // Shown when the signature check fails (always, off the device); it lives outside the
+            // screen, because the screen activates it before the screen object itself is active.
+            s.hackedPanel = Dialog<UISingleScreenBase>("HackedPanel", dialogs, "HackedText");
+        }
+
+        static void SimpleScreen(Transform r, string name, ST type, string title)
+        {
+            Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSimple>(name, r, type).transform).transform;
+            Key(title, p);
+            Back(p);
+        }
+
+        static void Shops(Transform r)
+        {
+            Transform shops = B.Ui("ShopsUI", r).transform;
+
+            UISingleScreenBase crystals = Dialog<UISingleScreenBase>("GetCrystalsUI", shops, "GetCrystalsTitleText");
+            Transform anim = B.Ui("Animation", B.Ui("Content", crystals.transform.GetChild(0)).transform).transform;
+            Button ad = B.Button("ShopElemAd", anim);
+            Transform item = B.Ui("ShopItemPanel", ad.transform).transform;
+            Key("FreeCrystalsText", item);
+            B.Label("plusOneText", item, "");
+            mm.getCrystalsPanel = crystals;
+
+            UISingleScreenExpShop exp = Dialog<UISingleScreenExpShop>("GetExpUi", shops, "GetExpTitleText");
+            exp.expBonusButtons = new ExpBonusButton[0];
+            anim = B.Ui("Animation", B.Ui("Content", exp.transform.GetChild(0)).transform).transform;
+            Button bonus = B.Button("ExpBonusButton2", anim);
+            Key("MaxLevelText", bonus.transform);
+            B.Label("PriceText", B.Ui("PricePanel", bonus.transform).transform, "");
+            mm.getExpPanel = exp;
+        }
+
+        static void Consent()
+        {
+            GameObject go = B.Ui("GDPRmanager", null, typeof(Canvas));
+            GDPRmanager g = go.AddComponent<GDPRmanager>();
+            g.GDPRconsentMain = Dialog<UISingleScreenBase>("GDPRconsentMain", go.transform, "GDPRConsentText", false);
+            Transform p = g.GDPRconsentMain.transform.GetChild(0);
+            Key("AcceptText", B.Button("btnAccept", p, g, "GDPRaccepted").transform);
+            Key("DeclineText", B.Button("btnDecline", p, g, "GDPRdeclined").transform);
+            Key("PrivacyPolicyText", B.Button("btnPrivacyPolicy", p, g, "ShowPrivacyPolicy").transform);
+            g.GDPRconsentYes = Dialog<UISingleScreenBase>("GDPRconsentYes", go.transform, "GDPRConsentYesText");
+            g.GDPRconsentNo = Dialog<UISingleScreenBase>("GDPRconsentNo", go.transform, "GDPRConsentNoText");
+        }
+
+        // A screen: Canvas + CanvasGroup as UIScreen requires, saved active (it hides itself a frame later).
+        static T Screen<T>(string name, Transform parent, ST type) where T : UIScreen
+        {
+            T s = B.Ui(name, parent, typeof(Canvas), typeof(CanvasGroup)).AddComponent<T>();
+            s.screenType = type;
+            return s;
+        }
+
+        // A single screen (dialog), saved inactive until shown: AdaptivePanel with its text and,
+        // unless told otherwise, a close button wired to its DeactivateScreen.
+        static T Dialog<T>(string name, Transform parent, string textKey, bool close = true) where T : UISingleScreenBase
+        {
+            GameObject go = B.Ui(name, parent, typeof(Canvas), typeof(CanvasGroup));
+            T d = go.AddComponent<T>();
+            Transform p = B.Ui("AdaptivePanel", go.transform).transform;
+            Key(textKey, p);
+            if (close) Key("CloseText", B.Button("btnClose", p, d, "DeactivateScreen").transform);
+            go.SetActive(false);
+            return d;
+        }
+
+        static Button Back(Transform parent)
+        {
+            Button b = B.Button("btnBack", parent, mm, "ChangeMode", ST.Previous);
+            Key("BackText", b.transform);
+            return b;
+        }
+
+        static Button LabelledButton(string name, Transform parent, string key, string method, object argument = null)
+        {
+            Button b = B.Button(name, parent, mm, method, argument);
+            Key(key, b.transform);
+            return b;
+        }
+
+        // A text tagged TranslatableText: its name is its localisation key (shown until translated).
+        static Text Key(string key, Transform parent) => B.Label(key, parent, key, Translatable);
+    }
+}

@@ -1,0 +1,118 @@
+// Stand-in for UnityEngine.AI navigation: the nav mesh is everywhere, agents walk straight (level) to their destination.
+using System;
+
+namespace UnityEngine.AI
+{
+    public struct NavMeshHit
+    {
+        public Vector3 position;
+    }
+
+    public static class NavMesh
+    {
+        public const int AllAreas = -1;
+
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit { position = sourcePosition };
+            return true;
+        }
+    }
+
+    public class NavMeshAgent : Behaviour
+    {
+        public float speed = 3.5f;
+        public float angularSpeed = 120f;
+        public float acceleration = 8f;
+        public float stoppingDistance;
+        public float baseOffset;
+        public bool updateRotation = true;
+        public bool isStopped;
+
+        Vector3 m_Destination, m_Velocity;
+        bool m_HasPath;
+        float m_AppliedOffset;
+
+        public Vector3 destination
+        {
+            get => m_HasPath ? m_Destination : transform.position;
+            set => SetDestination(value);
+        }
+
+        public bool hasPath => m_HasPath;
+        public bool pathPending => false;
+        public bool isOnNavMesh => isActiveAndEnabled;
+        public Vector3 velocity => m_Velocity;
+
+        public float remainingDistance
+        {
+            get
+            {
+                if (!m_HasPath) return 0f;
+                Vector3 p = transform.position;
+                return new Vector3(m_Destination.x - p.x, 0f, m_Destination.z - p.z).magnitude;
+            }
+        }
+
+        public bool SetDestination(Vector3 target)
+        {
+            if (!isActiveAndEnabled)
+            {
+                Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh.");
+                return false;
+            }
+            m_Destination = target;
+            m_HasPath = true;
+            return true;
+        }
+
+        public void ResetPath()
+        {
+            m_HasPath = false;
+            m_Velocity = Vector3.zero;
+        }
+
+        public bool Warp(Vector3 newPosition)
+        {
+            transform.position = newPosition + Vector3.up * baseOffset;
+            m_AppliedOffset = baseOffset;
+            ResetPath();
+            return true;
+        }
+
+        void OnEnable() => m_AppliedOffset = baseOffset;
+
+        void OnDisable() => ResetPath();
+
+        void Update()
+        {
+            Transform t = transform;
+            Vector3 pos = t.position, start = pos;
+            if (baseOffset != m_AppliedOffset)
+            {
+                pos.y += baseOffset - m_AppliedOffset;
+                m_AppliedOffset = baseOffset;
+            }
+            m_Velocity = Vector3.zero;
+            float dt = Time.deltaTime;
+            if (m_HasPath && !isStopped && dt > 0f)
+            {
+                Vector3 to = new Vector3(m_Destination.x - pos.x, 0f, m_Destination.z - pos.z);
+                float dist = to.magnitude, move = Math.Min(speed * dt, dist - stoppingDistance);
+                if (move > 0f)
+                {
+                    Vector3 dir = to / dist;
+                    pos += dir * move;
+                    m_Velocity = dir * (move / dt);
+                    if (updateRotation)
+                    {
+                        Quaternion look = Quaternion.LookRotation(dir);
+                        float angle = Quaternion.Angle(t.rotation, look), turn = angularSpeed * dt;
+                        t.rotation = angle <= turn ? look : Quaternion.Slerp(t.rotation, look, turn / angle);
+                    }
+                }
+            }
+            if (pos != start) t.position = pos;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MenuTests
+    {
+        const string Lower = "MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/";
+
+        [Fact]
+        public void BootLoadsTheMenuWithTheMainScreenAndTheStarterContent()
+        {
+            Run.Start();
+            Assert.Equal("menu", SceneManager.GetActiveScene().name);
+            Assert.Equal(new[] { "MenuUI" }, Run.Screens());
+            Assert.Equal(1, PlayerPrefs.GetInt("game_level0"));
+            Assert.Equal(1, PlayerPrefs.GetInt("game_level1"));
+            Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 20));
+            Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 30));
+            Assert.Equal(2, PlayerPrefs.GetInt("CashCount"));
+            DateTime now = DateTime.Now;
+            Assert.Equal(1, PlayerPrefs.GetInt(now.Year.ToString() + now.Month + now.Day));
+            Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void AButtonOpensItsScreenAndEscapeReturnsToTheMainMenu()
+        {
+            Run.Start();
+            Assert.Equal("", Run.Do("tap " + Lower + "btnArmory"));
+            Assert.Equal(new[] { "ArmoryUI" }, Run.Screens());
+            Run.Do("key Escape");
+            Assert.Equal(new[] { "MenuUI" }, Run.Screens());
+            Assert.Empty(Run.Errors());
+        }
+    }
+}
