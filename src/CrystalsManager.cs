@@ -57,6 +57,7 @@ public class CrystalsManager : MonoBehaviour
         {
             crystalsCount += changeCount;
             InstanceSetCrystalsCount(crystalsCount);
+            if (OnChangeCrystalsCount != null) OnChangeCrystalsCount(changeCount);
         }
         if (crystalsText != null)
         {

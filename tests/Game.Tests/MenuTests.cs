@@ -26,14 +26,42 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AButtonOpensItsScreenAndEscapeReturnsToTheMainMenu()
+        public void AButtonOpensItsScreenAloneAndBackGoesToThePreviousOne()
         {
             Run.Start();
-            Assert.Equal("", Run.Do("tap " + Lower + "btnArmory"));
+            Assert.Equal("", Run.Do("tap " + Lower + "btnSingleplayer"));
+            Assert.Equal(new[] { "LevelSelectUI" }, Run.Screens());
+            Assert.NotNull(Host.Commands.At("MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/Banners/SingleplayerBanner/SingleplayerBannerText"));
+            Run.Do("tap MenuManager/LevelSelectUI/AdaptivePanel/btnBack");
+            Assert.Equal(new[] { "MenuUI" }, Run.Screens());
+            Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void EscapeClosesTheOpenDialogFirstThenReturnsToTheMainMenu()
+        {
+            Run.Start();
+            Run.Do("tap MenuManager/MenuUI/AdaptivePanel/TopPanel/CrystalsPanel/btnGetCrystals");
+            Run.Do("tap " + Lower + "btnArmory");
+            Assert.Equal(new[] { "ArmoryUI", "GetCrystalsUI" }, Run.Screens());
+            Run.Do("key Escape");
+            Run.Do("wait 1");
             Assert.Equal(new[] { "ArmoryUI" }, Run.Screens());
             Run.Do("key Escape");
             Assert.Equal(new[] { "MenuUI" }, Run.Screens());
             Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void AFreeCrystalsClaimAddsTwoCrystalsAndClosesTheShop()
+        {
+            Run.Start();
+            Run.Do("tap MenuManager/MenuUI/AdaptivePanel/TopPanel/CrystalsPanel/btnGetCrystals");
+            Run.Do("tap MenuManager/ShopsUI/GetCrystalsUI/AdaptivePanel/Content/Animation/ShopElemAd");
+            Assert.Equal(2, CrystalsManager.GetCrystalsCount());
+            Assert.Equal(1, PlayerPrefs.GetInt("CashCount"));
+            Assert.Equal(new[] { "MenuUI" }, Run.Screens());
+            Assert.Contains("MenuManager/MenuUI/AdaptivePanel/TopPanel/CrystalsPanel/CrystalCoutText: 2", Host.Commands.Show());
         }
     }
 }
