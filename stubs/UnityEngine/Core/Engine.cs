@@ -43,6 +43,7 @@ namespace UnityEngine.StandIn
             Resources.cache.Clear();
             Time.Reset();
             Input.Reset();
+            Random.InitState(Random.DefaultSeed);
             lock (Log) Log.Clear();
             OnFrameStart = null;
             QuitRequested = false;
