@@ -42,7 +42,5 @@ namespace Host
             else if (target != null) b.onClick.AddPersistentListener(target, method, argument);
             return b;
         }
-
-        public static T Add<T>(this GameObject go) where T : Component => go.AddComponent<T>();
     }
 }

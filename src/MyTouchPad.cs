@@ -22,23 +22,23 @@ public class MyTouchPad : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
 
     public void CreateVirtualAxes()
     {
-        // Replaces axes left by an earlier pad or joystick with the same names.
-        if (CrossPlatformInputManager.AxisExists(horizontalAxisName))
-        {
-            CrossPlatformInputManager.UnRegisterVirtualAxis(horizontalAxisName);
-        }
-        m_HorizontalVirtualAxis = new CrossPlatformInputManager.VirtualAxis(horizontalAxisName);
-        CrossPlatformInputManager.RegisterVirtualAxis(m_HorizontalVirtualAxis);
-
-        if (CrossPlatformInputManager.AxisExists(verticalAxisName))
-        {
-            CrossPlatformInputManager.UnRegisterVirtualAxis(verticalAxisName);
-        }
-        m_VerticalVirtualAxis = new CrossPlatformInputManager.VirtualAxis(verticalAxisName);
-        CrossPlatformInputManager.RegisterVirtualAxis(m_VerticalVirtualAxis);
+        m_HorizontalVirtualAxis = ReplaceAxis(horizontalAxisName);
+        m_VerticalVirtualAxis = ReplaceAxis(verticalAxisName);
 
         // New axes start from the last value, so recreating them does not turn the player.
         UpdateVirtualAxes();
+    }
+
+    // Replaces an axis left by an earlier pad or joystick with the same name.
+    static CrossPlatformInputManager.VirtualAxis ReplaceAxis(string axisName)
+    {
+        if (CrossPlatformInputManager.AxisExists(axisName))
+        {
+            CrossPlatformInputManager.UnRegisterVirtualAxis(axisName);
+        }
+        CrossPlatformInputManager.VirtualAxis axis = new CrossPlatformInputManager.VirtualAxis(axisName);
+        CrossPlatformInputManager.RegisterVirtualAxis(axis);
+        return axis;
     }
 
     public void OnPointerDown(PointerEventData data)

@@ -83,23 +83,25 @@ public class ScoreCounter : NetworkedMonoBehavior
         }
     }
 
-    public static string GetMyName(ulong id)
+    static ScoreCounter Find(ulong id)
     {
         foreach (ScoreCounter sc in ScoreCounters)
         {
             if (sc != null && sc.playerId == id)
-                return sc.playerName;
+                return sc;
         }
         return null;
     }
 
+    public static string GetMyName(ulong id)
+    {
+        ScoreCounter sc = Find(id);
+        return sc != null ? sc.playerName : null;
+    }
+
     public static int GetMyRank(ulong id)
     {
-        foreach (ScoreCounter sc in ScoreCounters)
-        {
-            if (sc != null && sc.playerId == id)
-                return sc.playerRank;
-        }
-        return 0;
+        ScoreCounter sc = Find(id);
+        return sc != null ? sc.playerRank : 0;
     }
 }

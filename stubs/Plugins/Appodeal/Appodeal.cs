@@ -72,8 +72,7 @@ namespace AppodealAds.Unity.Api
 
         static IRewardedVideoAdListener Listener()
         {
-            var obj = listener as Object;
-            return obj is not null && obj == null ? null : listener;
+            return listener is Object o && !o ? null : listener;
         }
 
         static IEnumerator Play()

@@ -28,8 +28,6 @@ namespace BeardedManStudios.Network
 
     public class SimpleNetworkedMonoBehavior : MonoBehaviour
     {
-        bool networkStarted;
-
         public ulong NetworkedId { get; private set; }
         public ulong OwnerId { get; protected set; }
         public NetWorker OwningNetWorker { get; private set; }
@@ -68,9 +66,6 @@ namespace BeardedManStudios.Network
             OwningNetWorker = socket;
             NetworkedId = networkedId;
             OwnerId = ownerId;
-            if (networkStarted)
-                return;
-            networkStarted = true;
             NetworkStart();
         }
 

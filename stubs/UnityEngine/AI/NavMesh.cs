@@ -23,36 +23,13 @@ namespace UnityEngine.AI
     {
         public float speed = 3.5f;
         public float angularSpeed = 120f;
-        public float acceleration = 8f;
         public float stoppingDistance;
         public float baseOffset;
-        public bool updateRotation = true;
         public bool isStopped;
 
-        Vector3 m_Destination, m_Velocity;
+        Vector3 m_Destination;
         bool m_HasPath;
         float m_AppliedOffset;
-
-        public Vector3 destination
-        {
-            get => m_HasPath ? m_Destination : transform.position;
-            set => SetDestination(value);
-        }
-
-        public bool hasPath => m_HasPath;
-        public bool pathPending => false;
-        public bool isOnNavMesh => isActiveAndEnabled;
-        public Vector3 velocity => m_Velocity;
-
-        public float remainingDistance
-        {
-            get
-            {
-                if (!m_HasPath) return 0f;
-                Vector3 p = transform.position;
-                return new Vector3(m_Destination.x - p.x, 0f, m_Destination.z - p.z).magnitude;
-            }
-        }
 
         public bool SetDestination(Vector3 target)
         {
@@ -66,23 +43,9 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public void ResetPath()
-        {
-            m_HasPath = false;
-            m_Velocity = Vector3.zero;
-        }
-
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition + Vector3.up * baseOffset;
-            m_AppliedOffset = baseOffset;
-            ResetPath();
-            return true;
-        }
-
         void OnEnable() => m_AppliedOffset = baseOffset;
 
-        void OnDisable() => ResetPath();
+        void OnDisable() => m_HasPath = false;
 
         void Update()
         {
@@ -93,7 +56,6 @@ namespace UnityEngine.AI
                 pos.y += baseOffset - m_AppliedOffset;
                 m_AppliedOffset = baseOffset;
             }
-            m_Velocity = Vector3.zero;
             float dt = Time.deltaTime;
             if (m_HasPath && !isStopped && dt > 0f)
             {
@@ -103,13 +65,9 @@ namespace UnityEngine.AI
                 {
                     Vector3 dir = to / dist;
                     pos += dir * move;
-                    m_Velocity = dir * (move / dt);
-                    if (updateRotation)
-                    {
-                        Quaternion look = Quaternion.LookRotation(dir);
-                        float angle = Quaternion.Angle(t.rotation, look), turn = angularSpeed * dt;
-                        t.rotation = angle <= turn ? look : Quaternion.Slerp(t.rotation, look, turn / angle);
-                    }
+                    Quaternion look = Quaternion.LookRotation(dir);
+                    float angle = Quaternion.Angle(t.rotation, look), turn = angularSpeed * dt;
+                    t.rotation = angle <= turn ? look : Quaternion.Slerp(t.rotation, look, turn / angle);
                 }
             }
             if (pos != start) t.position = pos;

@@ -1,31 +1,22 @@
-// Stand-in for UnityEngine.Animator, Animation, AvatarIKGoal and RuntimeAnimatorController: parameters kept, nothing moves.
+// Stand-in for UnityEngine.Animator, Animation and AvatarIKGoal: parameters kept, nothing moves.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
 
-    public class RuntimeAnimatorController : Object { }
-
     public class Animation : Behaviour { }
 
     public class Animator : Behaviour
     {
         public float speed = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController;
 
         readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
         readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
         readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         readonly List<string> m_Layers = new List<string> { "Base Layer" };
 
-        // Stable per name (FNV-1a), whatever the order of calls.
-        public static int StringToHash(string name)
-        {
-            uint h = 2166136261;
-            foreach (char c in name) { h ^= c; h *= 16777619; }
-            return (int)h;
-        }
+        public static int StringToHash(string name) => Shader.PropertyToID(name);
 
         public void SetFloat(int id, float value) { m_Floats[id] = value; }
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
@@ -37,15 +28,13 @@ namespace UnityEngine
         public int GetInteger(int id) { int v; return m_Ints.TryGetValue(id, out v) ? v : 0; }
         public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
 
-        // A trigger is a bool that stays set until reset: no transition consumes it here.
+        // A trigger is a bool that stays set: no transition consumes it here.
         public void SetBool(int id, bool value) { m_Bools[id] = value; }
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public bool GetBool(int id) { bool v; return m_Bools.TryGetValue(id, out v) && v; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public void SetTrigger(int id) { SetBool(id, true); }
         public void SetTrigger(string name) { SetBool(name, true); }
-        public void ResetTrigger(int id) { SetBool(id, false); }
-        public void ResetTrigger(string name) { SetBool(name, false); }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { }

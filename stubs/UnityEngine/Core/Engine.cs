@@ -12,7 +12,6 @@ namespace UnityEngine.StandIn
     public static class Engine
     {
         public static List<string> Log { get; } = new List<string>();
-        public static event Action OnFrameStart;
         public static string ResourcesFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static bool QuitRequested { get; private set; }
 
@@ -45,7 +44,6 @@ namespace UnityEngine.StandIn
             Input.Reset();
             Random.InitState(Random.DefaultSeed);
             lock (Log) Log.Clear();
-            OnFrameStart = null;
             QuitRequested = false;
             PlayerPrefs.StandInOpen(prefsFile);
         }
@@ -77,12 +75,10 @@ namespace UnityEngine.StandIn
         public static void KeyDown(KeyCode key) => Input.pendingKeys.Add(key);
         public static void SetAxis(string name, float value) => Input.axes[name] = value;
         public static void SetMousePosition(Vector3 position) => Input.mouse = position;
-        public static void SetTouches(params Touch[] touches) => Input.pendingTouches = touches ?? new Touch[0];
 
         // ---- the frame ----
         static void Frame()
         {
-            OnFrameStart?.Invoke();
             Input.Latch();
             if (SceneManager.pendingName != null) LoadPending();
             Time.Advance();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: keys, axes, buttons, mouse and touches as the host set them for a frame.
+// Stand-in for UnityEngine.Input: keys, axes, buttons and mouse as the host set them for a frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,24 +14,12 @@ namespace UnityEngine
         Mouse0, Mouse1, Mouse2
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-    }
-
     public static class Input
     {
         internal static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
         static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Dictionary<string, float> frameAxes = new Dictionary<string, float>(), prevAxes = new Dictionary<string, float>();
-        internal static Touch[] pendingTouches = new Touch[0];
-        static Touch[] frameTouches = new Touch[0];
         internal static Vector3 mouse;
 
         public static bool GetKey(KeyCode key) => down.Contains(key);
@@ -46,9 +34,6 @@ namespace UnityEngine
         public static bool GetButtonUp(string buttonName) => Read(frameAxes, buttonName) == 0f && Read(prevAxes, buttonName) != 0f;
 
         public static Vector3 mousePosition => mouse;
-        public static int touchCount => frameTouches.Length;
-        public static Touch GetTouch(int index) => frameTouches[index];
-        public static Touch[] touches => (Touch[])frameTouches.Clone();
 
         internal static void Latch()
         {
@@ -58,15 +43,12 @@ namespace UnityEngine
             pendingKeys.Clear();
             prevAxes = frameAxes;
             frameAxes = new Dictionary<string, float>(axes);
-            frameTouches = pendingTouches;
-            pendingTouches = new Touch[0];
         }
 
         internal static void Reset()
         {
             pendingKeys.Clear(); down.Clear(); up.Clear();
             axes.Clear(); frameAxes.Clear(); prevAxes.Clear();
-            pendingTouches = frameTouches = new Touch[0];
             mouse = Vector3.zero;
         }
     }

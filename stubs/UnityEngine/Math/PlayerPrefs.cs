@@ -74,6 +74,5 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => prefs.ContainsKey(key);
         public static void DeleteKey(string key) { prefs.Remove(key); }
-        public static void DeleteAll() { prefs.Clear(); }
     }
 }

@@ -7,20 +7,16 @@ namespace UnityEngine
     {
         public const int DefaultSeed = 1;
         static uint s0, s1, s2, s3;
-        static int lastSeed;
 
         static Random() { InitState(DefaultSeed); }
 
         public static void InitState(int seed)
         {
-            lastSeed = seed;
             s0 = (uint)seed;
             s1 = s0 * 1812433253u + 1u;
             s2 = s1 * 1812433253u + 1u;
             s3 = s2 * 1812433253u + 1u;
         }
-
-        public static int seed { get => lastSeed; set => InitState(value); }
 
         static uint Next()
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.RemoteSettings and Handheld: no remote values, no device.
+// Stand-in for UnityEngine.RemoteSettings: no remote values.
 namespace UnityEngine
 {
     public static class RemoteSettings
@@ -10,12 +10,5 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) { return defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { return defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { return defaultValue; }
-        public static bool GetBool(string key, bool defaultValue = false) { return defaultValue; }
-    }
-
-    public static class Handheld
-    {
-        public static void Vibrate() { }
     }
 }

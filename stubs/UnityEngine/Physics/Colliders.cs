@@ -15,11 +15,7 @@ namespace UnityEngine
             get { Box(out Vector3 c, out Vector3 e); return new Bounds(c, e * 2f); }
         }
 
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            Box(out Vector3 c, out Vector3 e);
-            return Clamp(position, c, e);
-        }
+        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
 
         internal virtual void Local(out Vector3 center, out Vector3 half) { center = Vector3.zero; half = Vector3.zero; }
 
@@ -40,8 +36,7 @@ namespace UnityEngine
         internal float Distance(Vector3 p)
         {
             if (Sphere(out Vector3 c, out float r)) return Math.Max(0f, Vector3.Distance(p, c) - r);
-            Box(out c, out Vector3 e);
-            return Vector3.Distance(p, Clamp(p, c, e));
+            return Vector3.Distance(p, bounds.ClosestPoint(p));
         }
 
         // d is a unit direction; a ray starting inside the shape misses it, as in Unity.
@@ -80,7 +75,7 @@ namespace UnityEngine
                 if (tmin < 0f) return false;
                 t = tmin;
                 float sn = At(d, axis) > 0f ? -1f : 1f;
-                n = new Vector3(axis == 0 ? sn : 0f, axis == 1 ? sn : 0f, axis == 2 ? sn : 0f);
+                n = Axis(axis, sn);
             }
             if (t > max) return false;
             hit = new RaycastHit { point = o + d * t, normal = n, distance = t, collider = this };
@@ -89,10 +84,10 @@ namespace UnityEngine
 
         internal static float At(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
 
-        static Vector3 Abs(Vector3 v) => new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
+        // The unit axis i (0 x, 1 y, 2 z) times s.
+        internal static Vector3 Axis(int i, float s) => new Vector3(i == 0 ? s : 0f, i == 1 ? s : 0f, i == 2 ? s : 0f);
 
-        static Vector3 Clamp(Vector3 p, Vector3 c, Vector3 e) => new Vector3(
-            Math.Clamp(p.x, c.x - e.x, c.x + e.x), Math.Clamp(p.y, c.y - e.y, c.y + e.y), Math.Clamp(p.z, c.z - e.z, c.z + e.z));
+        static Vector3 Abs(Vector3 v) => new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
     }
 
     public class BoxCollider : Collider

@@ -11,7 +11,6 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public struct LayerMask
@@ -26,9 +25,6 @@ namespace UnityEngine
     {
         internal Collision(Collider other) { collider = other; }
         public Collider collider { get; }
-        public Rigidbody rigidbody => collider.attachedRigidbody;
-        public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
-        public GameObject gameObject => transform.gameObject;
     }
 
     public static class Physics
@@ -115,7 +111,7 @@ namespace UnityEngine
             }
             if (depth <= 0f) return;
             float s = Collider.At(cb, axis) >= Collider.At(ca, axis) ? 1f : -1f;
-            Vector3 n = new Vector3(axis == 0 ? s : 0f, axis == 1 ? s : 0f, axis == 2 ? s : 0f);
+            Vector3 n = Collider.Axis(axis, s);
             bool da = Dynamic(ra), db = Dynamic(rb);
             float share = da && db ? 0.5f : 1f;
             if (da) ra.Push(n * (-depth * share), n * -1f);

@@ -4,20 +4,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public bool orthographic;
-        public float orthographicSize = 5f;
-
-        // The enabled camera on an active object tagged MainCamera, else the first camera found.
-        public static Camera main
-        {
-            get
-            {
-                Camera[] all = FindObjectsOfType<Camera>();
-                foreach (Camera c in all)
-                    if (c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera")) return c;
-                return all.Length > 0 ? all[0] : null;
-            }
-        }
 
         // Pinhole projection: pixels from the bottom left, z the depth along the camera's forward.
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -27,8 +13,7 @@ namespace UnityEngine
             Vector3 f = t.forward, u = t.up, r = Vector3.Cross(u, f);
             float z = Vector3.Dot(d, f);
             float half = Screen.height * 0.5f;
-            float scale = orthographic ? half / orthographicSize
-                : half / (Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z);
+            float scale = half / (Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z);
             return new Vector3(Screen.width * 0.5f + Vector3.Dot(d, r) * scale, half + Vector3.Dot(d, u) * scale, z);
         }
     }

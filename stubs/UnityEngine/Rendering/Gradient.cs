@@ -23,7 +23,7 @@ namespace UnityEngine
     public class Gradient
     {
         [SerializeField] GradientColorKey[] m_ColorKeys =
-            { new GradientColorKey(new Color(1, 1, 1, 1), 0f), new GradientColorKey(new Color(1, 1, 1, 1), 1f) };
+            { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         [SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
         public GradientColorKey[] colorKeys

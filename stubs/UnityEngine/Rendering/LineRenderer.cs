@@ -3,12 +3,12 @@ namespace UnityEngine
 {
     public class LineRenderer : Renderer
     {
-        [SerializeField] Vector3[] m_Positions = { new Vector3(0, 0, 0), new Vector3(0, 0, 1) };
+        [SerializeField] Vector3[] m_Positions = { Vector3.zero, Vector3.forward };
         [SerializeField] Gradient m_Gradient = new Gradient();
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public Color startColor = new Color(1, 1, 1, 1);
-        public Color endColor = new Color(1, 1, 1, 1);
+        public Color startColor = Color.white;
+        public Color endColor = Color.white;
         public bool useWorldSpace = true;
 
         public int positionCount
@@ -21,11 +21,6 @@ namespace UnityEngine
         {
             if (index < 0 || index >= m_Positions.Length) { Debug.LogError("SetPosition index out of bounds!"); return; }
             m_Positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return index >= 0 && index < m_Positions.Length ? m_Positions[index] : new Vector3(0, 0, 0);
         }
 
         public Gradient colorGradient { get { return m_Gradient.Copy(); } set { m_Gradient = value.Copy(); } }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material, Shader, Texture, Texture2D and Sprite: colours and texture placement kept as plain state.
+// Stand-in for UnityEngine.Material, Shader and Sprite: colours and texture placement kept as plain state.
 using System;
 using System.Collections.Generic;
 
@@ -6,13 +6,6 @@ namespace UnityEngine
 {
     public class Shader : Object
     {
-        public static Shader Find(string name)
-        {
-            Shader s = new Shader();
-            s.name = name;
-            return s;
-        }
-
         // Stable per name (FNV-1a), whatever the order of calls.
         public static int PropertyToID(string name)
         {
@@ -27,32 +20,23 @@ namespace UnityEngine
         static readonly int ColorId = Shader.PropertyToID("_Color");
         static readonly int MainTexId = Shader.PropertyToID("_MainTex");
 
-        [SerializeField] Shader m_Shader;
-        [SerializeField] Vector2 m_Offset = new Vector2(0, 0);
+        [SerializeField] Vector2 m_Offset = Vector2.zero;
         [SerializeField] Vector2 m_Scale = new Vector2(1, 1);
         [SerializeField] List<ColorProperty> m_Colors = new List<ColorProperty>();
 
         [Serializable]
         struct ColorProperty { public int id; public Color value; }
 
-        public Material() : this((Shader)null) { }
-
-        public Material(Shader shader)
-        {
-            m_Shader = shader;
-            SetColor(ColorId, new Color(1, 1, 1, 1));
-        }
+        public Material() { SetColor(ColorId, Color.white); }
 
         public Material(Material source)
         {
-            m_Shader = source.m_Shader;
             m_Offset = source.m_Offset;
             m_Scale = source.m_Scale;
             m_Colors = new List<ColorProperty>(source.m_Colors);
             name = source.name;
         }
 
-        public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
         public Color color { get { return GetColor(ColorId); } set { SetColor(ColorId, value); } }
         public Vector2 mainTextureOffset { get { return m_Offset; } set { m_Offset = value; } }
         public Vector2 mainTextureScale { get { return m_Scale; } set { m_Scale = value; } }
@@ -63,7 +47,7 @@ namespace UnityEngine
         public Color GetColor(int nameID)
         {
             int i = m_Colors.FindIndex(p => p.id == nameID);
-            return i >= 0 ? m_Colors[i].value : new Color(0, 0, 0, 0);
+            return i >= 0 ? m_Colors[i].value : Color.clear;
         }
 
         public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
@@ -76,10 +60,6 @@ namespace UnityEngine
         }
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
     }
-
-    public class Texture : Object { }
-
-    public class Texture2D : Texture { }
 
     public class Sprite : Object { }
 }

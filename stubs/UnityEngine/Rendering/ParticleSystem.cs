@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        [SerializeField] MinMaxGradient m_StartColor = new Color(1, 1, 1, 1);
+        [SerializeField] MinMaxGradient m_StartColor = Color.white;
         [SerializeField] MinMaxCurve m_StartLifetime = 5f;
         [SerializeField] bool m_EmissionEnabled = true;
         [SerializeField] MinMaxCurve m_RateOverTime = 10f;

@@ -13,7 +13,7 @@ namespace UnityEngine
         [SerializeField] float m_Alpha = 1f;
         [SerializeField] bool m_Interactable = true;
 
-        public float alpha { get { return m_Alpha; } set { m_Alpha = value < 0f ? 0f : value > 1f ? 1f : value; } }
+        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
     }
 

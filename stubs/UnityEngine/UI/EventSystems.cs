@@ -17,7 +17,7 @@ namespace UnityEngine.EventSystems
         {
             get
             {
-                s_Enabled.RemoveAll(e => e == null || !e.isActiveAndEnabled);
+                s_Enabled.RemoveAll(e => e == null);
                 return s_Enabled.Count > 0 ? s_Enabled[s_Enabled.Count - 1] : null;
             }
         }

@@ -85,11 +85,11 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
-        List<Delegate> m_Runtime = new List<Delegate>();
+        readonly List<Delegate> m_Runtime = new List<Delegate>();
 
         protected abstract Type[] EventTypes { get; }
 
-        protected List<Delegate> Runtime { get { return m_Runtime ?? (m_Runtime = new List<Delegate>()); } }
+        protected List<Delegate> Runtime => m_Runtime;
 
         public void RemoveAllListeners() { Runtime.Clear(); }
 
@@ -117,22 +117,20 @@ namespace UnityEngine.Events
             object[] args;
             if (ReferenceEquals(c.target, null) || c.Resolve(c.target.GetType(), null, EventTypes, out args) == null)
                 throw new ArgumentException("no method " + c.methodName + " fitting this event on " + (ReferenceEquals(c.target, null) ? "null" : c.target.GetType().Name));
-            if (m_PersistentCalls == null) m_PersistentCalls = new List<PersistentCall>();
             m_PersistentCalls.Add(c);
         }
 
         protected void InvokeAll(object[] eventArgs)
         {
-            if (m_PersistentCalls != null)
-                foreach (PersistentCall c in m_PersistentCalls.ToArray())
-                {
-                    if (c.target == null || string.IsNullOrEmpty(c.methodName)) continue;
-                    object[] args;
-                    MethodInfo m = c.Resolve(c.target.GetType(), eventArgs, EventTypes, out args);
-                    if (m == null) { Debug.LogError("Invalid method " + c.methodName + " on " + c.target.name); continue; }
-                    try { m.Invoke(m.IsStatic ? null : c.target, args); }
-                    catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-                }
+            foreach (PersistentCall c in m_PersistentCalls.ToArray())
+            {
+                if (c.target == null || string.IsNullOrEmpty(c.methodName)) continue;
+                object[] args;
+                MethodInfo m = c.Resolve(c.target.GetType(), eventArgs, EventTypes, out args);
+                if (m == null) { Debug.LogError("Invalid method " + c.methodName + " on " + c.target.name); continue; }
+                try { m.Invoke(m.IsStatic ? null : c.target, args); }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            }
             foreach (Delegate d in Runtime.ToArray()) InvokeRuntime(d, eventArgs);
         }
 

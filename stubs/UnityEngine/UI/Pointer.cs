@@ -55,10 +55,15 @@ namespace UnityEngine.StandIn
             return null;
         }
 
-        public static string Up(GameObject go)
+        static Press Pressed(GameObject go)
         {
             Prune();
-            Press press = s_Down.Find(p => ReferenceEquals(p.go, go));
+            return s_Down.Find(p => ReferenceEquals(p.go, go));
+        }
+
+        public static string Up(GameObject go)
+        {
+            Press press = Pressed(go);
             if (press == null) return "not pressed";
             s_Down.Remove(press);
             GameObject target = Handler<IPointerUpHandler>(go);
@@ -68,10 +73,9 @@ namespace UnityEngine.StandIn
 
         public static string Drag(GameObject go, Vector2 delta)
         {
-            Prune();
-            Press press = s_Down.Find(p => ReferenceEquals(p.go, go));
+            Press press = Pressed(go);
             if (press == null) return "not pressed";
-            press.data.position = new Vector2(press.data.position.x + delta.x, press.data.position.y + delta.y);
+            press.data.position += delta;
             if (press.dragTarget == null || !press.dragTarget.activeInHierarchy) return "nothing to drag";
             Execute<IDragHandler>(press.dragTarget, h => h.OnDrag(press.data));
             return null;

@@ -53,9 +53,9 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                // In an active group, turning on turns the others off; the last one on stays on unless allowSwitchOff.
+                // In an active group, turning on turns the others off; the last one on stays on.
                 if (m_Group != null && m_Group.IsActive() && m_Group.Has(this) &&
-                    (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
+                    (m_IsOn || !m_Group.AnyTogglesOn()))
                 {
                     m_IsOn = true;
                     m_Group.NotifyToggleOn(this);
@@ -90,16 +90,12 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        [SerializeField] bool m_AllowSwitchOff;
-        List<Toggle> m_Toggles = new List<Toggle>();
-
-        public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
+        readonly List<Toggle> m_Toggles = new List<Toggle>();
 
         List<Toggle> Toggles
         {
             get
             {
-                if (m_Toggles == null) m_Toggles = new List<Toggle>();
                 m_Toggles.RemoveAll(t => t == null);
                 return m_Toggles;
             }
@@ -121,13 +117,11 @@ namespace UnityEngine.UI
     {
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] float m_Value;
         [SerializeField] UnityEvent<float> m_OnValueChanged = new UnityEvent<float>();
 
         public float minValue { get { return m_MinValue; } set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
         public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value); } } }
         public float value { get { return m_Value; } set { Set(value); } }
         public UnityEvent<float> onValueChanged { get { return m_OnValueChanged; } }
 
@@ -135,7 +129,6 @@ namespace UnityEngine.UI
         {
             if (v < m_MinValue) v = m_MinValue;
             else if (v > m_MaxValue) v = m_MaxValue;
-            if (m_WholeNumbers) v = (float)Math.Round(v);
             if (v == m_Value) return;
             m_Value = v;
             m_OnValueChanged.Invoke(v);
@@ -148,8 +141,6 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] string m_Text;
-            public OptionData() { }
-            public OptionData(string text) { m_Text = text; }
             public string text { get { return m_Text; } set { m_Text = value; } }
         }
 
@@ -175,21 +166,6 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         [SerializeField] string m_Text = "";
-        [SerializeField] Text m_TextComponent;
-        [SerializeField] UnityEvent<string> m_OnEndEdit = new UnityEvent<string>();
-
-        // The Text child that shows what is typed (scene wiring).
-        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
-        public UnityEvent<string> onEndEdit { get { return m_OnEndEdit; } }
-
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                m_Text = value ?? "";
-                if (m_TextComponent != null) m_TextComponent.text = m_Text;
-            }
-        }
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 }
