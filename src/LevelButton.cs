@@ -143,7 +143,7 @@ public class LevelButton : MonoBehaviour
             PlayerPrefs.Save();
 
 
-            if (gameMode == "single" || gameMode == "singleAssult" || gameMode == "training")
+            if (gameMode == "single" || gameMode == "singleAssault" || gameMode == "training")
 				SceneLoader.LoadLevel (sceneName);
 			else
             {

@@ -207,7 +207,7 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
                 dc = directorDemo;
                 teamId = 0;
                 break;
-            case "singe":
+            case "single":
                 dc = directorPVE;
                 teamId = 0;
                 break;
@@ -642,7 +642,7 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
         }
         else {
             switch (gameMode) {
-                case "singe":
+                case "single":
                     na.SetCharacter(0, 0);
                     break;
                 case "singleAssault":
