@@ -1,0 +1,37 @@
+// The directors PlayerSpawner makes by game mode (tagged "Director", as SpawnDirector finds them):
+// survival waves for single and PVE, assault, training, PVP and the menu's demo battle.
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Host
+{
+    public static partial class Prefabs
+    {
+        static void RegisterDirectors(GameObject enemy)
+        {
+            // Each wave marks its spawn points with this effect and clears the marks by their tag.
+            GameObject spawnEffect = Engine.RegisterPrefab("SpawnEffect", () => new GameObject("SpawnEffect") { tag = "Spawner" });
+            // Two a tier: from tier 2 on a wave spawns from two points, each with its own prefab.
+            GameObject[] tier = { enemy, enemy };
+            RegisterDirector<DirectorSurvive>("DirectorPVE", d =>
+            {
+                d.spawnEffect = spawnEffect;
+                d.actorPrefabsTier1 = d.actorPrefabsTier2 = d.actorPrefabsTier3 = d.actorPrefabsTier4 = d.actorPrefabsTier5 = tier;
+            });
+            RegisterDirector<DirectorAssault>("DirectorAssault", d => { });
+            RegisterDirector<DirectorTraining>("DirectorTraining", d => d.targetPrefab = enemy);
+            RegisterDirector<DirectorPVP>("DirectorPVP", d => { });
+            RegisterDirector<DirectorDemo>("DirectorDemo", d => { });
+        }
+
+        public static GameObject DirectorPrefab(string name) => Engine.Prefab("Directors/" + name);
+
+        static GameObject RegisterDirector<T>(string name, System.Action<T> wire) where T : Director =>
+            Engine.RegisterPrefab("Directors/" + name, () =>
+            {
+                GameObject go = new GameObject(name) { tag = "Director" };
+                wire(go.AddComponent<T>());
+                return go;
+            });
+    }
+}
