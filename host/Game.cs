@@ -22,6 +22,7 @@ namespace Host
             Prefabs.Register();
             Engine.RegisterScene("boot", Scenes.Boot.Build);
             Engine.RegisterScene("menu", Scenes.Menu.Build);
+            Scenes.Level.Register();
             SceneManager.LoadScene("boot");
         }
 

@@ -1,0 +1,190 @@
+// The level scenes "game_level0".. (one per SceneStats in the game's data; the scripts take the level
+// number from the name): the GameManager with its game screens and HUD, notifications, experience,
+// music, the camera, the ground, the spawn points and the PlayerSpawner with its directors and player
+// models. Skeletons with blank art, only what the scripts look up.
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using B = Host.Build;
+using ST = UIScreen.UIScreenType;
+
+namespace Host.Scenes
+{
+    public static class Level
+    {
+        public const string Prefix = "game_level";
+        const string Translatable = "TranslatableText";
+        static GameManager gm;
+
+        public static void Register()
+        {
+            for (int i = 0; i < Prefabs.Data.scenesStats.Length; i++) Engine.RegisterScene(Prefix + i, Build);
+        }
+
+        // The mode a level forces, set on its level button as the inspector would; null plays the
+        // mode chosen in the menu.
+        public static string ForcedMode(int level) => level == 0 ? "training" : level == 3 ? "singleAssault" : null;
+
+        public static void Build()
+        {
+            B.Go("EventSystem", null, typeof(EventSystem));
+
+            GameObject root = B.Ui("GameManager", null, typeof(Canvas));
+            gm = root.AddComponent<GameManager>();
+            gm.defaultScreen = ST.GameMainUI;
+            Transform r = root.transform;
+            Hud(Screen<UIScreenGame>("GameMainUI", r, ST.GameMainUI));
+            Screen<UIScreenPause>("GamePauseUI", r, ST.GamePauseUI);
+            RespawnScreen(r, "GameRespawnUIPVE", ST.GameRespawnUIPVE);
+            Screen<UIScreenSimple>("GameGetCrystalsUI", r, ST.GameGetCrystalsUI);
+            Screen<UIScreenSimple>("GameGetCrystalsAdUI", r, ST.GameGetCrystalsAdUI);
+            Screen<UIScreenSimple>("GameNoAdUI", r, ST.GameNoAdUI);
+            Screen<UIScreenSimple>("GameOrbitalSupportUI", r, ST.GameOrbitalSupportUI);
+            Screen<UIScreenSimple>("GameLoginUI", r, ST.GameLoginUI);
+            UIScreenRespawn mp = RespawnScreen(r, "GameRespawnUI", ST.GameRespawnUI);
+            RespawnUi respawnUi = B.Ui("RespawnPanel", mp.transform).AddComponent<RespawnUi>();
+            respawnUi.respawnButton = mp.respawnButton;
+            respawnUi.cooldownSlider = B.Ui("CooldownSlider", respawnUi.transform).AddComponent<Slider>();
+            GameOverScreen(r);
+            UIScreenMissionComplete complete = Screen<UIScreenMissionComplete>("GameMissionCompleteUI", r, ST.GameMissionCompleteUI);
+            complete.unlockBonusText = B.Label("UnlockBonusText", B.Ui("AdaptivePanel", complete.transform).transform, "");
+            B.Ui("ScreenFlash", r, typeof(Image), typeof(ScreenFlash));
+
+            // The player's level and experience, which kills add to.
+            GameObject exp = B.Ui("ExpPanel", r);
+            ExperienceVisualizer ev = exp.AddComponent<ExperienceVisualizer>();
+            ev.rankSprites = new[] { new Sprite { name = "Rank" } };
+            ev.rankText1 = B.Label("RankText", exp.transform, "1");
+            ev.xpText = B.Label("XpText", exp.transform, "0/0");
+
+            Notifications.Build(null);
+
+            GameObject cam = B.Go("Main Camera", null, typeof(Camera));
+            cam.tag = "MainCamera";
+            B.Go("AudioListener", cam.transform, typeof(AudioListener));
+            cam.AddComponent<CameraFollow>();
+            GameObject music = B.Go("MusicManager", null);
+            MusicManager mm = music.AddComponent<MusicManager>();
+            mm.regularMusic = B.Go("RegularMusic", music.transform).AddComponent<AudioSource>();
+            mm.intenceMusic = B.Go("IntenceMusic", music.transform).AddComponent<AudioSource>();
+
+            GameObject ground = B.Go("Ground", null, typeof(BoxCollider));
+            ground.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            B.Go("PlayerSpawnPosPVE", null).transform.position = new Vector3(0f, 0f, -5f);
+            B.Go("PlayerSpawnPosAssault", null).transform.position = new Vector3(0f, 0f, -10f);
+            // The enemies' spawn points, shared with PVP's player spawns.
+            foreach (Vector3 p in new[] { new Vector3(-15f, 0f, 15f), new Vector3(15f, 0f, 15f), new Vector3(0f, 0f, 20f) })
+            {
+                GameObject point = B.Go("Respawn", null);
+                point.tag = "Respawn";
+                point.transform.position = p;
+            }
+
+            PlayerSpawner spawner = B.Go("PlayerSpawner", null).AddComponent<PlayerSpawner>();
+            spawner.directorPVE = Prefabs.DirectorPrefab("DirectorPVE");
+            spawner.directorAssault = Prefabs.DirectorPrefab("DirectorAssault");
+            spawner.directorTraining = Prefabs.DirectorPrefab("DirectorTraining");
+            spawner.directorPVP = Prefabs.DirectorPrefab("DirectorPVP");
+            spawner.directorDemo = Prefabs.DirectorPrefab("DirectorDemo");
+            spawner.models = Prefabs.PlayerModels();
+            gm = null;
+        }
+
+        // The HUD: the sliders, buttons and texts ObjectFinder, ScoreManager and GameManager find.
+        static void Hud(UIScreenGame hud)
+        {
+            Transform h = hud.transform;
+            hud.gameAdditionalUI = B.Ui("AdditionalUI", h);
+            hud.HealthBarsCanvas = HealthSliderTagged("HealthBarsCanvas", h).AddComponent<Canvas>();
+            HealthSliderTagged("TextCanvasPanel", h);
+            foreach (string name in new[] { "PlayerHealthSlider", "AllyBaseHealthSlider", "EnemyBaseHealthSlider" })
+            {
+                GameObject s = HealthSliderTagged(name, h);
+                s.AddComponent<Slider>();
+                s.AddComponent<HealthSliderScreen>();
+            }
+            Transform extra = hud.gameAdditionalUI.transform;
+            B.Label("ScoreText", extra, "0");
+            B.Label("CrystalCoutText", extra, "0");
+
+            Transform weapons = B.Ui("WeaponButtons", h).transform;
+            foreach (WeaponManager.WeaponType type in new[] { WeaponManager.WeaponType.Primary, WeaponManager.WeaponType.Energy, WeaponManager.WeaponType.Explosive })
+            {
+                Transform b = B.Button("btn" + type, weapons).transform;
+                b.gameObject.AddComponent<WeaponButtonHelper>().weaponType = type;
+                B.Label("Text", b, "");
+                B.Ui("CooldownImage", b, typeof(Image));
+                B.Ui("ActiveImage", b, typeof(Image));
+                B.Ui("ErrorImage", b, typeof(Image), typeof(CanvasGroup));
+            }
+            // Ability buttons: the number in the name is the ShooterSpecial slot (1 drone, 2 class, 3 melee).
+            for (int i = 1; i <= 3; i++)
+            {
+                Transform b = FlashButton("btnSpecial" + i, weapons);
+                b.gameObject.AddComponent<WeaponSpecialButtonHelper>();
+                B.Label("Text", b, "");
+            }
+            Transform orbital = FlashButton("btnOrbitalSupport", extra);
+            OrbitalSupportButtonHelper helper = orbital.gameObject.AddComponent<OrbitalSupportButtonHelper>();
+            orbital.GetComponent<Button>().onClick.AddPersistentListener(helper, "CallOrbitalSupport");
+        }
+
+        static GameObject HealthSliderTagged(string name, Transform parent)
+        {
+            GameObject go = B.Ui(name, parent);
+            go.tag = "HealthSlider";
+            return go;
+        }
+
+        // A HUD button with the cooldown fill and the flash and error images its helper fades.
+        static Transform FlashButton(string name, Transform parent)
+        {
+            Transform b = B.Button(name, parent).transform;
+            B.Ui("CooldownImage", b, typeof(Image));
+            B.Ui("FlashImage", b, typeof(Image), typeof(CanvasGroup));
+            B.Ui("ErrorImage", b, typeof(Image), typeof(CanvasGroup));
+            return b;
+        }
+
+        // A respawn screen: the respawns left and the button that spawns the player.
+        static UIScreenRespawn RespawnScreen(Transform r, string name, ST type)
+        {
+            UIScreenRespawn s = Screen<UIScreenRespawn>(name, r, type);
+            Transform p = B.Ui("AdaptivePanel", s.transform).transform;
+            s.respawnsLeftCount = B.Label("RespawnsLeftCount", p, "");
+            s.respawnButton = B.Button("btnRespawn", p, gm, "RespawnPlayer");
+            s.activateRespawnButtonOnStart = type == ST.GameRespawnUIPVE;
+            Key("RespawnText", s.respawnButton.transform);
+            return s;
+        }
+
+        static void GameOverScreen(Transform r)
+        {
+            UIScreenGameOver s = Screen<UIScreenGameOver>("GameOverUI", r, ST.GameOverUI);
+            Transform p = B.Ui("AdaptivePanel", s.transform).transform;
+            s.winnerPanel = Key("WinText", p).gameObject;
+            s.looserPanel = Key("LoseText", p).gameObject;
+            B.Label("GameOverScoreText", p, "0");
+            s.rewardGroup = B.Ui("RewardGroup", p);
+            s.rewardText = B.Label("RewardText", s.rewardGroup.transform, "");
+            Transform buttons = B.Ui("ButtonsGroup", p).transform;
+            s.restartButton = B.Button("btnRestart", buttons, gm, "restart").gameObject;
+            Key("RestartText", s.restartButton.transform);
+            B.Button("btnShare", buttons, gm, "Share");
+            B.Button("btnLeaderboard", buttons, gm, "ShowLeaderboard");
+        }
+
+        // A screen: Canvas + CanvasGroup as UIScreen requires, saved active (it hides itself a frame later).
+        static T Screen<T>(string name, Transform parent, ST type) where T : UIScreen
+        {
+            T s = B.Ui(name, parent, typeof(Canvas), typeof(CanvasGroup)).AddComponent<T>();
+            s.screenType = type;
+            return s;
+        }
+
+        // A text tagged TranslatableText: its name is its localisation key (shown until translated).
+        static Text Key(string key, Transform parent) => B.Label(key, parent, key, Translatable);
+    }
+}
