@@ -98,9 +98,29 @@ namespace Host.Scenes
             s.multiplayerModeDmBannerPanel = Key("DeathmatchBannerText", B.Ui("DeathmatchBanner", banners).transform).transform.parent.gameObject;
             s.multiplayerModeAssaultBannerPanel = Key("AssaultBannerText", B.Ui("AssaultBanner", banners).transform).transform.parent.gameObject;
             Transform content = B.Ui("Content", B.Ui("LevelScrollGrid", panel).transform).transform;
+            LevelButtons(content);
             Button soon = B.Button("btnComingSoon", B.Ui("LevelRow_4", content).transform);
             Key("ComingSoonText", soon.transform);
             Back(p);
+        }
+
+        // One LevelButton a level of the game's data, named by its scene, three to a row, with the
+        // images it looks up, its click wired to LeadLevel and the mode its level forces.
+        static void LevelButtons(Transform content)
+        {
+            Transform row = null;
+            for (int i = 0; i < Prefabs.Data.scenesStats.Length; i++)
+            {
+                if (i % 3 == 0) row = B.Ui("LevelRow_" + (i / 3 + 1), content).transform;
+                Button b = B.Button(Level.Prefix + i, row);
+                LevelButton level = b.gameObject.AddComponent<LevelButton>();
+                level.forcedGameMode = Level.ForcedMode(i);
+                b.onClick.AddPersistentListener(level, "LeadLevel");
+                B.Label("LevelNumberText", b.transform, i.ToString());
+                Key("LockedText", B.Ui("LockedImage", b.transform, typeof(Image)).transform);
+                B.Ui("UnlockedImage", b.transform, typeof(Image), typeof(CanvasGroup));
+                B.Ui("RatingImage", b.transform, typeof(Image));
+            }
         }
 
         static void ArmoryScreen(Transform r)
