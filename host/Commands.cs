@@ -96,6 +96,9 @@ namespace Host
                 Text text = t.GetComponent<Text>();
                 if (text != null && text.isActiveAndEnabled)
                     sb.Append(PathOf(t)).Append(": ").Append(text.text).Append('\n');
+                Slider slider = t.GetComponent<Slider>();
+                if (slider != null && slider.isActiveAndEnabled)
+                    sb.Append(PathOf(t)).Append(": ").Append(slider.value.ToString("0.00", CultureInfo.InvariantCulture)).Append(" (slider)\n");
             }
             return sb.ToString();
         }
@@ -104,7 +107,7 @@ namespace Host
         {
             var sb = new StringBuilder();
             foreach (Transform t in All())
-                if (t.name.Contains(part)) sb.Append(PathOf(t)).Append('\n');
+                if (t.name.Contains(part)) sb.Append(PathOf(t)).Append(" at ").Append(t.position).Append('\n');
             return sb.ToString();
         }
 

@@ -1,6 +1,6 @@
 // The player models, one per player-model id in the game's data (PlayerSpawner.models, by
-// "ActivePlayerModel"): a unit with the player's controls, the armory's weapons, abilities, perks and
-// materials, and the points the camera follows. Model 1 has a humanoid body.
+// "ActivePlayerModel"): a unit with the player's controls, the armory's weapons, abilities (see
+// Abilities.cs), perks and materials, and the points the camera follows. Model 1 has a humanoid body.
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -18,6 +18,7 @@ namespace Host
         static void RegisterPlayerModels()
         {
             GameObject weapons = RegisterWeapons();
+            RegisterAbilities(weapons);
             ItemStats[] stats = Data.playerModelStats;
             for (int i = 0; i < stats.Length; i++)
             {
@@ -49,6 +50,7 @@ namespace Host
                 body.gameObject.AddComponent<Animator>();
                 body.gameObject.AddComponent<HumanoidAnimationControl>();
             }
+            Abilities(go, id);
             go.AddComponent<PlayerController>();
             return go;
         }

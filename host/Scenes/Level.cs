@@ -109,10 +109,15 @@ namespace Host.Scenes
             B.Label("ScoreText", extra, "0");
             B.Label("CrystalCoutText", extra, "0");
 
+            // The player's controls, wired to ButtonsListener as the inspector would: the slot buttons
+            // (1 primary, 2 energy, 3 explosive), the ability buttons and the hold-to-fire button.
+            ButtonsListener listener = hud.gameObject.AddComponent<ButtonsListener>();
+            Controls(hud, listener);
             Transform weapons = B.Ui("WeaponButtons", h).transform;
+            int slot = 0;
             foreach (WeaponManager.WeaponType type in new[] { WeaponManager.WeaponType.Primary, WeaponManager.WeaponType.Energy, WeaponManager.WeaponType.Explosive })
             {
-                Transform b = B.Button("btn" + type, weapons).transform;
+                Transform b = B.Button("btn" + type, weapons, listener, "PlayerWeaponChange", ++slot).transform;
                 b.gameObject.AddComponent<WeaponButtonHelper>().weaponType = type;
                 B.Label("Text", b, "");
                 B.Ui("CooldownImage", b, typeof(Image));
@@ -123,12 +128,60 @@ namespace Host.Scenes
             for (int i = 1; i <= 3; i++)
             {
                 Transform b = FlashButton("btnSpecial" + i, weapons);
+                b.GetComponent<Button>().onClick.AddPersistentListener(listener, "PlayerWeaponSpecialFire", i);
                 b.gameObject.AddComponent<WeaponSpecialButtonHelper>();
                 B.Label("Text", b, "");
             }
             Transform orbital = FlashButton("btnOrbitalSupport", extra);
             OrbitalSupportButtonHelper helper = orbital.gameObject.AddComponent<OrbitalSupportButtonHelper>();
             orbital.GetComponent<Button>().onClick.AddPersistentListener(helper, "CallOrbitalSupport");
+        }
+
+        // The move joystick, the look joystick (twin-stick mode) and the look pad (third-person mode),
+        // the last two shown by the level's SettingsManager as the saved mode says; the fire button;
+        // the drone mode button.
+        static void Controls(UIScreenGame hud, ButtonsListener listener)
+        {
+            Transform c = B.Ui("Controls", hud.transform).transform;
+            Canvas canvas = hud.GetComponent<Canvas>();
+            SettingsManager settings = hud.transform.parent.gameObject.AddComponent<SettingsManager>();
+            settings.masterMixer = new UnityEngine.Audio.AudioMixer { name = "MasterMixer" };
+            settings.twinStickControlsMove = Joystick("JoystickMove", c, "Horizontal", "Vertical", new Vector3(200f, 200f, 0f), canvas);
+            settings.twinStickControlsLook = Joystick("JoystickLook", c, "HorizontalLook", "VerticalLook", new Vector3(UnityEngine.Screen.width - 200f, 200f, 0f), canvas);
+            settings.thirdPersonControls = B.Ui("TouchPad", c, typeof(Image), typeof(MyTouchPad));
+            settings.thirdPersonControls.transform.position = new Vector3(UnityEngine.Screen.width * 0.75f, UnityEngine.Screen.height * 0.5f, 0f);
+
+            EventTrigger fire = B.Ui("btnFire", c, typeof(Image)).AddComponent<EventTrigger>();
+            fire.transform.position = new Vector3(UnityEngine.Screen.width - 200f, 450f, 0f);
+            foreach (EventTriggerType type in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp })
+            {
+                var entry = new EventTrigger.Entry { eventID = type };
+                entry.callback.AddPersistentListener(listener, "PlayerWeaponFireAuto", type == EventTriggerType.PointerDown);
+                fire.triggers.Add(entry);
+            }
+
+            Transform drones = B.Button("btnDroneMode", c).transform;
+            DroneModeControl mode = drones.gameObject.AddComponent<DroneModeControl>();
+            mode.flashImage = B.Ui("FlashImage", drones, typeof(Image), typeof(CanvasGroup)).GetComponent<Image>();
+            mode.defenciveImage = B.Ui("DefenciveImage", drones).AddComponent<Image>();
+            mode.offenciveImage = B.Ui("OffenciveImage", drones).AddComponent<Image>();
+        }
+
+        // A joystick at a screen position: its border, its knob and the point the static joystick rests on.
+        static GameObject Joystick(string name, Transform parent, string horizontal, string vertical, Vector3 position, Canvas canvas)
+        {
+            GameObject go = B.Ui(name, parent, typeof(Image));
+            go.transform.position = position;
+            JoystickAdvanced j = go.AddComponent<JoystickAdvanced>();
+            j.horizontalAxisName = horizontal;
+            j.verticalAxisName = vertical;
+            j.canvas = canvas;
+            j.joystickBorderTransform = (RectTransform)B.Ui("JoystickBorder", go.transform, typeof(Image)).transform;
+            j.joystickBorderTransform.sizeDelta = new Vector2(200f, 200f);
+            j.joystickImageTransform = (RectTransform)B.Ui("JoystickImage", go.transform, typeof(Image)).transform;
+            j.joystickImageTransform.sizeDelta = new Vector2(80f, 80f);
+            j.staticJoystickPositionTr = (RectTransform)B.Ui("StaticPosition", go.transform).transform;
+            return go;
         }
 
         static GameObject HealthSliderTagged(string name, Transform parent)

@@ -49,6 +49,7 @@ namespace UnityEngine.StandIn
             s_Down.RemoveAll(p => ReferenceEquals(p.go, go));
             var press = new Press { go = go, data = NewData(position), dragTarget = Handler<IDragHandler>(go) };
             s_Down.Add(press);
+            Input.mouse = position; // the pointer is the mouse on a desktop player
             GameObject target = Handler<IPointerDownHandler>(go);
             if (target == null) return press.dragTarget == null ? "nothing to press" : null;
             Execute<IPointerDownHandler>(target, h => h.OnPointerDown(press.data));
@@ -76,6 +77,7 @@ namespace UnityEngine.StandIn
             Press press = Pressed(go);
             if (press == null) return "not pressed";
             press.data.position += delta;
+            Input.mouse = press.data.position;
             if (press.dragTarget == null || !press.dragTarget.activeInHierarchy) return "nothing to drag";
             Execute<IDragHandler>(press.dragTarget, h => h.OnDrag(press.data));
             return null;
