@@ -35,6 +35,11 @@ namespace Host
                             var delta = new Vector2(Num(a[a.Length - 2]), Num(a[a.Length - 1]));
                             return Pointed(string.Join(" ", a.Take(a.Length - 2)), go => Pointer.Drag(go, delta));
                         }
+                    case "set":
+                        {
+                            int cut = arg.LastIndexOf(' ');
+                            return Pointed(arg.Substring(0, cut), go => Set(go, arg.Substring(cut + 1)));
+                        }
                     case "key": Engine.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); return "";
                     case "axis":
                         {
@@ -66,6 +71,20 @@ namespace Host
             return why == null ? "" : path + ": " + why + "\n";
         }
 
+        // Drags a Slider to the value, or picks a Dropdown's option by its index (from 0).
+        static string Set(GameObject go, string value)
+        {
+            if (!go.activeInHierarchy) return "inactive";
+            Slider slider = go.GetComponent<Slider>();
+            Dropdown dropdown = go.GetComponent<Dropdown>();
+            Selectable control = slider != null ? slider : dropdown;
+            if (control == null) return "no slider or dropdown";
+            if (!control.IsInteractable()) return "not interactable";
+            if (slider != null) slider.value = Num(value);
+            else dropdown.value = int.Parse(value, CultureInfo.InvariantCulture);
+            return null;
+        }
+
         // Every object of the loaded scenes, kept ones included, with its path.
         public static IEnumerable<Transform> All()
         {
@@ -93,11 +112,37 @@ namespace Host
             sb.Append("screens: ").Append(string.Join(", ", screens.Select(t => t.name))).Append('\n');
             foreach (Transform t in All())
             {
-                Text text = t.GetComponent<Text>();
-                if (text != null && text.isActiveAndEnabled)
-                    sb.Append(PathOf(t)).Append(": ").Append(text.text).Append('\n');
+                string state = OnScreen(t) ? State(t) : null;
+                if (state != null) sb.Append(PathOf(t)).Append(": ").Append(state).Append('\n');
             }
             return sb.ToString();
+        }
+
+        // What an active Text, Toggle, Slider or Dropdown shows: its text, on or off, its value, its chosen option.
+        static string State(Transform t)
+        {
+            Text text = t.GetComponent<Text>();
+            if (text != null && text.isActiveAndEnabled) return text.text;
+            Toggle toggle = t.GetComponent<Toggle>();
+            if (toggle != null && toggle.isActiveAndEnabled) return toggle.isOn ? "on" : "off";
+            Slider slider = t.GetComponent<Slider>();
+            if (slider != null && slider.isActiveAndEnabled) return slider.value.ToString(CultureInfo.InvariantCulture);
+            Dropdown dropdown = t.GetComponent<Dropdown>();
+            if (dropdown != null && dropdown.isActiveAndEnabled) return dropdown.value < dropdown.options.Count ? dropdown.options[dropdown.value].text : "";
+            return null;
+        }
+
+        // False when the UI object or a parent is moved off the screen (half a screen or more from its
+        // parent's centre), as the game hides some panels.
+        static bool OnScreen(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                if (!(t is RectTransform r)) continue;
+                foreach (Vector2 p in new[] { r.anchoredPosition, (Vector2)r.localPosition })
+                    if (Math.Abs(p.x) >= Screen.width / 2f || Math.Abs(p.y) >= Screen.height / 2f) return false;
+            }
+            return true;
         }
 
         static string Find(string part)

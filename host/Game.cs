@@ -17,7 +17,7 @@ namespace Host
         public static void Start(string prefsFile)
         {
             Engine.Reset(prefsFile);
-            GooglePlayGames.PlayGamesPlatform.StandInSavesFile = prefsFile + ".saves";
+            GooglePlayGames.PlayGamesPlatform.StandInReset(prefsFile + ".saves");
             if (TimeServerUrl == null) TimeServerUrl = global::TimeServer.Start(0);
             Prefabs.Register();
             Engine.RegisterScene("boot", Scenes.Boot.Build);

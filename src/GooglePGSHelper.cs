@@ -205,11 +205,6 @@ public class GooglePGSHelper : MonoBehaviour
 
         uiManager.ShowSignInButton(!_success);
 
-        if (_signInByButton)
-        {
-            uiManager.ChangeMode(UIScreen.UIScreenType.Previous);
-        }
-
         // Cleared last, so a sign-in requested from the UI callbacks above is still rejected.
         mAuthenticating = false;
     }
@@ -286,6 +281,8 @@ public class GooglePGSHelper : MonoBehaviour
     {
         PlayGamesPlatform.Instance.LoadScores(levelHigscoreId, LeaderboardStart.PlayerCentered, 1, LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, (data) =>
             {
+                // A player with no score on the board has no level to read.
+                if (data.PlayerScore == null) return;
                 // The level is stored as a score scaled by 1000, so 12345 becomes level 12.345.
                 long res = data.PlayerScore.value;
                 CrystalsManager.ReadCloudData(((float)(res / 1000.0f)).ToString());

@@ -12,6 +12,7 @@ namespace Host.Scenes
     {
         const string Translatable = "TranslatableText";
         static MenuManager mm;
+        static ButtonsListener listener;
 
         public static void Build()
         {
@@ -26,7 +27,7 @@ namespace Host.Scenes
             LevelSelectScreen(r);
             ArmoryScreen(r);
             SettingsScreen(r);
-            SimpleScreen(r, "LoginUI", ST.MenuLoginUI, "LoginTitleText");
+            LoginScreen(r);
             Transform dialogs = B.Ui("DialogsUI", r).transform;
             MultiplayerScreen(r, dialogs);
             SimpleScreen(r, "SupportUI", ST.MenuSupportUI, "SupportTitleText");
@@ -53,6 +54,7 @@ namespace Host.Scenes
 
             B.Go("TimeManager", null).AddComponent<TimeManager>().timeServerUrl = Host.Game.TimeServerUrl;
             mm = null;
+            listener = null;
         }
 
         static void MainScreen(Transform r)
@@ -137,13 +139,56 @@ namespace Host.Scenes
 
         static void SettingsScreen(Transform r)
         {
-            Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSettings>("SettingsUI", r, ST.MenuSettingsUI).transform).transform;
+            UIScreenSettings s = Screen<UIScreenSettings>("SettingsUI", r, ST.MenuSettingsUI);
+            Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             Transform settings = B.Ui("SettingsPanel", p).transform;
             Key("SettingsTitleText", settings);
             Transform inner = B.Ui("SettingsPanel", B.Ui("Content", settings).transform).transform;
-            B.Ui("Upper", inner);
+            Transform upper = B.Ui("Upper", inner).transform;
             B.Ui("Lower", inner);
-            Back(p);
+            Back(p).onClick.AddPersistentListener(mm, "clickPlay");
+
+            // The options; SettingsManager (on the always-active manager) loads, shows and applies them.
+            SettingsManager sm = r.gameObject.AddComponent<SettingsManager>();
+            sm.masterMixer = new UnityEngine.Audio.AudioMixer { name = "MasterMixer" };
+            sm.musicToggle = SettingToggle("MusicToggle", upper, "MusicText");
+            sm.soundsToggle = SettingToggle("SoundsToggle", upper, "SoundsText");
+            sm.dynJoyToggle = SettingToggle("DynamicJoystickToggle", upper, "DynamicJoystickText");
+            sm.thirdPersonModeToggle = SettingToggle("ThirdPersonModeToggle", upper, "ThirdPersonModeText");
+            sm.sensitivitySlider = B.Ui("SensitivitySlider", upper).AddComponent<Slider>();
+            Key("SensitivityText", sm.sensitivitySlider.transform);
+            sm.graphicsDropdown = B.Ui("GraphicsDropdown", upper, typeof(Image)).AddComponent<Dropdown>();
+            foreach (string option in new[] { "MinimumText", "MediumText", "MaximumText" })
+                sm.graphicsDropdown.options.Add(new Dropdown.OptionData { text = option });
+            Key("GraphicsText", sm.graphicsDropdown.transform);
+
+            // Google Play: the sign-in area, one of its two panels moved on screen by UIScreenSettings.
+            Transform gp = B.Ui("GooglePlayPanel", upper).transform;
+            s.gpSignInPanel = B.Ui("SignInPanel", gp);
+            Key("SignInText", B.Button("btnSignIn", s.gpSignInPanel.transform, mm, "ShowGPLoginDialog").transform);
+            s.gpSignedInPanel = B.Ui("SignedInPanel", gp);
+            listener = B.Go("ButtonsListener", null).AddComponent<ButtonsListener>();
+            Key("SynchroniseText", B.Button("btnSynchronise", s.gpSignedInPanel.transform, listener, "Synchronise").transform);
+            LabelledButton("btnLeaderboard", s.gpSignedInPanel.transform, "LeaderboardText", "ShowLeaderboard");
+            Key("SignOutText", B.Button("btnSignOut", s.gpSignedInPanel.transform, listener, "GPsignOut").transform);
+
+            // What the graphics level switches in this scene: shadows on the ground.
+            GameObject ground = B.Go("Ground", B.Go("Environment", null).transform, typeof(MeshRenderer));
+            ground.transform.parent.gameObject.AddComponent<GraphicsSettingsHelper>().shadowsRecievers = new Renderer[] { ground.GetComponent<MeshRenderer>() };
+        }
+
+        static Toggle SettingToggle(string name, Transform parent, string key)
+        {
+            Toggle t = B.Ui(name, parent, typeof(Image)).AddComponent<Toggle>();
+            Key(key, t.transform);
+            return t;
+        }
+
+        // The login screen: its button signs in and goes back to the screen that asked.
+        static void LoginScreen(Transform r)
+        {
+            Transform p = SimpleScreen(r, "LoginUI", ST.MenuLoginUI, "LoginTitleText");
+            Key("SignInText", B.Button("btnSignIn", p, listener, "GPsignIn", true).transform);
         }
 
         static void MultiplayerScreen(Transform r, Transform dialogs)
@@ -157,11 +202,12 @@ namespace Host.Scenes
             s.hackedPanel = Dialog<UISingleScreenBase>("HackedPanel", dialogs, "HackedText");
         }
 
-        static void SimpleScreen(Transform r, string name, ST type, string title)
+        static Transform SimpleScreen(Transform r, string name, ST type, string title)
         {
             Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSimple>(name, r, type).transform).transform;
             Key(title, p);
             Back(p);
+            return p;
         }
 
         static void Shops(Transform r)

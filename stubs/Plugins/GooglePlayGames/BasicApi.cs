@@ -27,7 +27,8 @@ namespace GooglePlayGames.BasicApi
 
     public class LeaderboardScoreData
     {
-        public LeaderboardScoreData(long playerScore) { PlayerScore = new Score(playerScore); }
+        // No score of the player on the board: PlayerScore is null.
+        public LeaderboardScoreData(long? playerScore) { PlayerScore = playerScore.HasValue ? new Score(playerScore.Value) : null; }
 
         public IScore PlayerScore { get; private set; }
 

@@ -28,6 +28,14 @@ namespace GooglePlayGames
             Instance.savedGamesEnabled = config.SavedGamesEnabled;
         }
 
+        // A new start: nobody signed in, Social back on its default platform, saved games in savesFile.
+        public static void StandInReset(string savesFile)
+        {
+            instance = null;
+            Social.Active = null;
+            StandInSavesFile = savesFile;
+        }
+
         public static PlayGamesPlatform Activate()
         {
             Social.Active = Instance;
@@ -68,8 +76,8 @@ namespace GooglePlayGames
             LeaderboardTimeSpan timeSpan, Action<LeaderboardScoreData> callback)
         {
             long best;
-            scores.TryGetValue(board, out best);
-            if (callback != null) callback(new LeaderboardScoreData(best));
+            bool has = scores.TryGetValue(board, out best);
+            if (callback != null) callback(new LeaderboardScoreData(has ? best : (long?)null));
         }
 
         public void ShowLeaderboardUI() { Debug.Log("PlayGames: show all leaderboards"); }

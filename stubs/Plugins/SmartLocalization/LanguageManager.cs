@@ -12,6 +12,7 @@ namespace SmartLocalization
 
         Dictionary<string, string> texts;
         string loadedCode;
+        readonly HashSet<string> missing = new HashSet<string>();
 
         public void ChangeLanguage(string languageCode)
         {
@@ -27,6 +28,8 @@ namespace SmartLocalization
             }
             if (parsed.Count == 0)
             {
+                if (missing.Add(languageCode))
+                    Debug.Log("SmartLocalization: no language file for " + languageCode + ", keeping " + (loadedCode ?? "en"));
                 if (texts == null && languageCode != "en") ChangeLanguage("en");
                 return;
             }

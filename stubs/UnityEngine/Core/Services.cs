@@ -54,10 +54,34 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        // The platform the game is built for: an Android game, whose Google Play and ad plug-ins are stood in for.
+        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string version { get; set; } = "1.0";
         public static int targetFrameRate { get; set; } = -1;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
+
+        // The machine's user-interface language, as Unity reads it on a desktop: the language of the
+        // locale (LC_ALL, else LC_MESSAGES, else LANG), e.g. de_DE.UTF-8 is German; none known is Unknown.
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                string locale = "";
+                foreach (string name in new[] { "LC_ALL", "LC_MESSAGES", "LANG" })
+                    if (string.IsNullOrEmpty(locale)) locale = Environment.GetEnvironmentVariable(name) ?? "";
+                string[] parts = locale.Split('_', '.', '@');
+                string code = parts[0].ToLowerInvariant();
+                if (code == "zh")
+                    return parts.Length > 1 && Array.IndexOf(new[] { "TW", "HK", "MO" }, parts[1].ToUpperInvariant()) >= 0 ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+                if (code == "nb" || code == "nn") code = "no";
+                int i = Array.IndexOf(LanguageCodes, code);
+                return i < 0 ? SystemLanguage.Unknown : (SystemLanguage)i;
+            }
+        }
+
+        // ISO 639-1 codes in SystemLanguage's order, Afrikaans to Vietnamese.
+        static readonly string[] LanguageCodes = { "af", "ar", "eu", "be", "bg", "ca", "zh", "cs", "da", "nl", "en", "et",
+            "fo", "fi", "fr", "de", "el", "he", "hu", "is", "id", "it", "ja", "ko", "lv", "lt", "no", "pl", "pt", "ro", "ru",
+            "sh", "sk", "sl", "es", "sv", "th", "tr", "uk", "vi" };
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
         public static void Quit()
         {
