@@ -13,10 +13,13 @@ namespace Game.Tests
 {
     public static class Run
     {
-        public static void Start()
+        // A start with fresh PlayerPrefs, or a restart on the prefs file of an earlier start.
+        public static string Start(string prefsFile = null)
         {
-            Host.Game.Start(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt"));
+            prefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+            Host.Game.Start(prefsFile);
             Engine.RunSeconds(Host.Game.SettleSeconds);
+            return prefsFile;
         }
 
         // Applies a host command and lets the game run as the host would after it.

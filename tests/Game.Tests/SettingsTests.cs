@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SettingsTests
+    {
+        const string Settings = "MenuManager/MenuUI/AdaptivePanel/UpperButtonsPanel/btnSettings";
+        const string Upper = "MenuManager/SettingsUI/AdaptivePanel/SettingsPanel/Content/SettingsPanel/Upper/";
+        const string GooglePlay = Upper + "GooglePlayPanel/";
+
+        static float Mixer(string parameter)
+        {
+            UnityEngine.Object.FindObjectOfType<SettingsManager>().masterMixer.GetFloat(parameter, out float value);
+            return value;
+        }
+
+        [Fact]
+        public void ChangedSettingsAreAppliedSavedAndShownAgainAfterARestart()
+        {
+            string prefs = Run.Start();
+            Assert.Equal(0f, Mixer("musicVol"));
+            Run.Do("tap " + Settings);
+            Run.Do("tap " + Upper + "MusicToggle");
+            Run.Do("tap " + Upper + "SoundsToggle");
+            Run.Do("tap " + Upper + "ThirdPersonModeToggle");
+            Run.Do("set " + Upper + "SensitivitySlider 0.8");
+            Run.Do("set " + Upper + "GraphicsDropdown 0");
+            Assert.Equal(-80f, Mixer("musicVol"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<GraphicsSettingsHelper>().shadowsRecievers[0].receiveShadows);
+            // Sounds off silences the button clicks too.
+            Run.Do("tap MenuManager/SettingsUI/AdaptivePanel/btnBack");
+            Assert.False(UnityEngine.Object.FindObjectOfType<MenuManager>().clickSource.isPlaying);
+
+            Host.Game.Stop();
+            Run.Start(prefs);
+            Assert.Equal(-80f, Mixer("musicVol"));
+            Run.Do("tap " + Settings);
+            string shown = Host.Commands.Show();
+            foreach (string line in new[] { "MusicToggle: off", "SoundsToggle: off", "DynamicJoystickToggle: off", "ThirdPersonModeToggle: off",
+                "SensitivitySlider: 0.8", "GraphicsDropdown: Minimum" })
+                Assert.Contains(Upper + line + "\n", shown);
+            Assert.False(SettingsManager.enableThirdPersonMode);
+            Assert.Equal(0.8f, SettingsManager.lookSensitivity);
+            Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void ClicksPlayWhileSoundsAreOn()
+        {
+            Run.Start();
+            Run.Do("tap " + Settings);
+            Run.Do("tap MenuManager/SettingsUI/AdaptivePanel/btnBack");
+            Assert.True(UnityEngine.Object.FindObjectOfType<MenuManager>().clickSource.isPlaying);
+        }
+
+        [Fact]
+        public void TheLanguageFollowsTheSystemLanguageWithEnglishAsFallback()
+        {
+            string before = Environment.GetEnvironmentVariable("LC_ALL");
+            Environment.SetEnvironmentVariable("LC_ALL", "de_DE.UTF-8");
+            try
+            {
+                Run.Start();
+                Assert.Equal(SystemLanguage.German, Application.systemLanguage);
+                Assert.Equal("de", LanguageHelper.Get2LetterISOCodeFromSystemLanguage());
+                Run.Do("tap " + Settings);
+                Assert.Contains(Upper + "MusicToggle/MusicText: Music\n", Host.Commands.Show());
+                Assert.Equal("Maximum", UnityEngine.Object.FindObjectOfType<SettingsManager>().graphicsDropdown.options[2].text);
+                Assert.Empty(Run.Errors());
+            }
+            finally { Environment.SetEnvironmentVariable("LC_ALL", before); }
+        }
+
+        [Fact]
+        public void SignOutShowsTheSignInButtonAndSigningInAgainReturnsToTheSettings()
+        {
+            Run.Start();
+            Run.Do("tap " + Settings);
+            // The first start signs in by itself.
+            Assert.Contains(GooglePlay + "SignedInPanel/btnSignOut/SignOutText: Sign out", Host.Commands.Show());
+            Run.Do("tap " + GooglePlay + "SignedInPanel/btnSignOut");
+            string shown = Host.Commands.Show();
+            Assert.Contains(GooglePlay + "SignInPanel/btnSignIn/SignInText: Sign in", shown);
+            Assert.DoesNotContain("SignedInPanel", shown);
+            Assert.Equal(0, PlayerPrefs.GetInt("GPautologin"));
+
+            Run.Do("tap " + GooglePlay + "SignInPanel/btnSignIn");
+            Assert.Equal(new[] { "LoginUI" }, Run.Screens());
+            Run.Do("tap MenuManager/LoginUI/AdaptivePanel/btnSignIn");
+            Assert.Equal(new[] { "SettingsUI" }, Run.Screens());
+            Assert.Contains(GooglePlay + "SignedInPanel/btnSignOut/SignOutText: Sign out", Host.Commands.Show());
+            Assert.Equal(1, PlayerPrefs.GetInt("GPautologin"));
+            Assert.Empty(Run.Errors());
+        }
+    }
+}
