@@ -349,6 +349,7 @@ public class GooglePGSHelper : MonoBehaviour
 
     public void GooglePGSsignOut()
     {
+        uiManager = ObjectFinder.GetUIManager();
         GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
         PlayerPrefs.SetInt("GPautologin", 0);
         PlayerPrefs.Save();
