@@ -89,6 +89,7 @@ namespace Host.Scenes
             spawner.directorPVP = Prefabs.DirectorPrefab("DirectorPVP");
             spawner.directorDemo = Prefabs.DirectorPrefab("DirectorDemo");
             spawner.models = Prefabs.PlayerModels();
+            Settings.Level(gm);
             gm = null;
         }
 

@@ -41,6 +41,8 @@ namespace Host.Scenes
 
             B.Go("AdManager", null, typeof(AdManager));
             Consent();
+            // The notices: data saved to the cloud, a failed Google Play sign-in, a new level.
+            Notifications.Build(null);
 
             // The menu's demo battle (director and player models) is not built yet, so its spawner
             // stays disabled; the camera's CameraFollow only needs it to exist.
@@ -168,19 +170,8 @@ namespace Host.Scenes
             B.Ui("Lower", inner);
             Back(p).onClick.AddPersistentListener(mm, "clickPlay");
 
-            // The options; SettingsManager (on the always-active manager) loads, shows and applies them.
-            SettingsManager sm = r.gameObject.AddComponent<SettingsManager>();
-            sm.masterMixer = new UnityEngine.Audio.AudioMixer { name = "MasterMixer" };
-            sm.musicToggle = SettingToggle("MusicToggle", upper, "MusicText");
-            sm.soundsToggle = SettingToggle("SoundsToggle", upper, "SoundsText");
-            sm.dynJoyToggle = SettingToggle("DynamicJoystickToggle", upper, "DynamicJoystickText");
-            sm.thirdPersonModeToggle = SettingToggle("ThirdPersonModeToggle", upper, "ThirdPersonModeText");
-            sm.sensitivitySlider = B.Ui("SensitivitySlider", upper).AddComponent<Slider>();
-            Key("SensitivityText", sm.sensitivitySlider.transform);
-            sm.graphicsDropdown = B.Ui("GraphicsDropdown", upper, typeof(Image)).AddComponent<Dropdown>();
-            foreach (string option in new[] { "MinimumText", "MediumText", "MaximumText" })
-                sm.graphicsDropdown.options.Add(new Dropdown.OptionData { text = option });
-            Key("GraphicsText", sm.graphicsDropdown.transform);
+            // The options; SettingsManager, on the always-active manager, loads, shows and applies them.
+            Settings.Controls(r.gameObject, upper, false);
 
             // Google Play: the sign-in area, one of its two panels moved on screen by UIScreenSettings.
             Transform gp = B.Ui("GooglePlayPanel", upper).transform;
@@ -191,17 +182,6 @@ namespace Host.Scenes
             Key("SynchroniseText", B.Button("btnSynchronise", s.gpSignedInPanel.transform, listener, "Synchronise").transform);
             LabelledButton("btnLeaderboard", s.gpSignedInPanel.transform, "LeaderboardText", "ShowLeaderboard");
             Key("SignOutText", B.Button("btnSignOut", s.gpSignedInPanel.transform, listener, "GPsignOut").transform);
-
-            // What the graphics level switches in this scene: shadows on the ground.
-            GameObject ground = B.Go("Ground", B.Go("Environment", null).transform, typeof(MeshRenderer));
-            ground.transform.parent.gameObject.AddComponent<GraphicsSettingsHelper>().shadowsRecievers = new Renderer[] { ground.GetComponent<MeshRenderer>() };
-        }
-
-        static Toggle SettingToggle(string name, Transform parent, string key)
-        {
-            Toggle t = B.Ui(name, parent, typeof(Image)).AddComponent<Toggle>();
-            Key(key, t.transform);
-            return t;
         }
 
         // The login screen: its button signs in and goes back to the screen that asked.

@@ -1,0 +1,116 @@
+// The settings both the menu's settings screen and a level's settings panel hold (SettingsManager
+// with its controls, mixer and the GraphicsSettingsHelper it drives), and the level's own parts:
+// the on-screen control sets the settings switch, the pause screen that opens the settings panel,
+// the panel's Google Play buttons and the in-game login screen.
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using B = Host.Build;
+using ST = UIScreen.UIScreenType;
+
+namespace Host.Scenes
+{
+    public static class Settings
+    {
+        // SettingsManager on an always-active holder, so its choices apply when the scene starts;
+        // its controls go under parent.
+        public static SettingsManager Controls(GameObject holder, Transform parent, bool water)
+        {
+            SettingsManager sm = holder.AddComponent<SettingsManager>();
+            sm.masterMixer = new AudioMixer { name = "MasterMixer" };
+            sm.musicToggle = Toggle("MusicToggle", parent, "MusicText");
+            sm.soundsToggle = Toggle("SoundsToggle", parent, "SoundsText");
+            sm.dynJoyToggle = Toggle("DynamicJoystickToggle", parent, "DynamicJoystickText");
+            sm.thirdPersonModeToggle = Toggle("ThirdPersonModeToggle", parent, "ThirdPersonModeText");
+            sm.sensitivitySlider = B.Ui("SensitivitySlider", parent).AddComponent<Slider>();
+            Key("SensitivityText", sm.sensitivitySlider.transform);
+            sm.graphicsDropdown = B.Ui("GraphicsDropdown", parent, typeof(Image)).AddComponent<Dropdown>();
+            foreach (string option in new[] { "MinimumText", "MediumText", "MaximumText" })
+                sm.graphicsDropdown.options.Add(new Dropdown.OptionData { text = option });
+            Key("GraphicsText", sm.graphicsDropdown.transform);
+
+            // What the graphics level switches: shadows on the ground, and in a level rain and water.
+            GameObject env = B.Go("Environment", null);
+            GraphicsSettingsHelper gsh = env.AddComponent<GraphicsSettingsHelper>();
+            gsh.shadowsRecievers = new Renderer[] { B.Go("GroundMesh", env.transform).AddComponent<MeshRenderer>() };
+            if (water)
+            {
+                gsh.separateWeatherEffect = B.Go("Rain", env.transform);
+                gsh.lowSettingsWater = B.Go("WaterLow", env.transform, typeof(MeshRenderer));
+                gsh.highSettingsWater = B.Go("WaterHigh", env.transform, typeof(MeshRenderer));
+            }
+            return sm;
+        }
+
+        // A level: the control sets on the HUD, the pause screen's buttons, the settings panel and
+        // the in-game login screen.
+        public static void Level(GameManager gm)
+        {
+            Transform r = gm.transform;
+            ButtonsListener listener = B.Go("ButtonsListener", null).AddComponent<ButtonsListener>();
+
+            Transform hud = r.Find("GameMainUI");
+            Transform pause = r.Find("GamePauseUI");
+            Key("PauseText", B.Button("btnPause", hud, gm, "ChangeMode", ST.GamePauseUI).transform);
+            Key("ResumeText", B.Button("btnResume", pause, gm, "ChangeMode", ST.GameMainUI).transform);
+            Key("SettingsText", B.Button("btnSettings", pause, gm, "ShowSettingsScreen").transform);
+            Key("ExitText", B.Button("btnExit", pause, gm, "exit").transform);
+
+            GameObject panel = B.Ui("SettingsPanel", r, typeof(Canvas), typeof(CanvasGroup));
+            gm.settingsPanel = panel.AddComponent<UISingleScreenBase>();
+            Transform p = B.Ui("AdaptivePanel", panel.transform).transform;
+            Key("SettingsTitleText", p);
+            SettingsManager sm = Controls(r.gameObject, p, true);
+            Key("CloseText", B.Button("btnClose", p, gm.settingsPanel, "DeactivateScreen").transform);
+
+            // Sign in and out: each button signs in or out and swaps itself for the other; sign-out
+            // shows first, as the game signs in by itself at its start.
+            PGSButtonManager pgs = B.Ui("GooglePlayPanel", p).AddComponent<PGSButtonManager>();
+            Button signIn = B.Button("btnSignIn", pgs.transform, listener, "GPsignIn", false);
+            signIn.onClick.AddPersistentListener(pgs, "SetSignInMode", false);
+            Key("SignInText", signIn.transform);
+            Button signOut = B.Button("btnSignOut", pgs.transform, listener, "GPsignOut");
+            signOut.onClick.AddPersistentListener(pgs, "SetSignInMode", true);
+            Key("SignOutText", signOut.transform);
+            pgs.signInButton = (RectTransform)signIn.transform;
+            pgs.signOutButton = (RectTransform)signOut.transform;
+            pgs.SetSignInMode(false);
+            panel.SetActive(false);
+
+            // The control sets: the move joystick, and for looking the third-person pad or the
+            // twin-stick joystick, whichever the settings show.
+            Canvas canvas = r.GetComponent<Canvas>();
+            sm.twinStickControlsMove = Joystick("TwinStickControlsMove", hud, canvas, "Horizontal", "Vertical");
+            sm.twinStickControlsLook = Joystick("TwinStickControlsLook", hud, canvas, "HorizontalLook", "VerticalLook");
+            sm.thirdPersonControls = B.Ui("ThirdPersonControls", hud, typeof(Image), typeof(MyTouchPad));
+
+            Transform login = B.Ui("AdaptivePanel", r.Find("GameLoginUI")).transform;
+            Key("LoginTitleText", login);
+            Key("SignInText", B.Button("btnSignIn", login, listener, "GPsignIn", true).transform);
+            Key("BackText", B.Button("btnBack", login, gm, "ChangeMode", ST.Previous).transform);
+        }
+
+        static GameObject Joystick(string name, Transform parent, Canvas canvas, string horizontal, string vertical)
+        {
+            GameObject go = B.Ui(name, parent, typeof(Image));
+            JoystickAdvanced j = go.AddComponent<JoystickAdvanced>();
+            j.horizontalAxisName = horizontal;
+            j.verticalAxisName = vertical;
+            j.canvas = canvas;
+            j.staticJoystickPositionTr = (RectTransform)B.Ui("StaticPosition", go.transform).transform;
+            j.joystickBorderTransform = (RectTransform)B.Ui("Border", go.transform, typeof(Image)).transform;
+            j.joystickImageTransform = (RectTransform)B.Ui("Knob", go.transform, typeof(Image)).transform;
+            return go;
+        }
+
+        static Toggle Toggle(string name, Transform parent, string key)
+        {
+            Toggle t = B.Ui(name, parent, typeof(Image)).AddComponent<Toggle>();
+            Key(key, t.transform);
+            return t;
+        }
+
+        // A text tagged TranslatableText: its name is its localisation key (shown until translated).
+        static Text Key(string key, Transform parent) => B.Label(key, parent, key, "TranslatableText");
+    }
+}
