@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -94,6 +95,68 @@ namespace Game.Tests
             Assert.Equal(new[] { "SettingsUI" }, Run.Screens());
             Assert.Contains(GooglePlay + "SignedInPanel/btnSignOut/SignOutText: Sign out", Host.Commands.Show());
             Assert.Equal(1, PlayerPrefs.GetInt("GPautologin"));
+            Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void ProgressSynchronisedWithTheCloudIsRestoredAfterTheLocalProgressIsLost()
+        {
+            string prefs = Run.Start();
+            PlayerPrefs.SetInt(ArmoryManager.wpUnl + 1, 1);
+            CrystalsManager.SetExperienceCount(ExperienceVisualizer.GetExpCount(3.5f), false);
+            int level = ExperienceVisualizer.GetLevel();
+            Run.Do("tap " + Settings);
+            Run.Do("tap " + GooglePlay + "SignedInPanel/btnSynchronise");
+            Assert.Contains("NotificationsManager/NotificationsRowsPanel/DataSavedPanel(Clone)/DataSavedNoticeText: Progress saved", Host.Commands.Show());
+
+            // The local progress is lost; the saved games, kept by Google Play, stay.
+            Host.Game.Stop();
+            File.Delete(prefs);
+            Run.Start(prefs);
+            Assert.Equal(0, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 1));
+            Assert.NotEqual(level, ExperienceVisualizer.GetLevel());
+            Run.Do("tap " + Settings);
+            Run.Do("tap " + GooglePlay + "SignedInPanel/btnSynchronise");
+            Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 1));
+            Assert.Equal(level, ExperienceVisualizer.GetLevel());
+            Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void InALevelTheSettingsPanelSwitchesTheControlSetsTheCameraAndTheLookSensitivityAndSignsOut()
+        {
+            const string Panel = "GameManager/SettingsPanel/AdaptivePanel/";
+            Run.Start();
+            Run.Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
+            Run.Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
+            Run.Do("wait 1");
+            Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            Run.Do("wait 2");
+            GameObject player = Host.Commands.At("Player_0");
+            Transform camera = Host.Commands.At("Main Camera").transform;
+            Assert.True(Host.Commands.At("GameManager/GameMainUI/ThirdPersonControls").activeSelf);
+            Assert.False(Host.Commands.At("GameManager/GameMainUI/TwinStickControlsLook").activeSelf);
+            Assert.True(Vector3.Distance(camera.position, player.GetComponent<ComponentFinder>().cameraPosThirdPerson.position) < 0.1f);
+
+            Run.Do("tap GameManager/GameMainUI/btnPause");
+            Run.Do("tap GameManager/GamePauseUI/btnSettings");
+            Run.Do("tap " + Panel + "ThirdPersonModeToggle");
+            Run.Do("set " + Panel + "SensitivitySlider 1");
+            Assert.False(Host.Commands.At("GameManager/GameMainUI/ThirdPersonControls").activeSelf);
+            Assert.True(Host.Commands.At("GameManager/GameMainUI/TwinStickControlsLook").activeSelf);
+            Assert.Equal(0.75f, player.GetComponentInChildren<PlayerController>().rotationSpeedX);
+            Run.Do("tap " + Panel + "btnClose");
+            Run.Do("tap GameManager/GamePauseUI/btnResume");
+            Run.Do("wait 2");
+            Assert.True(Vector3.Distance(camera.position, player.GetComponent<ComponentFinder>().cameraPosTwinStick.position) < 0.1f);
+            Assert.Equal(0, PlayerPrefs.GetInt("enableThirdPerson"));
+
+            // Signing out here, with the menu that the Google Play helper first knew gone.
+            Run.Do("tap GameManager/GameMainUI/btnPause");
+            Run.Do("tap GameManager/GamePauseUI/btnSettings");
+            Run.Do("tap " + Panel + "GooglePlayPanel/btnSignOut");
+            Assert.False(GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated());
+            Assert.Contains(Panel + "GooglePlayPanel/btnSignIn/SignInText: Sign in", Host.Commands.Show());
             Assert.Empty(Run.Errors());
         }
     }
