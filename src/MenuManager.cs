@@ -99,8 +99,8 @@ public class MenuManager : UIManager
 
         //存储视频广告播放的次数
 
-        string strDate = System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString() + System.DateTime.Now.Day.ToString();
-        // The key is the year, month and day joined with no separator. The first launch on a day
+        string strDate = System.DateTime.Now.ToString("yyyyMMdd");
+        // The key is the date as yyyyMMdd, one key a day. The first launch on a day
         // with no such key resets the daily ad rewards to 2 and stores the key, so later launches
         // that day keep the remaining count. Keys from earlier days stay stored.
         if(!PlayerPrefs.HasKey(strDate))

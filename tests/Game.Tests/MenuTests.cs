@@ -20,8 +20,7 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 20));
             Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 30));
             Assert.Equal(2, PlayerPrefs.GetInt("CashCount"));
-            DateTime now = DateTime.Now;
-            Assert.Equal(1, PlayerPrefs.GetInt(now.Year.ToString() + now.Month + now.Day));
+            Assert.Equal(1, PlayerPrefs.GetInt(DateTime.Now.ToString("yyyyMMdd")));
             Assert.Empty(Run.Errors());
         }
 
