@@ -12,6 +12,7 @@ namespace Host.Scenes
     {
         const string Translatable = "TranslatableText";
         static MenuManager mm;
+        static Button adButton;
 
         public static void Build()
         {
@@ -38,7 +39,7 @@ namespace Host.Scenes
             mm.serverDepricatedPanel = Dialog<UISingleScreenBase>("ServerDepricatedDialog", dialogs, "ServerDepricatedText");
             mm.updateDialogPanel = Dialog<UISingleScreenBase>("UpdateDialog", dialogs, "UpdateDialogText");
 
-            B.Go("AdManager", null, typeof(AdManager));
+            adButton.onClick.AddPersistentListener(B.Go("AdManager", null, typeof(AdManager)).GetComponent<AdManager>(), "ShowVideoAds");
             Consent();
 
             // The menu's demo battle (director and player models) is not built yet, so its spawner
@@ -53,6 +54,7 @@ namespace Host.Scenes
 
             B.Go("TimeManager", null).AddComponent<TimeManager>().timeServerUrl = Host.Game.TimeServerUrl;
             mm = null;
+            adButton = null;
         }
 
         static void MainScreen(Transform r)
@@ -170,19 +172,35 @@ namespace Host.Scenes
 
             UISingleScreenBase crystals = Dialog<UISingleScreenBase>("GetCrystalsUI", shops, "GetCrystalsTitleText");
             Transform anim = B.Ui("Animation", B.Ui("Content", crystals.transform.GetChild(0)).transform).transform;
-            Button ad = B.Button("ShopElemAd", anim);
-            Transform item = B.Ui("ShopItemPanel", ad.transform).transform;
+            // The day's claim (MenuManager adds it) that also plays the rewarded video (wired in Build).
+            adButton = B.Button("ShopElemAd", anim);
+            Transform item = B.Ui("ShopItemPanel", adButton.transform).transform;
             Key("FreeCrystalsText", item);
             B.Label("plusOneText", item, "");
+            Key("TwentyCrystalsText", B.Ui("ShopItemPanel", B.Button("ShopElemFree", anim, mm, "getFreeDiamond").transform).transform);
             mm.getCrystalsPanel = crystals;
 
+            // The experience tiers (UISingleScreenExpShop adds each button's UnlockExpBonus(tier)); tier 2
+            // is the max-level offer, whose button also calls getMaxLevel and whose price MenuManager writes.
             UISingleScreenExpShop exp = Dialog<UISingleScreenExpShop>("GetExpUi", shops, "GetExpTitleText");
-            exp.expBonusButtons = new ExpBonusButton[0];
             anim = B.Ui("Animation", B.Ui("Content", exp.transform.GetChild(0)).transform).transform;
-            Button bonus = B.Button("ExpBonusButton2", anim);
-            Key("MaxLevelText", bonus.transform);
-            B.Label("PriceText", B.Ui("PricePanel", bonus.transform).transform, "");
+            exp.expBonusButtons = new[] { ExpTier(anim, 0, 100, 4, "LevelText"), ExpTier(anim, 1, 300, 9, "LevelText"),
+                ExpTier(anim, 2, 1000, ExperienceVisualizer.maxLevel - 1, "MaxLevelText") };
+            exp.expBonusButtons[2].bonusCountText = null;
+            exp.expBonusButtons[2].bonusButton.GetComponent<Button>().onClick.AddPersistentListener(mm, "getMaxLevel");
             mm.getExpPanel = exp;
+        }
+
+        // One tier: a button with its level label (the level shown is level + 1) and its price.
+        static ExpBonusButton ExpTier(Transform parent, int tier, int price, int level, string label)
+        {
+            Button b = B.Button("ExpBonusButton" + tier, parent);
+            return new ExpBonusButton
+            {
+                tier = tier, price = price, level = level, bonusButton = b.gameObject,
+                bonusCountText = Key(label, b.transform),
+                priceText = B.Label("PriceText", B.Ui("PricePanel", b.transform).transform, ""),
+            };
         }
 
         static void Consent()
@@ -192,10 +210,14 @@ namespace Host.Scenes
             g.GDPRconsentMain = Dialog<UISingleScreenBase>("GDPRconsentMain", go.transform, "GDPRConsentText", false);
             Transform p = g.GDPRconsentMain.transform.GetChild(0);
             Key("AcceptText", B.Button("btnAccept", p, g, "GDPRaccepted").transform);
-            Key("DeclineText", B.Button("btnDecline", p, g, "GDPRdeclined").transform);
+            Button decline = B.Button("btnDecline", p, g, "GDPRdeclined");
+            Key("DeclineText", decline.transform);
             Key("PrivacyPolicyText", B.Button("btnPrivacyPolicy", p, g, "ShowPrivacyPolicy").transform);
             g.GDPRconsentYes = Dialog<UISingleScreenBase>("GDPRconsentYes", go.transform, "GDPRConsentYesText");
             g.GDPRconsentNo = Dialog<UISingleScreenBase>("GDPRconsentNo", go.transform, "GDPRConsentNoText");
+            // GDPRdeclined shows no answer itself: the button shows the decline's dialog.
+            decline.onClick.AddPersistentListener(g.GDPRconsentNo, "ActivateScreen");
+            decline.onClick.AddPersistentListener(g.GDPRconsentNo, "Localize");
         }
 
         // A screen: Canvas + CanvasGroup as UIScreen requires, saved active (it hides itself a frame later).

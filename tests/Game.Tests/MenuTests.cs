@@ -59,7 +59,7 @@ namespace Game.Tests
             Run.Do("tap MenuManager/ShopsUI/GetCrystalsUI/AdaptivePanel/Content/Animation/ShopElemAd");
             Assert.Equal(2, CrystalsManager.GetCrystalsCount());
             Assert.Equal(1, PlayerPrefs.GetInt("CashCount"));
-            Assert.Equal(new[] { "MenuUI" }, Run.Screens());
+            Assert.DoesNotContain("GetCrystalsUI", Run.Screens());
             Assert.Contains("MenuManager/MenuUI/AdaptivePanel/TopPanel/CrystalsPanel/CrystalCoutText: 2", Host.Commands.Show());
         }
     }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.AndroidJavaObject, AndroidJavaClass and AndroidJavaRunnable: no device, each call is logged and answers a placeholder.
+// Stand-in for UnityEngine.AndroidJavaObject, AndroidJavaClass and AndroidJavaRunnable: no device, each call is logged with its
+// arguments and answers a placeholder; a runnable handed to a call is run at once, as the device runs it on its UI thread.
 using System;
 
 namespace UnityEngine
@@ -14,24 +15,29 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args)
         {
             m_ClassName = className;
-            Log("<init>");
+            Log("<init>", args);
         }
 
-        public void Call(string methodName, params object[] args) { Log(methodName); }
-        public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
-        public void CallStatic(string methodName, params object[] args) { Log(methodName); }
-        public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
+        public void Call(string methodName, params object[] args) { Log(methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
+        public void CallStatic(string methodName, params object[] args) { Log(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
         public T Get<T>(string fieldName) { return Answer<T>(fieldName); }
         public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName); }
 
         public void Dispose() { }
 
-        void Log(string member) { Debug.Log("AndroidJava: " + m_ClassName + "." + member); }
+        void Log(string member, object[] args = null)
+        {
+            if (args == null || args.Length == 0) { Debug.Log("AndroidJava: " + m_ClassName + "." + member); return; }
+            Debug.Log("AndroidJava: " + m_ClassName + "." + member + "(" + string.Join(", ", Array.ConvertAll(args, a => a is AndroidJavaObject o ? o.m_ClassName : Convert.ToString(a))) + ")");
+            foreach (object a in args) (a as AndroidJavaRunnable)?.Invoke();
+        }
 
         // A new placeholder object (named after the member) for an object, an empty array for an array, else the default.
-        T Answer<T>(string member)
+        T Answer<T>(string member, object[] args = null)
         {
-            Log(member);
+            Log(member, args);
             Type t = typeof(T);
             if (typeof(AndroidJavaObject).IsAssignableFrom(t))
             {
