@@ -186,7 +186,7 @@ namespace Host.Scenes
             anim = B.Ui("Animation", B.Ui("Content", exp.transform.GetChild(0)).transform).transform;
             exp.expBonusButtons = new[] { ExpTier(anim, 0, 100, 4, "LevelText"), ExpTier(anim, 1, 300, 9, "LevelText"),
                 ExpTier(anim, 2, 1000, ExperienceVisualizer.maxLevel - 1, "MaxLevelText") };
-            exp.expBonusButtons[2].bonusCountText = null;
+            exp.expBonusButtons[2].bonusCountText = null; // its label names the offer, with no level after it
             exp.expBonusButtons[2].bonusButton.GetComponent<Button>().onClick.AddPersistentListener(mm, "getMaxLevel");
             mm.getExpPanel = exp;
         }

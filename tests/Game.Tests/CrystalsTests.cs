@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Assets.Scripts.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
