@@ -41,6 +41,7 @@ namespace Host.Scenes
 
             adButton.onClick.AddPersistentListener(B.Go("AdManager", null, typeof(AdManager)).GetComponent<AdManager>(), "ShowVideoAds");
             Consent();
+            Notifications.Build(null);
 
             // The menu's demo battle (director and player models) is not built yet, so its spawner
             // stays disabled; the camera's CameraFollow only needs it to exist.

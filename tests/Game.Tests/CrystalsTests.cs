@@ -24,12 +24,6 @@ namespace Game.Tests
             Run.Do("wait 1");
         }
 
-        static void Reopen()
-        {
-            Run.Do("tap MenuManager/ShopsUI/GetExpUi/AdaptivePanel/btnClose");
-            Run.Do("tap " + Top + "ExpPanel/btnGetExp");
-        }
-
         [Fact]
         public void AnExperienceTierWithTooFewCrystalsOpensTheCrystalShopAndWithEnoughRaisesTheLevelAndCharges()
         {
@@ -46,9 +40,9 @@ namespace Game.Tests
             Run.Do("tap " + Exp + "ExpBonusButton0");
             Assert.Equal(19, CrystalsManager.GetCrystalsCount());
             Assert.Equal("5", Rank());
-            Reopen();
             Assert.False(Shown(Exp + "ExpBonusButton0"));
             Assert.True(Shown(Exp + "ExpBonusButton1"));
+            Assert.Empty(Run.Errors());
         }
 
         [Fact]
@@ -67,8 +61,24 @@ namespace Game.Tests
             Run.Do("tap " + Exp + "ExpBonusButton2");
             Assert.Equal(1, CrystalsManager.GetCrystalsCount());
             Assert.Equal(ExperienceVisualizer.maxLevel.ToString(), Rank());
-            Reopen();
             Assert.False(Shown(Exp + "ExpBonusButton2"));
+            Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void ALevelGainedShowsTheNewLevelNoticeUntilItsTimeIsOut()
+        {
+            const string Notice = "NotificationsManager/NotificationsScreenPanel/NewLevelPanel(Clone)/NewLevelValue: ";
+            Run.Start();
+            CrystalsManager.ChangeExperienceCount(4999);
+            Assert.DoesNotContain(Notice, Host.Commands.Show());
+            CrystalsManager.ChangeExperienceCount(1);
+            Run.Do("wait 1");
+            Assert.Contains(Notice + "New level: 2", Host.Commands.Show());
+            Assert.Equal("2", Rank());
+            Run.Do("wait 3");
+            Assert.DoesNotContain(Notice, Host.Commands.Show());
+            Assert.Empty(Run.Errors());
         }
 
         [Fact]
