@@ -149,7 +149,13 @@ namespace Host
         {
             var sb = new StringBuilder();
             foreach (Transform t in All())
-                if (t.name.Contains(part)) sb.Append(PathOf(t)).Append(" at ").Append(t.position).Append('\n');
+            {
+                if (!t.name.Contains(part)) continue;
+                sb.Append(PathOf(t)).Append(" at ").Append(t.position);
+                CharacterStats unit = t.GetComponent<CharacterStats>();
+                if (unit != null) sb.Append(" health ").Append(unit.currentHealth.ToString(CultureInfo.InvariantCulture)).Append('/').Append(unit.maxHealth.ToString(CultureInfo.InvariantCulture));
+                sb.Append('\n');
+            }
             return sb.ToString();
         }
 

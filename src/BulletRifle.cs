@@ -85,14 +85,9 @@ public class BulletRifle : Bullet
             rotation = Quaternion.LookRotation(rcHit.normal);
             hitEffect.Spawn(rcHit.point, rotation);
 
-            characterStats = null;
-            characterStats = rcHit.collider.transform.root.GetComponent<CharacterStats>();
-
-            // Colliders tagged ForceField take no damage even when their root has CharacterStats.
-            if (characterStats != null && rcHit.collider.transform.tag != "ForceField")
-            {
-                characterStats.TakeDamage(damage, rcHit.point, bulletType, playerId);
-            }
+            // As every bullet: the own team takes no damage and a force field takes it in place of
+            // its unit.
+            SetDamage(rcHit.collider, rcHit.point, 1f, false, false, false);
         }
         else
         {

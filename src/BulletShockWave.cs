@@ -104,7 +104,8 @@ public class BulletShockWave : Bullet
         {
             return;
         }
-        collided = SetDamage(other, other.transform.position, 1, true, false, true);
+        // The falloff reaches SetDamage as a share of maxDamage, the damage at the muzzle.
+        collided = SetDamage(other, other.transform.position, damage / maxDamage, true, false, true);
         if (collided)
         {
             totalDamageTemp -= damage;

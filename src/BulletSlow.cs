@@ -75,12 +75,9 @@ public class BulletSlow : Bullet
 
             myCollider.enabled = true;
 
-            if (makeCurveTrail)
-            {
-                // The fade in WaitBeforeDestroy scales the alpha keys down, so they must be
-                // restored from initialAlphas before reuse.
-                ResetTrailGradient();
-            }
+            // The fade in WaitBeforeDestroy scales the alpha keys down, so they must be restored
+            // from initialAlphas before reuse.
+            ResetTrailGradient();
         }
     }
 
@@ -90,8 +87,13 @@ public class BulletSlow : Bullet
         StopAllCoroutines();
     }
 
-    void ResetTrailGradient()
+    // Also prepares the keys WaitBeforeDestroy fades; a bullet without a fading trail has none.
+    protected void ResetTrailGradient()
     {
+        if (initialAlphas == null)
+        {
+            return;
+        }
         gradient = myTrailRenderer.colorGradient;
         tempAlphaKeys = gradient.alphaKeys;
         for (int i = 0; i < tempAlphaKeys.Length; i++)

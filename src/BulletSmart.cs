@@ -68,6 +68,7 @@ public class BulletSmart : BulletSlow
                 em = myParticleSystem.emission;
                 em.enabled = true;
             }
+            ResetTrailGradient();
         }
 
         if (homingSensitivity != 0)

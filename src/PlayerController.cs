@@ -579,9 +579,10 @@ public class PlayerController : MonoBehaviour
 		}
 	}
 
+	// The fire button's own intention: in twin-stick mode Turning rewrites the manual one every frame.
 	public void WeaponFireAuto(bool fire)
 	{
-		shootingIntentionManual = fire;
+		shootingIntentionAuto = fire;
 	}
 
 	void OnEnable()

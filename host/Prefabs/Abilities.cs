@@ -175,6 +175,7 @@ namespace Host
             ShooterBullet s = Gun(kit, name, 0, bullet, fireRate, null);
             s.specialWeapon = true;
             s.damage = damage;
+            s.spreadX = s.spreadY = 0f;
         }
 
         static void StaticSpecial(Transform kit, string name, GameObject bullet, int fireRate) =>
@@ -219,9 +220,8 @@ namespace Host
                 wave.GetComponent<BoxCollider>().isTrigger = true;
                 wave.GetComponent<Rigidbody>().isKinematic = true;
                 wave.expansionCoeff = 3f;
-                wave.damage = wave.maxDamage;
                 wave.bulletType = global::Bullet.BulletType.Explosive;
-                Special(m.transform, "ShockWave", wave.gameObject, 60, -999f);
+                Special(m.transform, "ShockWave", wave.gameObject, 60, wave.maxDamage);
             }
             return m;
         }

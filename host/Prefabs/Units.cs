@@ -19,6 +19,7 @@ namespace Host
         static GameObject Unit(string name, float health, float speed)
         {
             GameObject go = Build.Go(name, null, typeof(CapsuleCollider));
+            go.GetComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f); // standing on the ground, 2 high
             go.layer = UnitLayer;
             go.AddComponent<NavMeshAgent>().speed = speed;
             CharacterStats cs = go.AddComponent<CharacterStats>();

@@ -35,6 +35,8 @@ namespace Host
             shotgun.bulletsAtOnce = 5;
             shotgun.chaoticSpread = false;
             shotgun.spreadY = 12f;
+            shotgun.clipSize = 6;
+            shotgun.reloadTime = 2f;
             Gun(w, "RocketLauncher", 20, Missile<BulletHomingMissile>("HomingMissile").gameObject, 60, stats[20]).spreadX = 0.5f;
             BulletNapalmMissile napalm = Missile<BulletNapalmMissile>("NapalmMissile");
             napalm.destroyWithDelay = true;
@@ -97,15 +99,12 @@ namespace Host
                 s.damage = stats.Damage;
                 s.shootHeat = stats.Heat;
             }
+            if (s is ShooterBullet b) b.bulletsAtOnce = 1;
             return s;
         }
 
-        static ShooterBullet Gun(Transform parent, string name, int id, GameObject bullet, int fireRate, ItemStats stats)
-        {
-            ShooterBullet s = Shooter<ShooterBullet>(parent, name, id, bullet, fireRate, stats);
-            s.bulletsAtOnce = 1;
-            return s;
-        }
+        static ShooterBullet Gun(Transform parent, string name, int id, GameObject bullet, int fireRate, ItemStats stats) =>
+            Shooter<ShooterBullet>(parent, name, id, bullet, fireRate, stats);
 
         // A shooter whose bullet is its own child, switched on again at every shot (beams, fields).
         static ShooterBullet StaticGun(Transform parent, string name, int id, GameObject bullet, int fireRate, ItemStats stats)
@@ -162,7 +161,7 @@ namespace Host
         // Smart rockets: home on the nearest enemy and leave a trail that fades after the hit.
         static GameObject Smart()
         {
-            BulletSmart b = Bullet<BulletSmart>("SmartRocket", 30f, 15f, 0.2f, typeof(TrailRenderer));
+            BulletSmart b = Bullet<BulletSmart>("SmartRocket", 30f, 15f, 0.05f, typeof(TrailRenderer));
             b.homingSensitivity = 4f;
             b.destroyWithDelay = true;
             b.trailDisappearTime = 0.3f;
