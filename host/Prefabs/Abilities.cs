@@ -241,6 +241,7 @@ namespace Host
             ai.autoWeaponChange = !medic;
             ai.scanRadius = 25f;
             ai.shootRadius = 12f;
+            ai.stopRadius = 3f; // in the offensive mode it closes in, near enough for the beams
             ai.rotationSpeed = 100f;
             StatusEffects(go);
             return go;

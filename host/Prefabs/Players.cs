@@ -30,6 +30,8 @@ namespace Host
         static GameObject PlayerModel(int id, ItemStats stats, GameObject weapons)
         {
             GameObject go = Unit("PlayerModel" + id, stats.Health, stats.Speed);
+            // Power 0: a player is not one of its own drones, which are counted and switched by power.
+            go.GetComponent<CharacterStats>().power = 0;
             Transform t = go.transform;
             go.GetComponent<WeaponManager>().weaponsPrefab = weapons;
             go.AddComponent<AbilitiesManager>();
