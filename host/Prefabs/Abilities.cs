@@ -136,7 +136,7 @@ namespace Host
             StaticSpecial(kit, "Cloak", cloak.gameObject, 10);
         }
 
-        // Model 1's class kit: kamikaze drones, freezing and hacking fields, mines, and a shield.
+        // Model 1's class kit: kamikaze drones, freezing, hacking and healing fields, mines, a shield.
         static void TechKit(Transform kit)
         {
             Shooter<ShooterDrone>(kit, "KamikazeLauncher", 0, kamikazeDrone, 60, null).specialWeapon = true;
@@ -153,6 +153,12 @@ namespace Host
             hack.hackTime = 10f;
             hack.totalLifeTime = 1f;
             Special(kit, "Hacker", hack.gameObject, 20, -999f);
+
+            HealingField heal = Bullet<HealingField>("HealingField", 0f, 0f);
+            heal.healingDistance = 5f;
+            heal.healingPower = 10f;
+            heal.totalLifetime = 3.5f;
+            Special(kit, "Healer", heal.gameObject, 20, -999f);
 
             BulletMine mine = Bullet<BulletMine>("Mine", 0f, 0f, 1.5f, typeof(UnityEngine.AI.NavMeshAgent), typeof(AudioSource));
             mine.explosionRadius = 4f;
@@ -220,6 +226,9 @@ namespace Host
                 wave.GetComponent<BoxCollider>().isTrigger = true;
                 wave.GetComponent<Rigidbody>().isKinematic = true;
                 wave.expansionCoeff = 3f;
+                wave.maxDamage = 40f;
+                wave.minDamage = 10f;
+                wave.totalDamage = 100f;
                 wave.bulletType = global::Bullet.BulletType.Explosive;
                 Special(m.transform, "ShockWave", wave.gameObject, 60, wave.maxDamage);
             }

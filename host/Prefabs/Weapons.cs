@@ -45,7 +45,7 @@ namespace Host
             Gun(w, "NapalmLauncher", 21, napalm.gameObject, 40, stats[21]).spreadX = 0.5f;
             BulletLaser laser = Bullet<BulletLaser>("LaserBeam", 35f, 0f, 0f, typeof(LineRenderer));
             laser.bulletType = global::Bullet.BulletType.Laser;
-            ShooterBullet laserGun = Gun(w, "Laser", 30, laser.gameObject, 240, stats[30]);
+            ShooterBullet laserGun = Gun(w, "Laser", 30, laser.gameObject, 150, stats[30]);
             laserGun.spreadX = laserGun.spreadY = 1f;
             BulletRailgun rail = Bullet<BulletRailgun>("RailgunBeam", 50f, 0f, 0f, typeof(LineRenderer));
             rail.bulletType = global::Bullet.BulletType.Energy;
@@ -59,13 +59,8 @@ namespace Host
             Gun(w, "DroneRockets", GunsKit, Smart(), 30, drones[0]);
             StaticGun(w, "DroneLightning", BeamsKit, Lightning(), 120, drones[0]);
             StaticGun(w, "DroneFlamer", BeamsKit, Flame(), 60, drones[0]);
-            // The medic drone heals the ally it aims at with its sticky beam and drops healing fields.
+            // The medic drone heals the ally it aims at with its sticky beam.
             StaticGun(w, "MedicBeam", MedicKit, Sticky(-drones[1].Damage), 30, null);
-            HealingField heal = Bullet<HealingField>("HealingField", 0f, 0f, 0f);
-            heal.healingDistance = 5f;
-            heal.healingPower = drones[1].Damage;
-            heal.totalLifetime = 3f;
-            Gun(w, "MedicField", MedicKit, heal.gameObject, 15, null);
             // The kamikaze drone burns what is near with its aura and blows itself up when closest.
             StaticGun(w, "KamikazeCharge", KamikazeKit, Bullet<BulletKamikadze>("KamikazeCharge", 0f, 0f, 0f).gameObject, 60, null);
             DamagingForceField aura = Bullet<DamagingForceField>("DamagingField", 4f, 0f);

@@ -1,0 +1,334 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Level 1 as a player plays it: the controls, each bullet family's damage and the rules they rest on.
+    // Wave 1's two enemies stand together at (0, 0, 20); the player starts at (0, 0, -5) facing them.
+    public class PlayTests
+    {
+        const string Hud = "GameManager/GameMainUI/", Buttons = Hud + "WeaponButtons/";
+        const string Move = Hud + "TwinStickControlsMove", Fire = Hud + "btnFire";
+
+        static GameObject StartLevel(params (string key, int value)[] prefs)
+        {
+            Run.Start();
+            foreach (var (key, value) in prefs) PlayerPrefs.SetInt(key, value);
+            Run.Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
+            Run.Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
+            Run.Do("wait 1");
+            Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            Run.Do("wait 4");
+            return Commands.At("Player_0");
+        }
+
+        static CharacterStats[] Enemies() =>
+            Commands.All().Where(t => t.name == "Enemy(Clone)" && t.gameObject.activeSelf).Select(t => t.GetComponent<CharacterStats>()).ToArray();
+
+        static float[] Health(CharacterStats[] units) => units.Select(u => u == null ? 0f : u.currentHealth).ToArray();
+
+        static string Text(string path) => Commands.At(path).GetComponent<UnityEngine.UI.Text>().text;
+
+        // Walks forward on the joystick for the given time (3 units a second once under way).
+        static void Walk(float seconds)
+        {
+            Run.Do("press " + Move);
+            Run.Do("drag " + Move + " 0 60");
+            Run.Do("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Run.Do("release " + Move);
+        }
+
+        static void FireOnce()
+        {
+            Commands.Run("press " + Fire, out _);
+            Engine.RunFrames(3);
+            Commands.Run("release " + Fire, out _);
+        }
+
+        static void HoldFire(float seconds)
+        {
+            Run.Do("press " + Fire);
+            Run.Do("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Run.Do("release " + Fire);
+        }
+
+        // A shot of the rifle's bullet from an enemy's gun (team 777) at the player's chest.
+        static void EnemyRifleShot(GameObject player, float damage)
+        {
+            GameObject rifleBullet = Engine.Prefab("PlayerWeapons").transform.Find("Rifle").GetComponent<ShooterBullet>().bulletPrefab;
+            GameObject b = rifleBullet.Spawn(player.transform.position + new Vector3(0f, 0.5f, 10f), Quaternion.LookRotation(new Vector3(0f, 0f, -1f)));
+            b.GetComponent<Bullet>().SetBullet(777, damage);
+            Engine.RunFrames(3);
+        }
+
+        [Fact]
+        public void TheJoystickMovesThePlayerThePadTurnsItTheFireButtonKillsAndASlotButtonSwitchesTheWeapon()
+        {
+            GameObject player = StartLevel();
+            Walk(1f);
+            Assert.InRange(player.transform.position.z, -2f, 0f);
+            Assert.Equal(0f, player.transform.position.x, 3);
+
+            CharacterStats[] enemies = Enemies();
+            HoldFire(1f);
+            Assert.All(enemies, e => Assert.True(e == null)); // 10 rifle hits kill both, which are removed
+            Assert.Equal("200", Text(Hud + "AdditionalUI/ScoreText"));
+
+            Run.Do("tap " + Buttons + "btnEnergy");
+            Assert.Equal(30, player.GetComponent<WeaponManager>().ActiveWeaponNum);
+            HoldFire(1f);
+            Assert.Equal("16", Text(Buttons + "btnEnergy/Text")); // a laser shot every 0.4 s, held 1.5 s, from 20
+
+            // The look pad turns the turret by half a degree a pixel (the default sensitivity).
+            Transform turret = player.GetComponent<ComponentFinder>().weaponPlatform;
+            Run.Do("press " + Hud + "ThirdPersonControls");
+            Run.Do("drag " + Hud + "ThirdPersonControls 60 0");
+            Run.Do("release " + Hud + "ThirdPersonControls");
+            Assert.Equal(30f, turret.eulerAngles.y, 0);
+            Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void InTwinStickModeTheLookStickAimsAndFiresAndTheFireButtonFiresWhereTheTurretLooks()
+        {
+            GameObject player = StartLevel(("enableThirdPerson", 0));
+            Transform turret = player.GetComponent<ComponentFinder>().weaponPlatform;
+            // A gamepad's look stick (its vertical axis inverted) aims and, pushed, fires.
+            Run.Do("axis HorizontalLook 1");
+            Assert.Equal(90f, turret.eulerAngles.y, 0);
+            Run.Do("axis HorizontalLook 0");
+            Run.Do("axis VerticalLook -1");
+            Run.Do("wait 1");
+            Run.Do("axis VerticalLook 0");
+            Assert.Empty(Enemies());
+
+            // The next wave comes from a side: the on-screen look joystick, pushed halfway, aims
+            // without firing; the fire button then fires where the turret looks.
+            for (int i = 0; i < 20 && Enemies().Length == 0; i++) Run.Do("wait 0.5");
+            CharacterStats[] wave = Enemies();
+            Vector3 to = (wave[0].transform.position - player.transform.position).normalized * 30f;
+            Run.Do("press " + Hud + "TwinStickControlsLook");
+            Run.Do("drag " + Hud + "TwinStickControlsLook " + (int)to.x + " " + (int)to.z);
+            Run.Do("release " + Hud + "TwinStickControlsLook");
+            Assert.Equal(wave.Select(e => 50f), Health(wave));
+            HoldFire(1f);
+            Assert.All(Health(wave), h => Assert.True(h < 50f));
+            Assert.Empty(Run.Errors());
+        }
+
+        // One press: one rifle shot (10 damage) at the front enemy; holding on kills both.
+        [Fact]
+        public void ARifleHitTakesItsDamageTheBarShowsItAndAUnitAtZeroHealthDiesAndIsRemoved()
+        {
+            StartLevel();
+            CharacterStats[] enemies = Enemies();
+            FireOnce();
+            Run.Do("wait 0.2");
+            Assert.Equal(new[] { 40f, 50f }, Health(enemies).OrderBy(h => h));
+            CharacterStats hit = enemies.First(e => e.currentHealth == 40f);
+            Assert.Equal(0.8f, hit.HealthSlider.GetComponentInChildren<UnityEngine.UI.Slider>().value, 3);
+
+            HoldFire(1f);
+            Assert.All(enemies, e => Assert.True(e == null));
+            Assert.Equal("200", Text(Hud + "AdditionalUI/ScoreText"));
+            Assert.Empty(Run.Errors());
+        }
+
+        // A rocket explodes where it meets a unit or the ground: its blast hurts every unit within 3
+        // units, less with their distance and, past 60% of its 40-unit range, with the distance flown.
+        [Fact]
+        public void ARocketsBlastHurtsTheUnitsAroundItLessFromFarther()
+        {
+            GameObject player = StartLevel();
+            CharacterStats[] enemies = Enemies();
+            Run.Do("tap " + Buttons + "btnExplosive");
+            Run.Do("press " + Move);
+            Run.Do("drag " + Move + " 0 -60");
+            Run.Do("wait 1.5");
+            Run.Do("release " + Move);
+            Assert.InRange(player.transform.position.z, -12f, -10f);
+            FireOnce();
+            Run.Do("wait 2");
+            float[] health = Health(enemies);
+            Assert.Equal(health[0], health[1]);
+            Assert.InRange(health[0], 20f, 40f);
+
+            Walk(1.5f);
+            Assert.InRange(player.transform.position.z, -6f, -4f);
+            FireOnce();
+            Run.Do("wait 2");
+            Assert.All(enemies, e => Assert.True(e == null));
+            Assert.Equal("18", Text(Buttons + "btnExplosive/Text"));
+            Assert.Empty(Run.Errors());
+        }
+
+        // The medic drone's sticky beam heals the hurt player 10 a tick, 0.2 s apart, up to full.
+        [Fact]
+        public void TheMedicDronesBeamHealsThePlayerTickByTickUpToFullHealth()
+        {
+            GameObject player = StartLevel((ArmoryManager.droneKey, 1));
+            CharacterStats stats = player.GetComponent<CharacterStats>();
+            Run.Do("wait 7"); // the shield the player spawns with is down
+            EnemyRifleShot(player, 45f);
+            Assert.Equal(55f, stats.currentHealth);
+            Run.Do("tap " + Buttons + "btnSpecial1");
+            var seen = new System.Collections.Generic.List<(float time, float health)> { (Time.time, stats.currentHealth) };
+            for (int i = 0; i < 300 && stats.currentHealth < 100f; i++)
+            {
+                Engine.RunFrames(1);
+                if (stats.currentHealth != seen[seen.Count - 1].health) seen.Add((Time.time, stats.currentHealth));
+            }
+            Assert.Equal(new[] { 55f, 65f, 75f, 85f, 95f, 100f }, seen.Select(s => s.health));
+            for (int i = 2; i < seen.Count; i++) Assert.True(seen[i].time - seen[i - 1].time >= 0.2f);
+            Assert.Empty(Run.Errors());
+        }
+
+        // The blade reaches a few units ahead: a swing from afar misses, a swing up close hits the
+        // nearest enemy with the blade's 40 (and its spinning blades hit what they touch).
+        [Fact]
+        public void AMeleeSwingHurtsOnlyWhatIsWithinReach()
+        {
+            StartLevel();
+            CharacterStats[] enemies = Enemies();
+            Run.Do("tap " + Buttons + "btnSpecial3");
+            Run.Do("wait 4");
+            Assert.Equal(new[] { 50f, 50f }, Health(enemies));
+            Walk(6.5f);
+            Run.Do("tap " + Buttons + "btnSpecial3");
+            Run.Do("wait 1");
+            Assert.Contains(Health(enemies), h => h <= 10f);
+            Assert.Empty(Run.Errors());
+        }
+
+        // The hammer's shock wave hurts 40 at the muzzle, falling to 10 at its 10-unit range: the
+        // enemies it meets some 6.5 units out take about 20 each.
+        [Fact]
+        public void TheHammersShockWaveHurtsLessTheFartherItHasTravelled()
+        {
+            GameObject player = StartLevel((ArmoryManager.meleeWeaponKey, 1));
+            CharacterStats[] enemies = Enemies();
+            Walk(5f);
+            Assert.InRange(player.transform.position.z, 10f, 12f);
+            Run.Do("tap " + Buttons + "btnSpecial3");
+            Run.Do("wait 2");
+            Assert.All(Health(enemies), h => Assert.InRange(50f - h, 17f, 23f));
+            Assert.Empty(Run.Errors());
+        }
+
+        // Model 1's kit drops a healing field: 10 health a second to its own team within 5 units,
+        // for its 3.5 seconds.
+        [Fact]
+        public void AHealingFieldHealsItsTeamInRangeOnceASecondForItsLifetime()
+        {
+            GameObject player = StartLevel((ArmoryManager.playerKey, 1));
+            CharacterStats stats = player.GetComponent<CharacterStats>();
+            Run.Do("wait 7");
+            EnemyRifleShot(player, 100f);
+            Assert.Equal(60f, stats.currentHealth);
+            Run.Do("tap " + Buttons + "btnSpecial2");
+            Run.Do("wait 5");
+            Assert.Equal(90f, stats.currentHealth);
+            Assert.Empty(Run.Errors());
+        }
+
+        // A bullet spares its own team; the shield a player spawns with takes enemy hits in place of
+        // its health until it collapses.
+        [Fact]
+        public void ABulletSparesItsTeamAndTheSpawnShieldTakesEnemyHitsBeforeHealth()
+        {
+            GameObject player = StartLevel();
+            CharacterStats stats = player.GetComponent<CharacterStats>();
+            Transform shield = player.GetComponent<ComponentFinder>().forceField;
+            GameObject rifleBullet = Engine.Prefab("PlayerWeapons").transform.Find("Rifle").GetComponent<ShooterBullet>().bulletPrefab;
+            GameObject own = rifleBullet.Spawn(player.transform.position + new Vector3(0f, 0.5f, 10f), Quaternion.LookRotation(new Vector3(0f, 0f, -1f)));
+            own.GetComponent<Bullet>().SetBullet(0, 30f);
+            Engine.RunFrames(3);
+            Assert.Equal(100f, stats.currentHealth);
+            Assert.Equal(1f, shield.localScale.x, 3);
+
+            EnemyRifleShot(player, 30f);
+            Assert.Equal(100f, stats.currentHealth);
+            Assert.InRange(shield.localScale.x, 0.9f, 0.99f);
+
+            Run.Do("wait 7");
+            Assert.False(shield.GetComponent<Collider>().enabled);
+            EnemyRifleShot(player, 30f);
+            Assert.Equal(70f, stats.currentHealth);
+            Assert.Equal("0.7", Commands.Show().Split('\n').First(l => l.StartsWith(Hud + "PlayerHealthSlider: ")).Split(' ')[1]);
+            Assert.Empty(Run.Errors());
+        }
+
+        // The energy slot holds 20 shots and gives way to the primary when empty; the rifle heats by
+        // each shot, faster than it cools, and past its limit holds fire for 2 seconds.
+        [Fact]
+        public void AnEmptySlotGivesWayToThePrimaryAndAnOverheatedWeaponHoldsFire()
+        {
+            GameObject player = StartLevel();
+            WeaponManager weapons = player.GetComponent<WeaponManager>();
+            Run.Do("tap " + Buttons + "btnEnergy");
+            HoldFire(9f);
+            Assert.Equal(" - ", Text(Buttons + "btnEnergy/Text"));
+            Assert.Equal(0, weapons.ActiveWeaponNum);
+
+            WeaponSlot rifle = player.GetComponents<WeaponSlot>().Single(w => w.weaponType == WeaponManager.WeaponType.Primary);
+            Run.Do("wait 3");
+            float pressed = Time.time;
+            Run.Do("press " + Fire);
+            for (int i = 0; i < 200 && rifle.CanShoot(); i++) Run.Do("wait 0.1");
+            Assert.InRange(Time.time - pressed, 8f, 12f); // 0.05 heat a shot, 0.31 cooled a second
+            Run.Do("release " + Fire);
+            Run.Do("wait 1");
+            Assert.False(rifle.CanShoot());
+            Run.Do("wait 1");
+            Assert.True(rifle.CanShoot());
+            Assert.Empty(Run.Errors());
+        }
+
+        // Model 0's class kit has one charge: used, it shows "-" and refuses until it regenerates.
+        [Fact]
+        public void AnAbilityRefusesWhileItCoolsDownAndIsReadyAgainAfterItsRegenTime()
+        {
+            StartLevel();
+            string text = Buttons + "btnSpecial2/Text";
+            Assert.Equal("1", Text(text));
+            Run.Do("tap " + Buttons + "btnSpecial2");
+            Assert.Equal("-", Text(text));
+            Assert.Contains(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
+            Run.Do("wait 5");
+            Commands.Run("tap " + Buttons + "btnSpecial2", out _);
+            Engine.RunFrames(1);
+            Assert.True(Commands.At(Buttons + "btnSpecial2/ErrorImage").activeSelf);
+            Assert.DoesNotContain(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
+            Run.Do("wait 15");
+            Assert.Equal("1", Text(text));
+            Run.Do("tap " + Buttons + "btnSpecial2");
+            Assert.Equal("-", Text(text));
+            Assert.Contains(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
+            Assert.Empty(Run.Errors());
+        }
+
+        // The armory's drone (0, the gun drone) takes a place in the player's formation; the drone
+        // mode button sends it at the enemies, where it fights.
+        [Fact]
+        public void TheDroneAbilityLaunchesTheArmorysDroneThatGuardsThePlayerOrAttacksByTheModeButton()
+        {
+            GameObject player = StartLevel();
+            Walk(1.5f); // the enemies within the drone's 25-unit scan
+            Run.Do("tap " + Buttons + "btnSpecial1");
+            Run.Do("wait 2");
+            Transform drone = Commands.At("Drone0(Clone)").transform;
+            Assert.Equal(player.transform.position + new Vector3(-2f, 0.5f, -1f), drone.position);
+            Assert.Equal("1", Text(Buttons + "btnSpecial1/Text"));
+
+            CharacterStats[] enemies = Enemies();
+            Run.Do("tap " + Hud + "btnDroneMode");
+            Run.Do("wait 10");
+            Assert.True(Vector3.Distance(drone.position, new Vector3(0f, 0f, 20f)) < 5f);
+            Assert.All(enemies, e => Assert.True(e == null || e.currentHealth < 50f));
+            Assert.Empty(Run.Errors());
+        }
+    }
+}
