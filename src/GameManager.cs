@@ -580,8 +580,15 @@ public class GameManager : UIManager {
     void Update() {
         if (Input.GetKey(KeyCode.Escape) && !escapeCooldown)
         {
-
-            GoToDefaultScreen();
+            // An open dialog (the settings panel) closes first.
+            if (singleScreens.Count > 0)
+            {
+                CloseLastSingleScreen();
+            }
+            else
+            {
+                GoToDefaultScreen();
+            }
             StartCoroutine(EscapeCooldownCor());
         }
 
@@ -679,15 +686,15 @@ public class GameManager : UIManager {
     }
 
     /// <summary>
-    /// TimerGroup starts hidden, and SetUpTimer shows it. The saved rating is read under the scene
-    /// name as its key.
+    /// TimerGroup starts hidden, so its text is looked up among inactive children; SetUpTimer shows
+    /// it. The saved rating is read under the scene name as its key.
     /// </summary>
     protected override void FindComponents() {
         base.FindComponents();
         timerPanel = GameObject.Find("TimerGroup");
         if(timerPanel != null) timerPanel.SetActive(false);
 
-        if(timerPanel != null) timerText = timerPanel.GetComponentInChildren<Text>();
+        if(timerPanel != null) timerText = timerPanel.GetComponentInChildren<Text>(true);
 
 
         playerSpawner = ObjectFinder.GetPlayerSpawner();
