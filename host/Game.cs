@@ -26,8 +26,10 @@ namespace Host
             SceneManager.LoadScene("boot");
         }
 
+        // Quits as Unity does: every object gets OnDisable and OnDestroy, then PlayerPrefs are saved.
         public static void Stop()
         {
+            foreach (GameObject root in Engine.Roots()) Object.DestroyImmediate(root);
             PlayerPrefs.Save();
         }
     }

@@ -13,9 +13,20 @@ namespace Game.Tests
 {
     public static class Run
     {
+        static string prefsFile;
+
         public static void Start()
         {
-            Host.Game.Start(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt"));
+            prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+            Restart();
+        }
+
+        // Quits the game that runs (its objects unsubscribe from the game's static events, as on a
+        // quit) and starts again on the same PlayerPrefs file.
+        public static void Restart()
+        {
+            Host.Game.Stop();
+            Host.Game.Start(prefsFile);
             Engine.RunSeconds(Host.Game.SettleSeconds);
         }
 
