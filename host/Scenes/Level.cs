@@ -32,23 +32,31 @@ namespace Host.Scenes
 
             GameObject root = B.Ui("GameManager", null, typeof(Canvas));
             gm = root.AddComponent<GameManager>();
-            gm.defaultScreen = ST.GameMainUI;
+            // Escape (the back key) pauses: GameManager goes to its default screen.
+            gm.defaultScreen = ST.GamePauseUI;
             Transform r = root.transform;
-            Hud(Screen<UIScreenGame>("GameMainUI", r, ST.GameMainUI));
-            Screen<UIScreenPause>("GamePauseUI", r, ST.GamePauseUI);
+            UIScreenGame hud = Screen<UIScreenGame>("GameMainUI", r, ST.GameMainUI);
+            Hud(hud);
+            HudScreenButtons(hud);
+            PauseScreen(r);
             RespawnScreen(r, "GameRespawnUIPVE", ST.GameRespawnUIPVE);
-            Screen<UIScreenSimple>("GameGetCrystalsUI", r, ST.GameGetCrystalsUI);
-            Screen<UIScreenSimple>("GameGetCrystalsAdUI", r, ST.GameGetCrystalsAdUI);
-            Screen<UIScreenSimple>("GameNoAdUI", r, ST.GameNoAdUI);
-            Screen<UIScreenSimple>("GameOrbitalSupportUI", r, ST.GameOrbitalSupportUI);
-            Screen<UIScreenSimple>("GameLoginUI", r, ST.GameLoginUI);
-            UIScreenRespawn mp = RespawnScreen(r, "GameRespawnUI", ST.GameRespawnUI);
-            RespawnUi respawnUi = B.Ui("RespawnPanel", mp.transform).AddComponent<RespawnUi>();
+            TutorialScreen(r);
+            CrystalsScreen(r, "GameGetCrystalsUI", ST.GameGetCrystalsUI, "NoCrystalsText");
+            // The free videos left, which GameManager counts down after each, and the way to no ads.
+            Transform ad = CrystalsScreen(r, "GameGetCrystalsAdUI", ST.GameGetCrystalsAdUI, "GetCrystalsTitleText");
+            B.Label("AdCount", ad, "3");
+            Labelled("btnNoAd", ad.parent, "NoAdsText", "ChangeMode", ST.GameNoAdUI);
+            Back(Panel(Screen<UIScreenSimple>("GameNoAdUI", r, ST.GameNoAdUI), "NoAdsTitleText"));
+            OrbitalSupportScreen(r);
+            LoginScreen(r);
+            UIScreenRespawn mp = RespawnScreen(r, "GameRespawnUI", ST.GameRespawnUI, "RespawnPlayerPVP");
+            // The cooldown runs on the manager, which stays active while the screen is hidden.
+            RespawnUi respawnUi = root.AddComponent<RespawnUi>();
             respawnUi.respawnButton = mp.respawnButton;
-            respawnUi.cooldownSlider = B.Ui("CooldownSlider", respawnUi.transform).AddComponent<Slider>();
+            respawnUi.cooldownSlider = B.Ui("CooldownSlider", mp.transform.GetChild(0)).AddComponent<Slider>();
             GameOverScreen(r);
-            UIScreenMissionComplete complete = Screen<UIScreenMissionComplete>("GameMissionCompleteUI", r, ST.GameMissionCompleteUI);
-            complete.unlockBonusText = B.Label("UnlockBonusText", B.Ui("AdaptivePanel", complete.transform).transform, "");
+            MissionCompleteScreen(r);
+            SettingsPanel(r);
             B.Ui("ScreenFlash", r, typeof(Image), typeof(ScreenFlash));
 
             // The player's level and experience, which kills add to.
@@ -59,6 +67,9 @@ namespace Host.Scenes
             ev.xpText = B.Label("XpText", exp.transform, "0/0");
 
             Notifications.Build(null);
+            // The rewarded video's AdManager and the consent it asks for, as in the menu.
+            B.Go("AdManager", null, typeof(AdManager));
+            Menu.Consent();
 
             GameObject cam = B.Go("Main Camera", null, typeof(Camera));
             cam.tag = "MainCamera";
@@ -148,13 +159,98 @@ namespace Host.Scenes
             return b;
         }
 
+        // The HUD's pause button, the match timer GameManager shows in a timed level and, beside the
+        // crystal count, the button to the free-crystal video.
+        static void HudScreenButtons(UIScreenGame hud)
+        {
+            B.Button("btnPause", hud.transform, gm, "ChangeMode", ST.GamePauseUI);
+            B.Label("TimerText", B.Ui("TimerGroup", hud.transform).transform, "0:00");
+            B.Button("btnGetCrystals", hud.gameAdditionalUI.transform, gm, "ChangeMode", ST.GameGetCrystalsAdUI);
+        }
+
+        // Pause (UIScreenPause slows time; the screen the game goes back to restores it). It opens no
+        // other screen, so that Resume finds the one it paused.
+        static void PauseScreen(Transform r)
+        {
+            Transform p = Panel(Screen<UIScreenPause>("GamePauseUI", r, ST.GamePauseUI), "PauseTitleText");
+            Labelled("btnResume", p, "ResumeText", "ChangeMode", ST.Previous);
+            Labelled("btnSettings", p, "SettingsText", "ShowSettingsScreen");
+            Labelled("btnRestart", p, "RestartText", "restart");
+            Labelled("btnExit", p, "ExitText", "exit");
+        }
+
+        // The settings panel the pause screen opens (GameManager.ShowSettingsScreen).
+        static void SettingsPanel(Transform r)
+        {
+            gm.settingsPanel = Menu.Dialog<UISingleScreenBase>("SettingsPanel", r, "SettingsTitleText");
+        }
+
+        // The tutorial: TutorialUIManager shows its first panel not yet seen; each panel's button marks it seen.
+        static void TutorialScreen(Transform r)
+        {
+            Transform p = B.Ui("AdaptivePanel", Screen<UIScreenTutorial>("GameTutorialUI", r, ST.GameTutorialUI).transform).transform;
+            TutorialUIManager tm = B.Ui("TutorialUIManager", p).AddComponent<TutorialUIManager>();
+            tm.orbitalSupportTutorial = Tutorial(tm, "OrbitalSupportTutorial");
+            tm.supportDroneTutorial = Tutorial(tm, "SupportDroneTutorial");
+            tm.supportDroneModeTutorial = Tutorial(tm, "SupportDroneModeTutorial");
+            tm.specialAbilityTutorial = Tutorial(tm, "SpecialAbilityTutorial");
+            tm.weaponSelectTutorial = Tutorial(tm, "WeaponSelectTutorial");
+            tm.cameraModeTutorial = Tutorial(tm, "CameraModeTutorial");
+            tm.meleeTutorial = Tutorial(tm, "MeleeTutorial");
+        }
+
+        // A tutorial panel, named by the PlayerPrefs key that remembers it (saved active, so its texts are translated).
+        static GameObject Tutorial(TutorialUIManager tm, string key)
+        {
+            Transform t = B.Ui(key, tm.transform).transform;
+            Key(key + "Text", t);
+            Key("OkText", B.Button("btnOk", t, tm, "TutorialFinished", key).transform);
+            return t.gameObject;
+        }
+
+        // A screen offering a crystal for the rewarded video; answers the button's transform.
+        static Transform CrystalsScreen(Transform r, string name, ST type, string title)
+        {
+            Transform p = Panel(Screen<UIScreenSimple>(name, r, type), title);
+            Button ad = Labelled("btnWatchAd", p, "WatchAdText", "ShowAd", "rewarded");
+            Back(p);
+            return ad.transform;
+        }
+
+        // Orbital support: each help costs a crystal (without one, GameManager opens GameGetCrystalsUI).
+        static void OrbitalSupportScreen(Transform r)
+        {
+            Transform p = Panel(Screen<UIScreenSimple>("GameOrbitalSupportUI", r, ST.GameOrbitalSupportUI), "OrbitalSupportTitleText");
+            Labelled("btnRepair", p, "RepairText", "Repair");
+            Labelled("btnAmmoPack", p, "AmmoPackText", "RecieveAmmoPack");
+            Back(p);
+        }
+
+        // Sign-in, opened by the leaderboard when the player is not signed in.
+        static void LoginScreen(Transform r)
+        {
+            Transform p = Panel(Screen<UIScreenSimple>("GameLoginUI", r, ST.GameLoginUI), "LoginTitleText");
+            ButtonsListener listener = B.Go("ButtonsListener", null).AddComponent<ButtonsListener>();
+            Key("SignInText", B.Button("btnSignIn", p, listener, "GPsignIn", true).transform);
+            Labelled("btnBack", p, "BackText", "ChangeMode", ST.Previous);
+        }
+
+        static void MissionCompleteScreen(Transform r)
+        {
+            UIScreenMissionComplete s = Screen<UIScreenMissionComplete>("GameMissionCompleteUI", r, ST.GameMissionCompleteUI);
+            Transform p = Panel(s, "MissionCompleteTitleText");
+            s.unlockBonusText = B.Label("UnlockBonusText", p, "");
+            Labelled("btnContinue", p, "ContinueText", "ChangeMode", ST.GameMainUI);
+            Labelled("btnExit", p, "ExitText", "exit");
+        }
+
         // A respawn screen: the respawns left and the button that spawns the player.
-        static UIScreenRespawn RespawnScreen(Transform r, string name, ST type)
+        static UIScreenRespawn RespawnScreen(Transform r, string name, ST type, string respawn = "RespawnPlayer")
         {
             UIScreenRespawn s = Screen<UIScreenRespawn>(name, r, type);
             Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             s.respawnsLeftCount = B.Label("RespawnsLeftCount", p, "");
-            s.respawnButton = B.Button("btnRespawn", p, gm, "RespawnPlayer");
+            s.respawnButton = B.Button("btnRespawn", p, gm, respawn);
             s.activateRespawnButtonOnStart = type == ST.GameRespawnUIPVE;
             Key("RespawnText", s.respawnButton.transform);
             return s;
@@ -174,6 +270,8 @@ namespace Host.Scenes
             Key("RestartText", s.restartButton.transform);
             B.Button("btnShare", buttons, gm, "Share");
             B.Button("btnLeaderboard", buttons, gm, "ShowLeaderboard");
+            Labelled("btnRate", buttons, "RateText", "Rate");
+            Labelled("btnExit", buttons, "ExitText", "exit");
         }
 
         // A screen: Canvas + CanvasGroup as UIScreen requires, saved active (it hides itself a frame later).
@@ -186,5 +284,23 @@ namespace Host.Scenes
 
         // A text tagged TranslatableText: its name is its localisation key (shown until translated).
         static Text Key(string key, Transform parent) => B.Label(key, parent, key, Translatable);
+
+        // A screen's AdaptivePanel with its title.
+        static Transform Panel(UIScreen s, string title)
+        {
+            Transform p = B.Ui("AdaptivePanel", s.transform).transform;
+            Key(title, p);
+            return p;
+        }
+
+        static Button Labelled(string name, Transform parent, string key, string method, object argument = null)
+        {
+            Button b = B.Button(name, parent, gm, method, argument);
+            Key(key, b.transform);
+            return b;
+        }
+
+        // Back to the game (ChangeMode(Previous) does not go back twice).
+        static Button Back(Transform parent) => Labelled("btnBack", parent, "BackText", "ChangeMode", ST.GameMainUI);
     }
 }

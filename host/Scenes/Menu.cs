@@ -205,7 +205,7 @@ namespace Host.Scenes
             mm.getExpPanel = exp;
         }
 
-        static void Consent()
+        internal static void Consent()
         {
             GameObject go = B.Ui("GDPRmanager", null, typeof(Canvas));
             GDPRmanager g = go.AddComponent<GDPRmanager>();
@@ -228,7 +228,7 @@ namespace Host.Scenes
 
         // A single screen (dialog), saved inactive until shown: AdaptivePanel with its text and,
         // unless told otherwise, a close button wired to its DeactivateScreen.
-        static T Dialog<T>(string name, Transform parent, string textKey, bool close = true) where T : UISingleScreenBase
+        internal static T Dialog<T>(string name, Transform parent, string textKey, bool close = true) where T : UISingleScreenBase
         {
             GameObject go = B.Ui(name, parent, typeof(Canvas), typeof(CanvasGroup));
             T d = go.AddComponent<T>();

@@ -16,6 +16,7 @@ namespace Game.Tests
         public void StartingALevelAnnouncesWaveOneAndTheRespawnButtonSpawnsThePlayerWithItsLoadout()
         {
             Run.Start();
+            ScreensTests.SeenTutorials();
             PlayerPrefs.SetInt(ArmoryManager.primaryWeaponKey, 1);
             OpenLevelSelect();
             Assert.Equal("", Run.Do("tap " + Levels + "LevelRow_1/game_level1"));
