@@ -48,7 +48,7 @@ namespace Host.Scenes
             Labelled("btnNoAd", ad.parent, "NoAdsText", "ChangeMode", ST.GameNoAdUI);
             Back(Panel(Screen<UIScreenSimple>("GameNoAdUI", r, ST.GameNoAdUI), "NoAdsTitleText"));
             OrbitalSupportScreen(r);
-            LoginScreen(r);
+            Screen<UIScreenSimple>("GameLoginUI", r, ST.GameLoginUI);
             UIScreenRespawn mp = RespawnScreen(r, "GameRespawnUI", ST.GameRespawnUI, "RespawnPlayerPVP");
             // The cooldown runs on the manager, which stays active while the screen is hidden.
             RespawnUi respawnUi = root.AddComponent<RespawnUi>();
@@ -56,7 +56,6 @@ namespace Host.Scenes
             respawnUi.cooldownSlider = B.Ui("CooldownSlider", mp.transform.GetChild(0)).AddComponent<Slider>();
             GameOverScreen(r);
             MissionCompleteScreen(r);
-            SettingsPanel(r);
             B.Ui("ScreenFlash", r, typeof(Image), typeof(ScreenFlash));
 
             // The player's level and experience, which kills add to.
@@ -100,6 +99,7 @@ namespace Host.Scenes
             spawner.directorPVP = Prefabs.DirectorPrefab("DirectorPVP");
             spawner.directorDemo = Prefabs.DirectorPrefab("DirectorDemo");
             spawner.models = Prefabs.PlayerModels();
+            Settings.Level(gm);
             gm = null;
         }
 
@@ -159,30 +159,21 @@ namespace Host.Scenes
             return b;
         }
 
-        // The HUD's pause button, the match timer GameManager shows in a timed level and, beside the
-        // crystal count, the button to the free-crystal video.
+        // The match timer GameManager shows in a timed level and, beside the crystal count, the button
+        // to the free-crystal video (the pause button is the settings' part, Settings.Level).
         static void HudScreenButtons(UIScreenGame hud)
         {
-            B.Button("btnPause", hud.transform, gm, "ChangeMode", ST.GamePauseUI);
             B.Label("TimerText", B.Ui("TimerGroup", hud.transform).transform, "0:00");
             B.Button("btnGetCrystals", hud.gameAdditionalUI.transform, gm, "ChangeMode", ST.GameGetCrystalsAdUI);
         }
 
-        // Pause (UIScreenPause slows time; the screen the game goes back to restores it). It opens no
-        // other screen, so that Resume finds the one it paused.
+        // Pause (UIScreenPause slows time; the screen the game goes back to restores it): its title and
+        // restart; Settings.Level adds resume, settings and exit.
         static void PauseScreen(Transform r)
         {
-            Transform p = Panel(Screen<UIScreenPause>("GamePauseUI", r, ST.GamePauseUI), "PauseTitleText");
-            Labelled("btnResume", p, "ResumeText", "ChangeMode", ST.Previous);
-            Labelled("btnSettings", p, "SettingsText", "ShowSettingsScreen");
+            Transform p = Screen<UIScreenPause>("GamePauseUI", r, ST.GamePauseUI).transform;
+            Key("PauseText", p);
             Labelled("btnRestart", p, "RestartText", "restart");
-            Labelled("btnExit", p, "ExitText", "exit");
-        }
-
-        // The settings panel the pause screen opens (GameManager.ShowSettingsScreen).
-        static void SettingsPanel(Transform r)
-        {
-            gm.settingsPanel = Menu.Dialog<UISingleScreenBase>("SettingsPanel", r, "SettingsTitleText");
         }
 
         // The tutorial: TutorialUIManager shows its first panel not yet seen; each panel's button marks it seen.
@@ -224,15 +215,6 @@ namespace Host.Scenes
             Labelled("btnRepair", p, "RepairText", "Repair");
             Labelled("btnAmmoPack", p, "AmmoPackText", "RecieveAmmoPack");
             Back(p);
-        }
-
-        // Sign-in, opened by the leaderboard when the player is not signed in.
-        static void LoginScreen(Transform r)
-        {
-            Transform p = Panel(Screen<UIScreenSimple>("GameLoginUI", r, ST.GameLoginUI), "LoginTitleText");
-            ButtonsListener listener = B.Go("ButtonsListener", null).AddComponent<ButtonsListener>();
-            Key("SignInText", B.Button("btnSignIn", p, listener, "GPsignIn", true).transform);
-            Labelled("btnBack", p, "BackText", "ChangeMode", ST.Previous);
         }
 
         static void MissionCompleteScreen(Transform r)

@@ -15,10 +15,12 @@ namespace Game.Tests
     {
         static string prefsFile;
 
-        public static void Start()
+        // A start with fresh PlayerPrefs, or a restart on the prefs file of an earlier start.
+        public static string Start(string prefs = null)
         {
-            prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+            prefsFile = prefs ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
             Restart();
+            return prefsFile;
         }
 
         // Quits the game that runs (its objects unsubscribe from the game's static events, as on a

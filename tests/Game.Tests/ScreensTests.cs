@@ -10,7 +10,7 @@ namespace Game.Tests
     public class ScreensTests
     {
         const string Levels = "MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/";
-        const string Pause = "GameManager/GamePauseUI/AdaptivePanel/";
+        const string Pause = "GameManager/GamePauseUI/";
         const string Orbital = "GameManager/GameOrbitalSupportUI/AdaptivePanel/";
         const string Tutorials = "GameManager/GameTutorialUI/AdaptivePanel/TutorialUIManager/";
         static readonly string[] TutorialKeys = { "OrbitalSupportTutorial", "SupportDroneTutorial", "SupportDroneModeTutorial",
