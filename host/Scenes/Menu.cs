@@ -8,7 +8,7 @@ using ST = UIScreen.UIScreenType;
 
 namespace Host.Scenes
 {
-    public static class Menu
+    public static partial class Menu
     {
         const string Translatable = "TranslatableText";
         static MenuManager mm;
@@ -16,6 +16,7 @@ namespace Host.Scenes
         public static void Build()
         {
             B.Go("EventSystem", null, typeof(EventSystem));
+            armoryDemo = ArmoryPreview();
 
             GameObject root = B.Ui("MenuManager", null, typeof(Canvas), typeof(AudioSource));
             mm = root.AddComponent<MenuManager>();
@@ -140,13 +141,14 @@ namespace Host.Scenes
 
             // The buy / equip / level-requirement buttons it moves on and off screen.
             Transform buttons = B.Ui("ItemButtonsPanel", amGo.transform).transform;
-            am.btnActivate = (RectTransform)B.Button("btnActivate", buttons).transform;
-            am.btnBuy = (RectTransform)B.Button("btnBuy", buttons).transform;
-            am.btnLevelReq = (RectTransform)B.Button("btnLevelReq", buttons).transform;
+            am.btnActivate = (RectTransform)B.Button("btnActivate", buttons, am, "EquipItem").transform;
+            am.btnBuy = (RectTransform)B.Button("btnBuy", buttons, am, "EquipItem").transform;
+            am.btnLevelReq = (RectTransform)B.Button("btnLevelReq", buttons, mm, "ShowGetExpScreen").transform;
+            ArmoryContents(am);
             Back(p);
         }
 
-        static Toggle SetToggle(string name, ToggleGroup group)
+        internal static Toggle SetToggle(string name, ToggleGroup group)
         {
             GameObject go = B.Ui(name, group.transform, typeof(Image));
             Toggle t = go.AddComponent<Toggle>();
