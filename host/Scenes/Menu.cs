@@ -42,9 +42,13 @@ namespace Host.Scenes
             B.Go("AdManager", null, typeof(AdManager));
             Consent();
 
-            // The menu's demo battle (director and player models) is not built yet, so its spawner
-            // stays disabled; the camera's CameraFollow only needs it to exist.
-            B.Go("PlayerSpawner", null).AddComponent<PlayerSpawner>().enabled = false;
+            // The menu's demo battle (its directors) is not built yet, so its spawner stays disabled;
+            // the camera's CameraFollow needs it to exist, and the armory's set switch and model
+            // change respawn the menu's player with it (PlayerSpawn) at PlayerSpawnPosPVE.
+            PlayerSpawner spawner = B.Go("PlayerSpawner", null).AddComponent<PlayerSpawner>();
+            spawner.enabled = false;
+            spawner.models = Prefabs.PlayerModels();
+            B.Go("PlayerSpawnPosPVE", null);
             GameObject armoryPos = B.Go("ArmoryCameraPosition", null);
             armoryPos.transform.position = new Vector3(0f, 2f, -6f);
             GameObject cam = B.Go("Main Camera", null, typeof(Camera));
