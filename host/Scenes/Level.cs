@@ -157,6 +157,12 @@ namespace Host.Scenes
             s.respawnButton = B.Button("btnRespawn", p, gm, "RespawnPlayer");
             s.activateRespawnButtonOnStart = type == ST.GameRespawnUIPVE;
             Key("RespawnText", s.respawnButton.transform);
+            // The loadout set to respawn with; EquipmentSetManager writes "Set N" into each label.
+            ToggleGroup group = B.Ui("SetsPanel", p).AddComponent<ToggleGroup>();
+            EquipmentSetManager sets = group.gameObject.AddComponent<EquipmentSetManager>();
+            sets.toggleSet0 = Menu.SetToggle("toggleSet0", group);
+            sets.toggleSet1 = Menu.SetToggle("toggleSet1", group);
+            sets.toggleSet2 = Menu.SetToggle("toggleSet2", group);
             return s;
         }
 

@@ -16,7 +16,7 @@ namespace Game.Tests
         public void StartingALevelAnnouncesWaveOneAndTheRespawnButtonSpawnsThePlayerWithItsLoadout()
         {
             Run.Start();
-            PlayerPrefs.SetInt(ArmoryManager.primaryWeaponKey, 1);
+            PlayerPrefs.SetInt(ArmoryManager.primaryWeaponKey + 0, 1);
             OpenLevelSelect();
             Assert.Equal("", Run.Do("tap " + Levels + "LevelRow_1/game_level1"));
             Run.Do("wait 1");
