@@ -26,6 +26,7 @@ namespace Game.Tests
             Run.Start();
             CrystalsManager.ChangeCrystalsCount(5);
             OpenList("Primary");
+            Assert.Equal(Commands.At("ArmoryCameraPosition").transform.position, Commands.At("Main Camera").transform.position);
             Run.Do("tap " + A + "PrimaryList/Content/Item1");
             Assert.True(Shown("btnBuy"));
             Assert.Contains(A + "ItemButtonsPanel/btnBuy/PriceText: 4", Commands.Show());
