@@ -12,6 +12,7 @@ namespace Host.Scenes
     {
         const string Translatable = "TranslatableText";
         static MenuManager mm;
+        static ButtonsListener listener;
 
         public static void Build()
         {
@@ -27,7 +28,7 @@ namespace Host.Scenes
             LevelSelectScreen(r);
             ArmoryScreen(r);
             SettingsScreen(r);
-            SimpleScreen(r, "LoginUI", ST.MenuLoginUI, "LoginTitleText");
+            LoginScreen(r);
             Transform dialogs = B.Ui("DialogsUI", r).transform;
             MultiplayerScreen(r, dialogs);
             SimpleScreen(r, "SupportUI", ST.MenuSupportUI, "SupportTitleText");
@@ -41,6 +42,8 @@ namespace Host.Scenes
 
             B.Go("AdManager", null, typeof(AdManager));
             Consent();
+            // The notices: data saved to the cloud, a failed Google Play sign-in, a new level.
+            Notifications.Build(null);
 
             // The menu's demo battle (its directors) is not built yet, so its spawner stays disabled;
             // the camera's CameraFollow needs it to exist, and the armory's set switch and model
@@ -58,6 +61,7 @@ namespace Host.Scenes
 
             B.Go("TimeManager", null).AddComponent<TimeManager>().timeServerUrl = Host.Game.TimeServerUrl;
             mm = null;
+            listener = null;
         }
 
         static void MainScreen(Transform r)
@@ -163,13 +167,34 @@ namespace Host.Scenes
 
         static void SettingsScreen(Transform r)
         {
-            Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSettings>("SettingsUI", r, ST.MenuSettingsUI).transform).transform;
+            UIScreenSettings s = Screen<UIScreenSettings>("SettingsUI", r, ST.MenuSettingsUI);
+            Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             Transform settings = B.Ui("SettingsPanel", p).transform;
             Key("SettingsTitleText", settings);
             Transform inner = B.Ui("SettingsPanel", B.Ui("Content", settings).transform).transform;
-            B.Ui("Upper", inner);
+            Transform upper = B.Ui("Upper", inner).transform;
             B.Ui("Lower", inner);
-            Back(p);
+            Back(p).onClick.AddPersistentListener(mm, "clickPlay");
+
+            // The options; SettingsManager, on the always-active manager, loads, shows and applies them.
+            Settings.Controls(r.gameObject, upper, false);
+
+            // Google Play: the sign-in area, one of its two panels moved on screen by UIScreenSettings.
+            Transform gp = B.Ui("GooglePlayPanel", upper).transform;
+            s.gpSignInPanel = B.Ui("SignInPanel", gp);
+            Key("SignInText", B.Button("btnSignIn", s.gpSignInPanel.transform, mm, "ShowGPLoginDialog").transform);
+            s.gpSignedInPanel = B.Ui("SignedInPanel", gp);
+            listener = B.Go("ButtonsListener", null).AddComponent<ButtonsListener>();
+            Key("SynchroniseText", B.Button("btnSynchronise", s.gpSignedInPanel.transform, listener, "Synchronise").transform);
+            LabelledButton("btnLeaderboard", s.gpSignedInPanel.transform, "LeaderboardText", "ShowLeaderboard");
+            Key("SignOutText", B.Button("btnSignOut", s.gpSignedInPanel.transform, listener, "GPsignOut").transform);
+        }
+
+        // The login screen: its button signs in and goes back to the screen that asked.
+        static void LoginScreen(Transform r)
+        {
+            Transform p = SimpleScreen(r, "LoginUI", ST.MenuLoginUI, "LoginTitleText");
+            Key("SignInText", B.Button("btnSignIn", p, listener, "GPsignIn", true).transform);
         }
 
         static void MultiplayerScreen(Transform r, Transform dialogs)
@@ -183,11 +208,12 @@ namespace Host.Scenes
             s.hackedPanel = Dialog<UISingleScreenBase>("HackedPanel", dialogs, "HackedText");
         }
 
-        static void SimpleScreen(Transform r, string name, ST type, string title)
+        static Transform SimpleScreen(Transform r, string name, ST type, string title)
         {
             Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSimple>(name, r, type).transform).transform;
             Key(title, p);
             Back(p);
+            return p;
         }
 
         static void Shops(Transform r)
