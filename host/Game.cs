@@ -14,6 +14,8 @@ namespace Host
         // Where the game's TimeManager asks for the time (the local time server stand-in).
         public static string TimeServerUrl;
 
+        static bool running;
+
         public static void Start(string prefsFile)
         {
             Engine.Reset(prefsFile);
@@ -24,10 +26,16 @@ namespace Host
             Engine.RegisterScene("menu", Scenes.Menu.Build);
             Scenes.Level.Register();
             SceneManager.LoadScene("boot");
+            running = true;
         }
 
+        // Quits as Unity does: every object gets OnDisable and OnDestroy, then PlayerPrefs are saved.
+        // A game already quit has nothing left to save.
         public static void Stop()
         {
+            if (!running) return;
+            running = false;
+            foreach (GameObject root in Engine.Roots()) Object.DestroyImmediate(root);
             PlayerPrefs.Save();
         }
     }

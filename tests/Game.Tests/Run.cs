@@ -13,13 +13,23 @@ namespace Game.Tests
 {
     public static class Run
     {
+        static string prefsFile;
+
         // A start with fresh PlayerPrefs, or a restart on the prefs file of an earlier start.
-        public static string Start(string prefsFile = null)
+        public static string Start(string prefs = null)
         {
-            prefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+            prefsFile = prefs ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+            Restart();
+            return prefsFile;
+        }
+
+        // Quits the game that runs (its objects unsubscribe from the game's static events, as on a
+        // quit) and starts again on the same PlayerPrefs file.
+        public static void Restart()
+        {
+            Host.Game.Stop();
             Host.Game.Start(prefsFile);
             Engine.RunSeconds(Host.Game.SettleSeconds);
-            return prefsFile;
         }
 
         // Applies a host command and lets the game run as the host would after it.
