@@ -24,19 +24,19 @@ namespace Game.Tests
         public void BuyingAnItemWithEnoughCrystalsChargesItsPriceUnlocksAndEquipsIt()
         {
             Run.Start();
-            CrystalsManager.ChangeCrystalsCount(5);
+            CrystalsManager.ChangeCrystalsCount(10);
             OpenList("Primary");
             Assert.Equal(Commands.At("ArmoryCameraPosition").transform.position, Commands.At("Main Camera").transform.position);
             Run.Do("tap " + A + "PrimaryList/Content/Item1");
             Assert.True(Shown("btnBuy"));
-            Assert.Contains(A + "ItemButtonsPanel/btnBuy/PriceText: 4", Commands.Show());
+            Assert.Contains(A + "ItemButtonsPanel/btnBuy/PriceText: 8", Commands.Show());
             Assert.Contains(A + "PrimaryList/InfoPanel/DamageText: 25", Commands.Show());
             // Every text tagged TranslatableText shows its key's English text.
             Assert.All(Commands.At(A.TrimEnd('/')).GetComponentsInChildren<Text>(true).Where(t => t.CompareTag("TranslatableText")),
                 t => Assert.NotEqual(t.name, t.text));
 
             Assert.Equal("", Run.Do("tap " + A + "ItemButtonsPanel/btnBuy"));
-            Assert.Equal(1, CrystalsManager.GetCrystalsCount());
+            Assert.Equal(2, CrystalsManager.GetCrystalsCount());
             Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 1));
             Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.primaryWeaponKey + 0));
             // Equipping went back to the overview; the list shows the item owned and equipped.
@@ -52,12 +52,12 @@ namespace Game.Tests
         public void TooFewCrystalsOpenTheCrystalShopAndAnItemAboveThePlayersLevelShowsItsRequirementInstead()
         {
             Run.Start();
-            CrystalsManager.ChangeCrystalsCount(3);
+            CrystalsManager.ChangeCrystalsCount(7);
             OpenList("Primary");
             Run.Do("tap " + A + "PrimaryList/Content/Item1");
             Run.Do("tap " + A + "ItemButtonsPanel/btnBuy");
             Assert.Equal(new[] { "ArmoryUI", "GetCrystalsUI" }, Run.Screens());
-            Assert.Equal(3, CrystalsManager.GetCrystalsCount());
+            Assert.Equal(7, CrystalsManager.GetCrystalsCount());
             Assert.False(PlayerPrefs.HasKey(ArmoryManager.wpUnl + 1));
             Run.Do("tap MenuManager/ShopsUI/GetCrystalsUI/AdaptivePanel/btnClose");
 
@@ -70,7 +70,7 @@ namespace Game.Tests
             Assert.Contains(A + "ItemButtonsPanel/btnLevelReq/LevelReqText: 2", Commands.Show());
             Run.Do("tap " + A + "ItemButtonsPanel/btnLevelReq");
             Assert.Contains("GetExpUi", Run.Screens());
-            Assert.Equal(103, CrystalsManager.GetCrystalsCount());
+            Assert.Equal(107, CrystalsManager.GetCrystalsCount());
             Assert.False(PlayerPrefs.HasKey(ArmoryManager.wpUnl + 21));
             Assert.Empty(Run.Errors());
         }
