@@ -67,7 +67,7 @@ namespace Host
         {
             GameObject go = At(path);
             if (go == null) return "no object at " + path + "\n";
-            string why = act(go);
+            string why = OnScreen(go.transform) ? act(go) : "off screen";
             return why == null ? "" : path + ": " + why + "\n";
         }
 
