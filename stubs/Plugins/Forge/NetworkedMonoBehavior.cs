@@ -9,6 +9,11 @@ namespace BeardedManStudios.Network
         public void ChangeOwner(ulong newOwnerId)
         {
             OwnerId = newOwnerId;
+            if (OwningNetWorker == null || !OwningNetWorker.Connected)
+                return;
+            object[] message = { Kind.Owner, NetworkedId, newOwnerId };
+            OwningNetWorker.Send(message);
+            OwningNetWorker.Keep(message, NetworkReceivers.Others);
         }
 
         protected virtual void OwnerUpdate()

@@ -1,5 +1,7 @@
 // Stand-in for Forge Networking classic's SimpleNetworkedMonoBehavior and its BRPC and NetSync attributes.
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace BeardedManStudios.Network
@@ -29,7 +31,7 @@ namespace BeardedManStudios.Network
     public class SimpleNetworkedMonoBehavior : MonoBehaviour
     {
         public ulong NetworkedId { get; private set; }
-        public ulong OwnerId { get; protected set; }
+        public ulong OwnerId { get; protected internal set; }
         public NetWorker OwningNetWorker { get; private set; }
         public NetworkingPlayer CurrentRPCSender { get; internal set; }
 
@@ -66,7 +68,69 @@ namespace BeardedManStudios.Network
             OwningNetWorker = socket;
             NetworkedId = networkedId;
             OwnerId = ownerId;
+            if (socket != null)
+            {
+                Networking.Register(this);
+                NetworkedMonoBehavior networked = this as NetworkedMonoBehavior;
+                if (socket.IsServer && networked != null && networked.isPlayer)
+                {
+                    // A player's object: the server's player entry for its owner points at it.
+                    NetworkingPlayer owner = socket.Players.Find(p => p.NetworkId == ownerId);
+                    if (owner != null)
+                        owner.PlayerObject = this;
+                }
+            }
             NetworkStart();
+        }
+
+        // ---- [NetSync] fields: the owner sends those that changed since it last sent them ----
+
+        static readonly Dictionary<Type, FieldInfo[]> syncFields = new Dictionary<Type, FieldInfo[]>();
+        readonly Dictionary<string, object> synced = new Dictionary<string, object>();
+
+        static FieldInfo[] SyncFields(Type type)
+        {
+            FieldInfo[] fields;
+            if (syncFields.TryGetValue(type, out fields))
+                return fields;
+            var found = new List<FieldInfo>();
+            for (Type t = type; t != typeof(SimpleNetworkedMonoBehavior); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.IsDefined(typeof(NetSync), true))
+                        found.Add(f);
+            return syncFields[type] = found.ToArray();
+        }
+
+        internal void SendSync()
+        {
+            var message = new List<object> { Kind.Sync, NetworkedId };
+            foreach (FieldInfo f in SyncFields(GetType()))
+            {
+                object value = f.GetValue(this), last;
+                if (synced.TryGetValue(f.Name, out last) && Equals(last, value))
+                    continue;
+                synced[f.Name] = value;
+                message.Add(f.Name);
+                message.Add(value);
+            }
+            if (message.Count == 2)
+                return;
+            object[] sent = message.ToArray();
+            OwningNetWorker.Send(sent);
+            OwningNetWorker.Keep(sent, NetworkReceivers.Others);
+        }
+
+        internal void ApplySync(object[] message)
+        {
+            if (IsOwner)
+                return;
+            FieldInfo[] fields = SyncFields(GetType());
+            for (int i = 2; i + 1 < message.Length; i += 2)
+            {
+                FieldInfo f = Array.Find(fields, x => x.Name == (string)message[i]);
+                if (f != null)
+                    f.SetValue(this, synced[f.Name] = message[i + 1]);
+            }
         }
 
         // The per-frame hook: LateUpdate, since src subclasses declare Awake, Start and Update

@@ -62,6 +62,13 @@ namespace UnityEngine.StandIn
 
         public static GameObject Prefab(string path) => path != null && prefabs.TryGetValue(path, out GameObject g) ? g : null;
 
+        // The path a prefab was registered under, or null (the Forge stand-in sends it to other peers).
+        public static string PrefabPath(GameObject prefab)
+        {
+            foreach (var kv in prefabs) if (kv.Value == (object)prefab) return kv.Key;
+            return null;
+        }
+
         public static List<GameObject> Roots()
         {
             var l = new List<GameObject>();
