@@ -33,6 +33,14 @@ namespace Host
             return t;
         }
 
+        // The game's StartGame, which hosts and joins matches, on the host's port when it has one.
+        public static BeardedManStudios.Forge.Examples.StartGame StartGame()
+        {
+            var s = Go("StartGame").AddComponent<BeardedManStudios.Forge.Examples.StartGame>();
+            if (Game.Port != 0) s.port = Game.Port;
+            return s;
+        }
+
         // A button whose click calls target.method(argument), wired as the inspector does.
         public static Button Button(string name, Transform parent, UnityEngine.Object target = null, string method = null, object argument = null)
         {

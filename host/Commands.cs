@@ -46,6 +46,7 @@ namespace Host
                     case "show": wait = 0; return Show();
                     case "find": wait = 0; return Find(arg);
                     case "prefs": wait = 0; return Prefs();
+                    case "screen": return ChangeScreen(arg);
                     default: wait = 0; return "unknown command: " + parts[0] + "\n";
                 }
             }
@@ -98,6 +99,16 @@ namespace Host
                     sb.Append(PathOf(t)).Append(": ").Append(text.text).Append('\n');
             }
             return sb.ToString();
+        }
+
+        // The running scene's UIManager (the outermost one) changes to the screen type, as a button
+        // wired to its ChangeMode would.
+        static string ChangeScreen(string type)
+        {
+            UIManager ui = UnityEngine.Object.FindObjectsOfType<UIManager>().OrderBy(m => m.transform.parent != null).FirstOrDefault();
+            if (ui == null) return "no UIManager in the scene\n";
+            ui.ChangeMode((UIScreen.UIScreenType)Enum.Parse(typeof(UIScreen.UIScreenType), type, true));
+            return "";
         }
 
         static string Find(string part)

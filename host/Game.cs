@@ -14,6 +14,9 @@ namespace Host
         // Where the game's TimeManager asks for the time (the local time server stand-in).
         public static string TimeServerUrl;
 
+        // The port StartGame hosts and joins on, when --port gives one (0: StartGame's own).
+        public static ushort Port;
+
         public static void Start(string prefsFile)
         {
             Engine.Reset(prefsFile);

@@ -16,6 +16,8 @@ namespace Host
         public static int Main(string[] args)
         {
             bool fast = args.Contains("--fast");
+            int port = Array.IndexOf(args, "--port");
+            if (port >= 0) Game.Port = ushort.Parse(args[port + 1]);
             string prefs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Program", "prefs.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(prefs));
             Game.Start(prefs);

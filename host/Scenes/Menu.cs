@@ -23,7 +23,8 @@ namespace Host.Scenes
             Transform r = root.transform;
 
             MainScreen(r);
-            LevelSelectScreen(r);
+            LevelSelectScreen(r, "LevelSelectUI", ST.MenuLevelSelectUI);
+            LevelSelectScreen(r, "LevelSelectUIMp", ST.MenuLevelSelectUIMp);
             ArmoryScreen(r);
             SettingsScreen(r);
             SimpleScreen(r, "LoginUI", ST.MenuLoginUI, "LoginTitleText");
@@ -52,6 +53,7 @@ namespace Host.Scenes
             cam.AddComponent<CameraMenu>().armoryCameraPosition = armoryPos.transform;
 
             B.Go("TimeManager", null).AddComponent<TimeManager>().timeServerUrl = Host.Game.TimeServerUrl;
+            B.StartGame();
             mm = null;
         }
 
@@ -86,9 +88,10 @@ namespace Host.Scenes
             LabelledButton("btnGetExp", exp.transform, "GetExpText", "ShowGetExpScreen");
         }
 
-        static void LevelSelectScreen(Transform r)
+        // The single-player level select, and the multiplayer one the mode buttons open.
+        static void LevelSelectScreen(Transform r, string name, ST type)
         {
-            UIScreenLevelsList s = Screen<UIScreenLevelsList>("LevelSelectUI", r, ST.MenuLevelSelectUI);
+            UIScreenLevelsList s = Screen<UIScreenLevelsList>(name, r, type);
             Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             Key("LevelSelectTitleText", p);
             Transform panel = B.Ui("LevelSelectPanel", p).transform;
@@ -151,10 +154,21 @@ namespace Host.Scenes
             UIScreenMultiplayer s = Screen<UIScreenMultiplayer>("MultiplayerUI", r, ST.MenuMultiplayerUI);
             Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             Key("MultiplayerTitleText", p);
+            // A mode button saves the mode in MenuManager and opens the multiplayer level select,
+            // whose level hosts a match (LevelButton.LeadLevel); the join button looks for one.
+            ModeButton("btnCoop", p, "CoopText", "PVE");
+            ModeButton("btnDeathmatch", p, "DeathmatchText", "PVP");
+            ModeButton("btnAssault", p, "AssaultText", "Assault");
+            Key("JoinLanText", B.Button("btnJoinLan", p, s.gameObject.AddComponent<ButtonsListener>(), "StartClientLan").transform);
             Back(p);
             // Shown when the signature check fails (always, off the device); it lives outside the
             // screen, because the screen activates it before the screen object itself is active.
             s.hackedPanel = Dialog<UISingleScreenBase>("HackedPanel", dialogs, "HackedText");
+        }
+
+        static void ModeButton(string name, Transform parent, string key, string mode)
+        {
+            LabelledButton(name, parent, key, "set_GameMode", mode).onClick.AddPersistentListener(mm, "ChangeMode", ST.MenuLevelSelectUIMp);
         }
 
         static void SimpleScreen(Transform r, string name, ST type, string title)
