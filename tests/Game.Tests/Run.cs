@@ -1,7 +1,11 @@
 // Starts the game as the host does, with fresh PlayerPrefs, and drives it by the host's commands.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -30,6 +34,32 @@ namespace Game.Tests
         public static string[] Screens() =>
             Commands.Show().Split('\n').First(l => l.StartsWith("screens: ")).Substring(9)
                 .Split(new[] { ", " }, StringSplitOptions.RemoveEmptyEntries);
+
+        // Runs frames at the host's pace until done() holds or the seconds pass, for what another
+        // thread or process answers.
+        public static bool Until(Func<bool> done, float seconds = 30)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done())
+            {
+                if (clock.Elapsed.TotalSeconds > seconds) return false;
+                Engine.RunFrames(1);
+                Thread.Sleep(16);
+            }
+            return true;
+        }
+
+        public static bool Logged(string line) { lock (Engine.Log) return Engine.Log.Contains(line); }
+
+        // A port no one listens on now, for a match of this test alone.
+        public static ushort FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            ushort port = (ushort)((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
 
         public static string[] Errors() => Engine.Log.Where(l => l.StartsWith("ERROR")).ToArray();
     }
