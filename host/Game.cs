@@ -25,6 +25,7 @@ namespace Host
             Prefabs.Register();
             Engine.RegisterScene("boot", Scenes.Boot.Build);
             Engine.RegisterScene("menu", Scenes.Menu.Build);
+            Scenes.Level.Register();
             SceneManager.LoadScene("boot");
         }
 
