@@ -37,9 +37,13 @@ namespace Game.Tests
         {
             Host.Game.Port = Run.FreePort();
             Run.Start();
-            ObjectFinder.GetStartGame().StartServer();
+            Run.Do("screen MenuMultiplayerUI");
+            Run.Do("tap " + Multiplayer + "btnDeathmatch");
+            Run.Do("tap MenuManager/LevelSelectUIMp/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
             NetWorker server = Networking.PrimarySocket;
             Assert.True(server.IsServer && server.Connected);
+            Assert.Equal("PVP", PlayerPrefs.GetString("GameMode"));
+            Assert.Equal("game_level1", PlayerPrefs.GetString("Selected_scene"));
             NetworkingPlayer left = null;
             server.playerDisconnected += player => left = player;
 

@@ -125,7 +125,7 @@ namespace BeardedManStudios.Network
                 string path = Engine.PrefabPath(prefab);
                 if (path == null)
                 {
-                    Debug.LogError("Forge stand-in: " + prefab.name + " is not a registered prefab, so it cannot be instantiated over the network");
+                    Debug.LogError("Forge stand-in: " + (prefab ? prefab.name : "null") + " is not a registered prefab, so it cannot be instantiated over the network");
                     return;
                 }
                 ulong owner = socket.Me.NetworkId;
