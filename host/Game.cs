@@ -17,20 +17,28 @@ namespace Host
         // The port StartGame hosts and joins on, when --port gives one (0: StartGame's own).
         public static ushort Port;
 
+        static bool running;
+
         public static void Start(string prefsFile)
         {
             Engine.Reset(prefsFile);
-            GooglePlayGames.PlayGamesPlatform.StandInSavesFile = prefsFile + ".saves";
+            GooglePlayGames.PlayGamesPlatform.StandInReset(prefsFile + ".saves");
             if (TimeServerUrl == null) TimeServerUrl = global::TimeServer.Start(0);
             Prefabs.Register();
             Engine.RegisterScene("boot", Scenes.Boot.Build);
             Engine.RegisterScene("menu", Scenes.Menu.Build);
             Scenes.Level.Register();
             SceneManager.LoadScene("boot");
+            running = true;
         }
 
+        // Quits as Unity does: every object gets OnDisable and OnDestroy, then PlayerPrefs are saved.
+        // A game already quit has nothing left to save.
         public static void Stop()
         {
+            if (!running) return;
+            running = false;
+            foreach (GameObject root in Engine.Roots()) Object.DestroyImmediate(root);
             PlayerPrefs.Save();
         }
     }

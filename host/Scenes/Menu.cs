@@ -12,6 +12,8 @@ namespace Host.Scenes
     {
         const string Translatable = "TranslatableText";
         static MenuManager mm;
+        static ButtonsListener listener;
+        static Button adButton;
 
         public static void Build()
         {
@@ -27,7 +29,7 @@ namespace Host.Scenes
             LevelSelectScreen(r, "LevelSelectUIMp", ST.MenuLevelSelectUIMp);
             ArmoryScreen(r);
             SettingsScreen(r);
-            SimpleScreen(r, "LoginUI", ST.MenuLoginUI, "LoginTitleText");
+            LoginScreen(r);
             Transform dialogs = B.Ui("DialogsUI", r).transform;
             MultiplayerScreen(r, dialogs);
             SimpleScreen(r, "SupportUI", ST.MenuSupportUI, "SupportTitleText");
@@ -39,8 +41,10 @@ namespace Host.Scenes
             mm.serverDepricatedPanel = Dialog<UISingleScreenBase>("ServerDepricatedDialog", dialogs, "ServerDepricatedText");
             mm.updateDialogPanel = Dialog<UISingleScreenBase>("UpdateDialog", dialogs, "UpdateDialogText");
 
-            B.Go("AdManager", null, typeof(AdManager));
+            adButton.onClick.AddPersistentListener(B.Go("AdManager", null, typeof(AdManager)).GetComponent<AdManager>(), "ShowVideoAds");
             Consent();
+            // The notices: data saved to the cloud, a failed Google Play sign-in, a new level.
+            Notifications.Build(null);
 
             // The menu's demo battle (director and player models) is not built yet, so its spawner
             // stays disabled; the camera's CameraFollow only needs it to exist.
@@ -55,6 +59,8 @@ namespace Host.Scenes
             B.Go("TimeManager", null).AddComponent<TimeManager>().timeServerUrl = Host.Game.TimeServerUrl;
             B.StartGame();
             mm = null;
+            listener = null;
+            adButton = null;
         }
 
         static void MainScreen(Transform r)
@@ -160,13 +166,34 @@ namespace Host.Scenes
 
         static void SettingsScreen(Transform r)
         {
-            Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSettings>("SettingsUI", r, ST.MenuSettingsUI).transform).transform;
+            UIScreenSettings s = Screen<UIScreenSettings>("SettingsUI", r, ST.MenuSettingsUI);
+            Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             Transform settings = B.Ui("SettingsPanel", p).transform;
             Key("SettingsTitleText", settings);
             Transform inner = B.Ui("SettingsPanel", B.Ui("Content", settings).transform).transform;
-            B.Ui("Upper", inner);
+            Transform upper = B.Ui("Upper", inner).transform;
             B.Ui("Lower", inner);
-            Back(p);
+            Back(p).onClick.AddPersistentListener(mm, "clickPlay");
+
+            // The options; SettingsManager, on the always-active manager, loads, shows and applies them.
+            Settings.Controls(r.gameObject, upper, false);
+
+            // Google Play: the sign-in area, one of its two panels moved on screen by UIScreenSettings.
+            Transform gp = B.Ui("GooglePlayPanel", upper).transform;
+            s.gpSignInPanel = B.Ui("SignInPanel", gp);
+            Key("SignInText", B.Button("btnSignIn", s.gpSignInPanel.transform, mm, "ShowGPLoginDialog").transform);
+            s.gpSignedInPanel = B.Ui("SignedInPanel", gp);
+            listener = B.Go("ButtonsListener", null).AddComponent<ButtonsListener>();
+            Key("SynchroniseText", B.Button("btnSynchronise", s.gpSignedInPanel.transform, listener, "Synchronise").transform);
+            LabelledButton("btnLeaderboard", s.gpSignedInPanel.transform, "LeaderboardText", "ShowLeaderboard");
+            Key("SignOutText", B.Button("btnSignOut", s.gpSignedInPanel.transform, listener, "GPsignOut").transform);
+        }
+
+        // The login screen: its button signs in and goes back to the screen that asked.
+        static void LoginScreen(Transform r)
+        {
+            Transform p = SimpleScreen(r, "LoginUI", ST.MenuLoginUI, "LoginTitleText");
+            Key("SignInText", B.Button("btnSignIn", p, listener, "GPsignIn", true).transform);
         }
 
         static void MultiplayerScreen(Transform r, Transform dialogs)
@@ -179,7 +206,7 @@ namespace Host.Scenes
             ModeButton("btnCoop", p, "CoopText", "PVE");
             ModeButton("btnDeathmatch", p, "DeathmatchText", "PVP");
             ModeButton("btnAssault", p, "AssaultText", "Assault");
-            Key("JoinLanText", B.Button("btnJoinLan", p, s.gameObject.AddComponent<ButtonsListener>(), "StartClientLan").transform);
+            Key("JoinLanText", B.Button("btnJoinLan", p, listener, "StartClientLan").transform);
             Back(p);
             // Shown when the signature check fails (always, off the device); it lives outside the
             // screen, because the screen activates it before the screen object itself is active.
@@ -191,11 +218,12 @@ namespace Host.Scenes
             LabelledButton(name, parent, key, "set_GameMode", mode).onClick.AddPersistentListener(mm, "ChangeMode", ST.MenuLevelSelectUIMp);
         }
 
-        static void SimpleScreen(Transform r, string name, ST type, string title)
+        static Transform SimpleScreen(Transform r, string name, ST type, string title)
         {
             Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSimple>(name, r, type).transform).transform;
             Key(title, p);
             Back(p);
+            return p;
         }
 
         static void Shops(Transform r)
@@ -204,19 +232,35 @@ namespace Host.Scenes
 
             UISingleScreenBase crystals = Dialog<UISingleScreenBase>("GetCrystalsUI", shops, "GetCrystalsTitleText");
             Transform anim = B.Ui("Animation", B.Ui("Content", crystals.transform.GetChild(0)).transform).transform;
-            Button ad = B.Button("ShopElemAd", anim);
-            Transform item = B.Ui("ShopItemPanel", ad.transform).transform;
+            // The day's claim (MenuManager adds it) that also plays the rewarded video (wired in Build).
+            adButton = B.Button("ShopElemAd", anim);
+            Transform item = B.Ui("ShopItemPanel", adButton.transform).transform;
             Key("FreeCrystalsText", item);
             B.Label("plusOneText", item, "");
+            Key("TwentyCrystalsText", B.Ui("ShopItemPanel", B.Button("ShopElemFree", anim, mm, "getFreeDiamond").transform).transform);
             mm.getCrystalsPanel = crystals;
 
+            // The experience tiers (UISingleScreenExpShop adds each button's UnlockExpBonus(tier)); tier 2
+            // is the max-level offer, whose button also calls getMaxLevel and whose price MenuManager writes.
             UISingleScreenExpShop exp = Dialog<UISingleScreenExpShop>("GetExpUi", shops, "GetExpTitleText");
-            exp.expBonusButtons = new ExpBonusButton[0];
             anim = B.Ui("Animation", B.Ui("Content", exp.transform.GetChild(0)).transform).transform;
-            Button bonus = B.Button("ExpBonusButton2", anim);
-            Key("MaxLevelText", bonus.transform);
-            B.Label("PriceText", B.Ui("PricePanel", bonus.transform).transform, "");
+            exp.expBonusButtons = new[] { ExpTier(anim, 0, 100, 4, "LevelText"), ExpTier(anim, 1, 300, 9, "LevelText"),
+                ExpTier(anim, 2, 1000, ExperienceVisualizer.maxLevel - 1, "MaxLevelText") };
+            exp.expBonusButtons[2].bonusCountText = null; // its label names the offer, with no level after it
+            exp.expBonusButtons[2].bonusButton.GetComponent<Button>().onClick.AddPersistentListener(mm, "getMaxLevel");
             mm.getExpPanel = exp;
+        }
+
+        // One tier: a button with its level label (the level shown is level + 1) and its price.
+        static ExpBonusButton ExpTier(Transform parent, int tier, int price, int level, string label)
+        {
+            Button b = B.Button("ExpBonusButton" + tier, parent);
+            return new ExpBonusButton
+            {
+                tier = tier, price = price, level = level, bonusButton = b.gameObject,
+                bonusCountText = Key(label, b.transform),
+                priceText = B.Label("PriceText", B.Ui("PricePanel", b.transform).transform, ""),
+            };
         }
 
         static void Consent()
@@ -226,10 +270,14 @@ namespace Host.Scenes
             g.GDPRconsentMain = Dialog<UISingleScreenBase>("GDPRconsentMain", go.transform, "GDPRConsentText", false);
             Transform p = g.GDPRconsentMain.transform.GetChild(0);
             Key("AcceptText", B.Button("btnAccept", p, g, "GDPRaccepted").transform);
-            Key("DeclineText", B.Button("btnDecline", p, g, "GDPRdeclined").transform);
+            Button decline = B.Button("btnDecline", p, g, "GDPRdeclined");
+            Key("DeclineText", decline.transform);
             Key("PrivacyPolicyText", B.Button("btnPrivacyPolicy", p, g, "ShowPrivacyPolicy").transform);
             g.GDPRconsentYes = Dialog<UISingleScreenBase>("GDPRconsentYes", go.transform, "GDPRConsentYesText");
             g.GDPRconsentNo = Dialog<UISingleScreenBase>("GDPRconsentNo", go.transform, "GDPRConsentNoText");
+            // GDPRdeclined shows no answer itself: the button shows the decline's dialog.
+            decline.onClick.AddPersistentListener(g.GDPRconsentNo, "ActivateScreen");
+            decline.onClick.AddPersistentListener(g.GDPRconsentNo, "Localize");
         }
 
         // A screen: Canvas + CanvasGroup as UIScreen requires, saved active (it hides itself a frame later).
