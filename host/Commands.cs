@@ -51,6 +51,7 @@ namespace Host
                     case "show": wait = 0; return Show();
                     case "find": wait = 0; return Find(arg);
                     case "prefs": wait = 0; return Prefs();
+                    case "screen": return ChangeScreen(arg);
                     default: wait = 0; return "unknown command: " + parts[0] + "\n";
                 }
             }
@@ -116,6 +117,16 @@ namespace Host
                 if (state != null) sb.Append(PathOf(t)).Append(": ").Append(state).Append('\n');
             }
             return sb.ToString();
+        }
+
+        // The running scene's UIManager (the outermost one) changes to the screen type, as a button
+        // wired to its ChangeMode would.
+        static string ChangeScreen(string type)
+        {
+            UIManager ui = UnityEngine.Object.FindObjectsOfType<UIManager>().OrderBy(m => m.transform.parent != null).FirstOrDefault();
+            if (ui == null) return "no UIManager in the scene\n";
+            ui.ChangeMode((UIScreen.UIScreenType)Enum.Parse(typeof(UIScreen.UIScreenType), type, true));
+            return "";
         }
 
         // What an active Text, Toggle, Slider or Dropdown shows: its text, on or off, its value, its chosen option.

@@ -26,7 +26,8 @@ namespace Host.Scenes
             Transform r = root.transform;
 
             MainScreen(r);
-            LevelSelectScreen(r);
+            LevelSelectScreen(r, "LevelSelectUI", ST.MenuLevelSelectUI);
+            LevelSelectScreen(r, "LevelSelectUIMp", ST.MenuLevelSelectUIMp);
             ArmoryScreen(r);
             SettingsScreen(r);
             LoginScreen(r);
@@ -61,6 +62,7 @@ namespace Host.Scenes
             cam.AddComponent<CameraMenu>().armoryCameraPosition = armoryPos.transform;
 
             B.Go("TimeManager", null).AddComponent<TimeManager>().timeServerUrl = Host.Game.TimeServerUrl;
+            B.StartGame();
             mm = null;
             listener = null;
             adButton = null;
@@ -97,9 +99,10 @@ namespace Host.Scenes
             LabelledButton("btnGetExp", exp.transform, "GetExpText", "ShowGetExpScreen");
         }
 
-        static void LevelSelectScreen(Transform r)
+        // The single-player level select, and the multiplayer one the mode buttons open.
+        static void LevelSelectScreen(Transform r, string name, ST type)
         {
-            UIScreenLevelsList s = Screen<UIScreenLevelsList>("LevelSelectUI", r, ST.MenuLevelSelectUI);
+            UIScreenLevelsList s = Screen<UIScreenLevelsList>(name, r, type);
             Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             Key("LevelSelectTitleText", p);
             Transform panel = B.Ui("LevelSelectPanel", p).transform;
@@ -204,10 +207,21 @@ namespace Host.Scenes
             UIScreenMultiplayer s = Screen<UIScreenMultiplayer>("MultiplayerUI", r, ST.MenuMultiplayerUI);
             Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             Key("MultiplayerTitleText", p);
+            // A mode button saves the mode in MenuManager and opens the multiplayer level select,
+            // whose level hosts a match (LevelButton.LeadLevel); the join button looks for one.
+            ModeButton("btnCoop", p, "CoopText", "PVE");
+            ModeButton("btnDeathmatch", p, "DeathmatchText", "PVP");
+            ModeButton("btnAssault", p, "AssaultText", "Assault");
+            Key("JoinLanText", B.Button("btnJoinLan", p, listener, "StartClientLan").transform);
             Back(p);
             // Shown when the signature check fails (always, off the device); it lives outside the
             // screen, because the screen activates it before the screen object itself is active.
             s.hackedPanel = Dialog<UISingleScreenBase>("HackedPanel", dialogs, "HackedText");
+        }
+
+        static void ModeButton(string name, Transform parent, string key, string mode)
+        {
+            LabelledButton(name, parent, key, "set_GameMode", mode).onClick.AddPersistentListener(mm, "ChangeMode", ST.MenuLevelSelectUIMp);
         }
 
         static Transform SimpleScreen(Transform r, string name, ST type, string title)
