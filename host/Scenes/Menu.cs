@@ -8,7 +8,7 @@ using ST = UIScreen.UIScreenType;
 
 namespace Host.Scenes
 {
-    public static class Menu
+    public static partial class Menu
     {
         const string Translatable = "TranslatableText";
         static MenuManager mm;
@@ -18,6 +18,7 @@ namespace Host.Scenes
         public static void Build()
         {
             B.Go("EventSystem", null, typeof(EventSystem));
+            armoryDemo = ArmoryPreview();
 
             GameObject root = B.Ui("MenuManager", null, typeof(Canvas), typeof(AudioSource));
             mm = root.AddComponent<MenuManager>();
@@ -25,7 +26,8 @@ namespace Host.Scenes
             Transform r = root.transform;
 
             MainScreen(r);
-            LevelSelectScreen(r);
+            LevelSelectScreen(r, "LevelSelectUI", ST.MenuLevelSelectUI);
+            LevelSelectScreen(r, "LevelSelectUIMp", ST.MenuLevelSelectUIMp);
             ArmoryScreen(r);
             SettingsScreen(r);
             LoginScreen(r);
@@ -45,9 +47,13 @@ namespace Host.Scenes
             // The notices: data saved to the cloud, a failed Google Play sign-in, a new level.
             Notifications.Build(null);
 
-            // The menu's demo battle (director and player models) is not built yet, so its spawner
-            // stays disabled; the camera's CameraFollow only needs it to exist.
-            B.Go("PlayerSpawner", null).AddComponent<PlayerSpawner>().enabled = false;
+            // The menu's demo battle (its directors) is not built yet, so its spawner stays disabled;
+            // the camera's CameraFollow needs it to exist, and the armory's set switch and model
+            // change respawn the menu's player with it (PlayerSpawn) at PlayerSpawnPosPVE.
+            PlayerSpawner spawner = B.Go("PlayerSpawner", null).AddComponent<PlayerSpawner>();
+            spawner.enabled = false;
+            spawner.models = Prefabs.PlayerModels();
+            B.Go("PlayerSpawnPosPVE", null);
             GameObject armoryPos = B.Go("ArmoryCameraPosition", null);
             armoryPos.transform.position = new Vector3(0f, 2f, -6f);
             GameObject cam = B.Go("Main Camera", null, typeof(Camera));
@@ -56,6 +62,7 @@ namespace Host.Scenes
             cam.AddComponent<CameraMenu>().armoryCameraPosition = armoryPos.transform;
 
             B.Go("TimeManager", null).AddComponent<TimeManager>().timeServerUrl = Host.Game.TimeServerUrl;
+            B.StartGame();
             mm = null;
             listener = null;
             adButton = null;
@@ -92,9 +99,10 @@ namespace Host.Scenes
             LabelledButton("btnGetExp", exp.transform, "GetExpText", "ShowGetExpScreen");
         }
 
-        static void LevelSelectScreen(Transform r)
+        // The single-player level select, and the multiplayer one the mode buttons open.
+        static void LevelSelectScreen(Transform r, string name, ST type)
         {
-            UIScreenLevelsList s = Screen<UIScreenLevelsList>("LevelSelectUI", r, ST.MenuLevelSelectUI);
+            UIScreenLevelsList s = Screen<UIScreenLevelsList>(name, r, type);
             Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             Key("LevelSelectTitleText", p);
             Transform panel = B.Ui("LevelSelectPanel", p).transform;
@@ -146,13 +154,14 @@ namespace Host.Scenes
 
             // The buy / equip / level-requirement buttons it moves on and off screen.
             Transform buttons = B.Ui("ItemButtonsPanel", amGo.transform).transform;
-            am.btnActivate = (RectTransform)B.Button("btnActivate", buttons).transform;
-            am.btnBuy = (RectTransform)B.Button("btnBuy", buttons).transform;
-            am.btnLevelReq = (RectTransform)B.Button("btnLevelReq", buttons).transform;
+            am.btnActivate = (RectTransform)B.Button("btnActivate", buttons, am, "EquipItem").transform;
+            am.btnBuy = (RectTransform)B.Button("btnBuy", buttons, am, "EquipItem").transform;
+            am.btnLevelReq = (RectTransform)B.Button("btnLevelReq", buttons, mm, "ShowGetExpScreen").transform;
+            ArmoryContents(am);
             Back(p);
         }
 
-        static Toggle SetToggle(string name, ToggleGroup group)
+        internal static Toggle SetToggle(string name, ToggleGroup group)
         {
             GameObject go = B.Ui(name, group.transform, typeof(Image));
             Toggle t = go.AddComponent<Toggle>();
@@ -198,10 +207,21 @@ namespace Host.Scenes
             UIScreenMultiplayer s = Screen<UIScreenMultiplayer>("MultiplayerUI", r, ST.MenuMultiplayerUI);
             Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             Key("MultiplayerTitleText", p);
+            // A mode button saves the mode in MenuManager and opens the multiplayer level select,
+            // whose level hosts a match (LevelButton.LeadLevel); the join button looks for one.
+            ModeButton("btnCoop", p, "CoopText", "PVE");
+            ModeButton("btnDeathmatch", p, "DeathmatchText", "PVP");
+            ModeButton("btnAssault", p, "AssaultText", "Assault");
+            Key("JoinLanText", B.Button("btnJoinLan", p, listener, "StartClientLan").transform);
             Back(p);
             // Shown when the signature check fails (always, off the device); it lives outside the
             // screen, because the screen activates it before the screen object itself is active.
             s.hackedPanel = Dialog<UISingleScreenBase>("HackedPanel", dialogs, "HackedText");
+        }
+
+        static void ModeButton(string name, Transform parent, string key, string mode)
+        {
+            LabelledButton(name, parent, key, "set_GameMode", mode).onClick.AddPersistentListener(mm, "ChangeMode", ST.MenuLevelSelectUIMp);
         }
 
         static Transform SimpleScreen(Transform r, string name, ST type, string title)
@@ -249,7 +269,7 @@ namespace Host.Scenes
             };
         }
 
-        static void Consent()
+        internal static void Consent()
         {
             GameObject go = B.Ui("GDPRmanager", null, typeof(Canvas));
             GDPRmanager g = go.AddComponent<GDPRmanager>();

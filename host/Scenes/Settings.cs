@@ -52,7 +52,8 @@ namespace Host.Scenes
             Transform hud = r.Find("GameMainUI");
             Transform pause = r.Find("GamePauseUI");
             Key("PauseText", B.Button("btnPause", hud, gm, "ChangeMode", ST.GamePauseUI).transform);
-            Key("ResumeText", B.Button("btnResume", pause, gm, "ChangeMode", ST.GameMainUI).transform);
+            // Back to the screen paused: Escape pauses over any screen (respawn, tutorial, game over).
+            Key("ResumeText", B.Button("btnResume", pause, gm, "ChangeMode", ST.Previous).transform);
             Key("SettingsText", B.Button("btnSettings", pause, gm, "ShowSettingsScreen").transform);
             Key("ExitText", B.Button("btnExit", pause, gm, "exit").transform);
 

@@ -127,6 +127,7 @@ namespace Game.Tests
         {
             const string Panel = "GameManager/SettingsPanel/AdaptivePanel/";
             Run.Start();
+            ScreensTests.SeenTutorials();
             Run.Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
             Run.Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
             Run.Do("wait 1");
