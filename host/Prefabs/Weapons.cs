@@ -1,7 +1,7 @@
 // The weapons and what they fire, built as their prefabs would be (blank art, values of the kind the
 // inspector holds; damage and heat from the game's data where it has them):
-// - "PlayerWeapons" (WeaponManager.weaponsPrefab, made under the gun socket): a shooter per weapon id in
-//   the game's data, and the AI kits (ids from 40, not armory items) that drones and other AI units pick
+// - "PlayerWeapons" (WeaponManager.weaponsPrefab, made under the gun socket): a shooter "Weapon<id>" per
+//   weapon id in the game's data, and the AI kits (ids from 40, not armory items) that drones and other AI units pick
 //   by their WeaponManager's primary and energy ids;
 // - the melee weapons ShooterSpecialMelee spawns, one per melee id in the data;
 // - the class abilities' kits (the ShooterSpecialBullet "Special2" of each player model);
@@ -29,28 +29,28 @@ namespace Host
             explosionEffect = Effect("ExplosionEffect", 1f);
             Transform w = Build.Go("PlayerWeapons", null).transform;
             ItemStats[] stats = Data.weaponsStats;
-            ShooterBullet rifle = Gun(w, "Rifle", 0, Bullet<BulletRifle>("RifleBullet", 30f, 0f, 0f, typeof(LineRenderer)).gameObject, 600, stats[0]);
+            ShooterBullet rifle = Gun(w, "Weapon0", 0, Bullet<BulletRifle>("RifleBullet", 30f, 0f, 0f, typeof(LineRenderer)).gameObject, 600, stats[0]);
             rifle.spreadX = rifle.spreadY = 1f;
-            ShooterBullet shotgun = Gun(w, "Shotgun", 1, Shrapnel(), 90, stats[1]);
+            ShooterBullet shotgun = Gun(w, "Weapon1", 1, Shrapnel(), 90, stats[1]);
             shotgun.bulletsAtOnce = 5;
             shotgun.chaoticSpread = false;
             shotgun.spreadY = 12f;
             shotgun.clipSize = 6;
             shotgun.reloadTime = 2f;
-            Gun(w, "RocketLauncher", 20, Missile<BulletHomingMissile>("HomingMissile").gameObject, 60, stats[20]).spreadX = 0.5f;
+            Gun(w, "Weapon20", 20, Missile<BulletHomingMissile>("HomingMissile").gameObject, 60, stats[20]).spreadX = 0.5f;
             BulletNapalmMissile napalm = Missile<BulletNapalmMissile>("NapalmMissile");
             napalm.destroyWithDelay = true;
             napalm.maxBurnTime = 3f;
             napalm.burnEverySec = 0.5f;
-            Gun(w, "NapalmLauncher", 21, napalm.gameObject, 40, stats[21]).spreadX = 0.5f;
+            Gun(w, "Weapon21", 21, napalm.gameObject, 40, stats[21]).spreadX = 0.5f;
             BulletLaser laser = Bullet<BulletLaser>("LaserBeam", 35f, 0f, 0f, typeof(LineRenderer));
             laser.bulletType = global::Bullet.BulletType.Laser;
-            ShooterBullet laserGun = Gun(w, "Laser", 30, laser.gameObject, 150, stats[30]);
+            ShooterBullet laserGun = Gun(w, "Weapon30", 30, laser.gameObject, 150, stats[30]);
             laserGun.spreadX = laserGun.spreadY = 1f;
             BulletRailgun rail = Bullet<BulletRailgun>("RailgunBeam", 50f, 0f, 0f, typeof(LineRenderer));
             rail.bulletType = global::Bullet.BulletType.Energy;
             rail.maxHitCount = 3f;
-            ShooterBullet railgun = Gun(w, "Railgun", 31, rail.gameObject, 60, stats[31]);
+            ShooterBullet railgun = Gun(w, "Weapon31", 31, rail.gameObject, 60, stats[31]);
             railgun.spreadX = railgun.spreadY = 1f;
 
             ItemStats[] drones = Data.dronesStats;

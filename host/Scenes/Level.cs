@@ -153,7 +153,7 @@ namespace Host.Scenes
         static void Controls(UIScreenGame hud, ButtonsListener listener)
         {
             EventTrigger fire = B.Ui("btnFire", hud.transform, typeof(Image)).AddComponent<EventTrigger>();
-            fire.transform.position = new Vector3(UnityEngine.Screen.width - 200f, 450f, 0f);
+            fire.transform.localPosition = new Vector3(760f, -90f, 0f); // right, above the look joystick
             foreach (EventTriggerType type in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp })
             {
                 var entry = new EventTrigger.Entry { eventID = type };

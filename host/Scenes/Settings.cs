@@ -84,11 +84,11 @@ namespace Host.Scenes
             sm.twinStickControlsMove = Joystick("TwinStickControlsMove", hud, canvas, "Horizontal", "Vertical");
             sm.twinStickControlsLook = Joystick("TwinStickControlsLook", hud, canvas, "HorizontalLook", "VerticalLook");
             sm.thirdPersonControls = B.Ui("ThirdPersonControls", hud, typeof(Image), typeof(MyTouchPad));
-            // Where they sit on the screen (pixels from the bottom left): the move joystick on the
-            // left, looking on the right.
-            sm.twinStickControlsMove.transform.position = new Vector3(200f, 200f, 0f);
-            sm.twinStickControlsLook.transform.position = new Vector3(Screen.width - 200f, 200f, 0f);
-            sm.thirdPersonControls.transform.position = new Vector3(Screen.width * 0.75f, Screen.height * 0.5f, 0f);
+            // Where they sit on the screen (pixels from its centre): the move joystick bottom left,
+            // looking on the right.
+            sm.twinStickControlsMove.transform.localPosition = new Vector3(-760f, -340f, 0f);
+            sm.twinStickControlsLook.transform.localPosition = new Vector3(760f, -340f, 0f);
+            sm.thirdPersonControls.transform.localPosition = new Vector3(480f, 0f, 0f);
 
             Transform login = B.Ui("AdaptivePanel", r.Find("GameLoginUI")).transform;
             Key("LoginTitleText", login);

@@ -16,7 +16,13 @@ namespace Game.Tests
         static GameObject StartLevel(params (string key, int value)[] prefs)
         {
             Run.Start();
-            foreach (var (key, value) in prefs) PlayerPrefs.SetInt(key, value);
+            ScreensTests.SeenTutorials();
+            // The loadout of the active set (0), which the respawn screen's sets load.
+            foreach (var (key, value) in prefs)
+            {
+                PlayerPrefs.SetInt(key, value);
+                PlayerPrefs.SetInt(key + "0", value);
+            }
             Run.Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
             Run.Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
             Run.Do("wait 1");
@@ -58,7 +64,7 @@ namespace Game.Tests
         // A shot of the rifle's bullet from an enemy's gun (team 777) at the player's chest.
         static void EnemyRifleShot(GameObject player, float damage)
         {
-            GameObject rifleBullet = Engine.Prefab("PlayerWeapons").transform.Find("Rifle").GetComponent<ShooterBullet>().bulletPrefab;
+            GameObject rifleBullet = Engine.Prefab("PlayerWeapons").transform.Find("Weapon0").GetComponent<ShooterBullet>().bulletPrefab;
             GameObject b = rifleBullet.Spawn(player.transform.position + new Vector3(0f, 0.5f, 10f), Quaternion.LookRotation(new Vector3(0f, 0f, -1f)));
             b.GetComponent<Bullet>().SetBullet(777, damage);
             Engine.RunFrames(3);
@@ -242,7 +248,7 @@ namespace Game.Tests
             GameObject player = StartLevel();
             CharacterStats stats = player.GetComponent<CharacterStats>();
             Transform shield = player.GetComponent<ComponentFinder>().forceField;
-            GameObject rifleBullet = Engine.Prefab("PlayerWeapons").transform.Find("Rifle").GetComponent<ShooterBullet>().bulletPrefab;
+            GameObject rifleBullet = Engine.Prefab("PlayerWeapons").transform.Find("Weapon0").GetComponent<ShooterBullet>().bulletPrefab;
             GameObject own = rifleBullet.Spawn(player.transform.position + new Vector3(0f, 0.5f, 10f), Quaternion.LookRotation(new Vector3(0f, 0f, -1f)));
             own.GetComponent<Bullet>().SetBullet(0, 30f);
             Engine.RunFrames(3);
