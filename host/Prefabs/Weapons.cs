@@ -1,17 +1,15 @@
 // The weapons and what they fire, built as their prefabs would be (blank art, values of the kind the
 // inspector holds; damage and heat from the game's data where it has them):
-// - "PlayerWeapons" (WeaponManager.weaponsPrefab, made under the gun socket): a shooter "Weapon<id>" per
-//   weapon id in the game's data, and the AI kits (ids from 40, not armory items) that drones and other AI units pick
-//   by their WeaponManager's primary and energy ids;
+// - "PlayerWeapons" (WeaponManager.weaponsPrefab, made under the gun socket): a shooter "Weapon<id>"
+//   per weapon id in the game's data, and the AI kits (ids from 40, not armory items) that drones and
+//   other AI units pick by their WeaponManager's primary and energy ids;
 // - the melee weapons ShooterSpecialMelee spawns, one per melee id in the data;
 // - the class abilities' kits (the ShooterSpecialBullet "Special2" of each player model);
 // - the drones (NetworkPrefabs) that ShooterSpecialDrone and ShooterDrone launch.
 // Bullets sit on layer 2 (Ignore Raycast), so no ray or overlap of the game's masks meets one; a
 // projectile carries a trigger and a kinematic body, as Unity needs for its trigger messages.
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 
 namespace Host
 {
@@ -115,7 +113,7 @@ namespace Host
         static T Bullet<T>(string name, float distance, float speed, float radius = 0f, params System.Type[] parts) where T : Component
         {
             GameObject go = Build.Go(name, null, parts);
-            go.layer = 2;
+            go.layer = 2; // Ignore Raycast
             if (radius > 0f)
             {
                 SphereCollider c = go.AddComponent<SphereCollider>();
