@@ -18,7 +18,12 @@ namespace Host
                 d.spawnEffect = spawnEffect;
                 d.actorPrefabsTier1 = d.actorPrefabsTier2 = d.actorPrefabsTier3 = d.actorPrefabsTier4 = d.actorPrefabsTier5 = tier;
             });
-            RegisterDirector<DirectorAssault>("DirectorAssault", d => { });
+            GameObject allyBase = RegisterBase("AllyBase", tier), enemyBase = RegisterBase("EnemyBase", tier);
+            RegisterDirector<DirectorAssault>("DirectorAssault", d =>
+            {
+                d.allyBasePrefab = allyBase;
+                d.enemyBasePrefab = enemyBase;
+            });
             RegisterDirector<DirectorTraining>("DirectorTraining", d => d.targetPrefab = enemy);
             RegisterDirector<DirectorPVP>("DirectorPVP", d => { });
             RegisterDirector<DirectorDemo>("DirectorDemo", d => { });

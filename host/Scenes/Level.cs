@@ -29,6 +29,7 @@ namespace Host.Scenes
         public static void Build()
         {
             B.Go("EventSystem", null, typeof(EventSystem));
+            BaseHealthSliders();
 
             GameObject root = B.Ui("GameManager", null, typeof(Canvas));
             gm = root.AddComponent<GameManager>();
@@ -91,6 +92,7 @@ namespace Host.Scenes
                 point.tag = "Respawn";
                 point.transform.position = p;
             }
+            BasePositions();
 
             PlayerSpawner spawner = B.Go("PlayerSpawner", null).AddComponent<PlayerSpawner>();
             spawner.directorPVE = Prefabs.DirectorPrefab("DirectorPVE");
@@ -103,6 +105,16 @@ namespace Host.Scenes
             gm = null;
         }
 
+        // Where DirectorAssault places the bases (found by name): the ally's behind the player's assault
+        // spawn, the enemy's across the field, facing it.
+        static void BasePositions()
+        {
+            B.Go("BaseSpawnPos1", null).transform.position = new Vector3(0f, 0f, -20f);
+            Transform enemy = B.Go("BaseSpawnPos2", null).transform;
+            enemy.position = new Vector3(0f, 0f, 40f);
+            enemy.rotation = Quaternion.Euler(0f, 180f, 0f);
+        }
+
         // The HUD: the sliders, buttons and texts ObjectFinder, ScoreManager and GameManager find.
         static void Hud(UIScreenGame hud)
         {
@@ -110,12 +122,7 @@ namespace Host.Scenes
             hud.gameAdditionalUI = B.Ui("AdditionalUI", h);
             hud.HealthBarsCanvas = HealthSliderTagged("HealthBarsCanvas", h).AddComponent<Canvas>();
             HealthSliderTagged("TextCanvasPanel", h);
-            foreach (string name in new[] { "PlayerHealthSlider", "AllyBaseHealthSlider", "EnemyBaseHealthSlider" })
-            {
-                GameObject s = HealthSliderTagged(name, h);
-                s.AddComponent<Slider>();
-                s.AddComponent<HealthSliderScreen>();
-            }
+            ScreenHealthSlider("PlayerHealthSlider", h);
             Transform extra = hud.gameAdditionalUI.transform;
             B.Label("ScoreText", extra, "0");
             B.Label("CrystalCoutText", extra, "0");
@@ -166,6 +173,23 @@ namespace Host.Scenes
             mode.flashImage = B.Ui("FlashImage", drones, typeof(Image), typeof(CanvasGroup)).GetComponent<Image>();
             mode.defenciveImage = B.Ui("DefenciveImage", drones).AddComponent<Image>();
             mode.offenciveImage = B.Ui("OffenciveImage", drones).AddComponent<Image>();
+        }
+
+        static void ScreenHealthSlider(string name, Transform parent)
+        {
+            GameObject s = HealthSliderTagged(name, parent);
+            s.AddComponent<Slider>();
+            s.AddComponent<HealthSliderScreen>();
+        }
+
+        // The bases' health sliders, on a canvas of their own made before the GameManager: they wake
+        // (and find their Slider) before its ObjectFinder hides them until a base asks for its slider,
+        // and they show whichever screen is up.
+        static void BaseHealthSliders()
+        {
+            Transform canvas = B.Ui("BaseHealthBars", null, typeof(Canvas)).transform;
+            ScreenHealthSlider("AllyBaseHealthSlider", canvas);
+            ScreenHealthSlider("EnemyBaseHealthSlider", canvas);
         }
 
         static GameObject HealthSliderTagged(string name, Transform parent)
