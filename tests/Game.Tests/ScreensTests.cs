@@ -32,7 +32,7 @@ namespace Game.Tests
             Run.Do("wait 1");
         }
 
-        static void Play(int level)
+        internal static void Play(int level)
         {
             Run.Start();
             SeenTutorials();
