@@ -120,7 +120,9 @@ namespace Host.Scenes
         {
             Transform h = hud.transform;
             hud.gameAdditionalUI = B.Ui("AdditionalUI", h);
-            hud.HealthBarsCanvas = HealthSliderTagged("HealthBarsCanvas", h).AddComponent<Canvas>();
+            // The units' bars, on a canvas of their own that the HUD shows and hides (UIScreenGame), so a
+            // bar hit while another screen is up stays active.
+            hud.HealthBarsCanvas = HealthSliderTagged("HealthBarsCanvas", null).AddComponent<Canvas>();
             HealthSliderTagged("TextCanvasPanel", h);
             ScreenHealthSlider("PlayerHealthSlider", h);
             Transform extra = hud.gameAdditionalUI.transform;

@@ -69,10 +69,12 @@ namespace Game.Tests
             Assert.Equal("1", PlayTests.Text(Over + "RewardGroup/RewardText"));
             Assert.Equal(1, CrystalsManager.GetCrystalsCount());
 
+            // Again, the player waiting on the respawn screen while the units fight: a unit's bar
+            // is hit with the HUD hidden, then the ally base falls.
             Run.Do("tap " + Over + "ButtonsGroup/btnRestart");
-            Run.Do("wait 1");
-            Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
-            Run.Do("wait 3");
+            Run.Do("wait 8");
+            Assert.Equal(new[] { "GameRespawnUIPVE" }, Run.Screens());
+            Hit(Units().First(u => u.TeamId == 777), 10f);
             Hit(Base("AllyBase"), 10000f);
             Run.Do("wait 1");
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
