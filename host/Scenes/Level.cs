@@ -120,9 +120,9 @@ namespace Host.Scenes
         {
             Transform h = hud.transform;
             hud.gameAdditionalUI = B.Ui("AdditionalUI", h);
-            // The units' bars, on a canvas of their own that the HUD shows and hides (UIScreenGame), so a
-            // bar hit while another screen is up stays active.
-            hud.HealthBarsCanvas = HealthSliderTagged("HealthBarsCanvas", null).AddComponent<Canvas>();
+            // The units' bars beside the HUD, not in it: the HUD hides its canvas when it goes (units
+            // fight on under the respawn screen, and a bar that shows a change runs a coroutine).
+            hud.HealthBarsCanvas = HealthSliderTagged("HealthBarsCanvas", h.parent).AddComponent<Canvas>();
             HealthSliderTagged("TextCanvasPanel", h);
             ScreenHealthSlider("PlayerHealthSlider", h);
             Transform extra = hud.gameAdditionalUI.transform;
