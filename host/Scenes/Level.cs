@@ -105,16 +105,6 @@ namespace Host.Scenes
             gm = null;
         }
 
-        // Where DirectorAssault places the bases (found by name): the ally's behind the player's assault
-        // spawn, the enemy's across the field, facing it.
-        static void BasePositions()
-        {
-            B.Go("BaseSpawnPos1", null).transform.position = new Vector3(0f, 0f, -20f);
-            Transform enemy = B.Go("BaseSpawnPos2", null).transform;
-            enemy.position = new Vector3(0f, 0f, 40f);
-            enemy.rotation = Quaternion.Euler(0f, 180f, 0f);
-        }
-
         // The HUD: the sliders, buttons and texts ObjectFinder, ScoreManager and GameManager find.
         static void Hud(UIScreenGame hud)
         {
@@ -192,6 +182,16 @@ namespace Host.Scenes
             Transform canvas = B.Ui("BaseHealthBars", null, typeof(Canvas)).transform;
             ScreenHealthSlider("AllyBaseHealthSlider", canvas);
             ScreenHealthSlider("EnemyBaseHealthSlider", canvas);
+        }
+
+        // Where DirectorAssault places the bases (found by name): the ally's behind the player's assault
+        // spawn, the enemy's across the field, facing it.
+        static void BasePositions()
+        {
+            B.Go("BaseSpawnPos1", null).transform.position = new Vector3(0f, 0f, -20f);
+            Transform enemy = B.Go("BaseSpawnPos2", null).transform;
+            enemy.position = new Vector3(0f, 0f, 40f);
+            enemy.rotation = Quaternion.Euler(0f, 180f, 0f);
         }
 
         static GameObject HealthSliderTagged(string name, Transform parent)
