@@ -11,7 +11,7 @@ namespace Host
         static GameObject RegisterBase(string name, GameObject[] tier) => Network(name, () =>
         {
             GameObject go = Unit(name, 1000f, 0f);
-            go.GetComponent<CapsuleCollider>().radius = 3f;
+            go.GetComponent<CapsuleCollider>().radius = 1f; // twice a unit's: a unit stopping by it stays outside
             go.GetComponent<CharacterStats>().power = 0;
             BaseSpawner spawner = go.AddComponent<BaseSpawner>();
             spawner.regenerate = true;
