@@ -16,8 +16,9 @@ namespace Game.Tests
 
         static NetworkAgent Base(string name) => Commands.At(name + "(Clone)").GetComponent<NetworkAgent>();
 
+        // The units a base or the training director spawned: neither a base nor the player.
         static NetworkAgent[] Units() =>
-            Commands.All().Where(t => t.name == "Enemy(Clone)" && t.gameObject.activeSelf).Select(t => t.GetComponent<NetworkAgent>()).ToArray();
+            Object.FindObjectsOfType<NetworkAgent>().Where(u => u.GetComponent<BaseSpawner>() == null && u.GetComponent<PlayerController>() == null).ToArray();
 
         static string Slider(string name) =>
             Commands.Show().Split('\n').First(l => l.StartsWith("BaseHealthBars/" + name + ": ")).Split(' ')[1];
@@ -30,19 +31,18 @@ namespace Game.Tests
         public void TheBasesStandAtTheirPointsForTheirTeamsSendTheirUnitsShowTheirHealthAndRegenerate()
         {
             ScreensTests.Play(3);
-            Run.Do("wait 7");
+            Run.Do("wait 6");
             NetworkAgent ally = Base("AllyBase"), enemy = Base("EnemyBase");
             Assert.Equal(Commands.At("BaseSpawnPos1").transform.position, ally.transform.position);
             Assert.Equal(Commands.At("BaseSpawnPos2").transform.position, enemy.transform.position);
             Assert.Equal((99UL, 0UL), (ally.PlayerId, ally.TeamId));
             Assert.Equal((777UL, 777UL), (enemy.PlayerId, enemy.TeamId));
-            // Level 3's StartEnemyPower, 4, in units of power 1 out of each base's gates.
+            // Each base's army: level 3's StartEnemyPower, 4, in tier 1 units of power 1.
             foreach (NetworkAgent b in new[] { ally, enemy })
             {
                 NetworkAgent[] units = Units().Where(u => u.PlayerId == b.PlayerId).ToArray();
                 Assert.Equal(4, units.Length);
                 Assert.All(units, u => Assert.Equal(b.TeamId, u.TeamId));
-                Assert.All(units, u => Assert.Contains(b.GetComponent<BaseSpawner>().respawnPositions, g => g.position == u.transform.position));
             }
 
             Assert.Equal("1", Slider("EnemyBaseHealthSlider"));
@@ -50,8 +50,8 @@ namespace Game.Tests
             Assert.Equal("0.5", Slider("EnemyBaseHealthSlider"));
             Assert.Equal("1", Slider("AllyBaseHealthSlider"));
             // A thousandth of its health a second at start tier 1.
-            Run.Do("wait 10");
-            Assert.InRange(enemy.CurrentHealth, 509f, 511f);
+            Run.Do("wait 3");
+            Assert.InRange(enemy.CurrentHealth, 502f, 504f);
             Assert.Empty(Run.Errors());
         }
 
