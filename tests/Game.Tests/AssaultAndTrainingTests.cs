@@ -13,6 +13,7 @@ namespace Game.Tests
     public class AssaultAndTrainingTests
     {
         const string Hud = "GameManager/GameMainUI/", Over = "GameManager/GameOverUI/AdaptivePanel/";
+        const string Fire = "btnFire", Move = "TwinStickControlsMove";
 
         static NetworkAgent Base(string name) => Commands.At(name + "(Clone)").GetComponent<NetworkAgent>();
 
@@ -59,8 +60,8 @@ namespace Game.Tests
         public void DestroyingTheEnemyBaseWinsTheMatchAndLosingTheAllyBaseLosesIt()
         {
             ScreensTests.Play(3);
-            PlayTests.Walk(7f); // within the rifle's reach of the enemy base
-            Run.Do("press " + Hud + "btnFire");
+            Hold(Move, 7); // within the rifle's reach of the enemy base
+            Run.Do("press " + Hud + Fire);
             for (int i = 0; i < 120 && Commands.At("EnemyBase(Clone)") != null; i++) Run.Do("wait 1");
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
             Assert.True(Commands.At(Over + "WinText").activeSelf);
@@ -81,6 +82,15 @@ namespace Game.Tests
             Assert.True(Commands.At(Over + "LoseText").activeSelf);
             Assert.Equal("0", PlayTests.Text(Over + "GameOverScoreText"));
             Assert.Empty(Run.Errors());
+        }
+
+        // Holds the control (the fire button, or the move joystick pushed forward) for the seconds.
+        static void Hold(string control, int seconds)
+        {
+            Run.Do("press " + Hud + control);
+            if (control == Move) Run.Do("drag " + Hud + Move + " 0 60");
+            Run.Do("wait " + seconds);
+            Run.Do("release " + Hud + control);
         }
 
         static void Look(int pixels)
@@ -104,7 +114,7 @@ namespace Game.Tests
             Assert.Equal("0:57", PlayTests.Text(Hud + "TimerGroup/TimerText"));
 
             // The fire button kills the target straight ahead, a hundred points; another takes its place.
-            PlayTests.HoldFire(1f);
+            Hold(Fire, 1);
             Assert.Equal("100", PlayTests.Text(Hud + "AdditionalUI/ScoreText"));
             Run.Do("wait 1");
             Assert.Equal(4, Units().Length);
@@ -117,7 +127,7 @@ namespace Game.Tests
             for (int i = 0; i < 12; i++)
             {
                 Look(turns[i % 4]);
-                PlayTests.HoldFire(1f);
+                Hold(Fire, 1);
             }
             Run.Do("wait 32");
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());

@@ -39,7 +39,7 @@ namespace Game.Tests
         internal static string Text(string path) => Commands.At(path).GetComponent<UnityEngine.UI.Text>().text;
 
         // Walks forward on the joystick for the given time (3 units a second once under way).
-        internal static void Walk(float seconds)
+        static void Walk(float seconds)
         {
             Run.Do("press " + Move);
             Run.Do("drag " + Move + " 0 60");
@@ -54,7 +54,7 @@ namespace Game.Tests
             Commands.Run("release " + Fire, out _);
         }
 
-        internal static void HoldFire(float seconds)
+        static void HoldFire(float seconds)
         {
             Run.Do("press " + Fire);
             Run.Do("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
