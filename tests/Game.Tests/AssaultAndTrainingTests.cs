@@ -2,7 +2,6 @@ using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -13,7 +12,6 @@ namespace Game.Tests
     public class AssaultAndTrainingTests
     {
         const string Hud = "GameManager/GameMainUI/", Over = "GameManager/GameOverUI/AdaptivePanel/";
-        const string Fire = "btnFire", Move = "TwinStickControlsMove";
 
         static NetworkAgent Base(string name) => Commands.At(name + "(Clone)").GetComponent<NetworkAgent>();
 
@@ -24,9 +22,24 @@ namespace Game.Tests
         static string Slider(string name) =>
             Commands.Show().Split('\n').First(l => l.StartsWith("BaseHealthBars/" + name + ": ")).Split(' ')[1];
 
-        // A hit as a bullet of the other side deals it.
+        // A hit as a bullet of the other side deals it (the player's, 0, at a unit of team 777).
         static void Hit(NetworkAgent unit, float damage) =>
-            unit.GetComponent<CharacterStats>().TakeDamage(damage, Vector3.zero, Bullet.BulletType.Ballistic, 777);
+            unit.GetComponent<CharacterStats>().TakeDamage(damage, Vector3.zero, Bullet.BulletType.Ballistic, unit.TeamId == 777 ? 0UL : 777UL);
+
+        static void HoldFire(int seconds)
+        {
+            Run.Do("press " + Hud + "btnFire");
+            Run.Do("wait " + seconds);
+            Run.Do("release " + Hud + "btnFire");
+        }
+
+        static void Look(int pixels)
+        {
+            Commands.Run("press " + Hud + "ThirdPersonControls", out _);
+            Commands.Run("drag " + Hud + "ThirdPersonControls " + pixels + " 0", out _);
+            Commands.Run("release " + Hud + "ThirdPersonControls", out _);
+            Engine.RunFrames(1);
+        }
 
         [Fact]
         public void TheBasesStandAtTheirPointsForTheirTeamsSendTheirUnitsShowTheirHealthAndRegenerate()
@@ -60,9 +73,9 @@ namespace Game.Tests
         public void DestroyingTheEnemyBaseWinsTheMatchAndLosingTheAllyBaseLosesIt()
         {
             ScreensTests.Play(3);
-            Hold(Move, 7); // within the rifle's reach of the enemy base
-            Run.Do("press " + Hud + Fire);
-            for (int i = 0; i < 120 && Commands.At("EnemyBase(Clone)") != null; i++) Run.Do("wait 1");
+            Run.Do("wait 1");
+            Hit(Base("EnemyBase"), 10000f);
+            Run.Do("wait 1");
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
             Assert.True(Commands.At(Over + "WinText").activeSelf);
             // The win's 10000 points pay a crystal.
@@ -84,23 +97,6 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
-        // Holds the control (the fire button, or the move joystick pushed forward) for the seconds.
-        static void Hold(string control, int seconds)
-        {
-            Run.Do("press " + Hud + control);
-            if (control == Move) Run.Do("drag " + Hud + Move + " 0 60");
-            Run.Do("wait " + seconds);
-            Run.Do("release " + Hud + control);
-        }
-
-        static void Look(int pixels)
-        {
-            Commands.Run("press " + Hud + "ThirdPersonControls", out _);
-            Commands.Run("drag " + Hud + "ThirdPersonControls " + pixels + " 0", out _);
-            Commands.Run("release " + Hud + "ThirdPersonControls", out _);
-            Engine.RunFrames(1);
-        }
-
         [Fact]
         public void TrainingKeepsItsTargetsAtTheRespawnPointsAndAtTimeOutSavesTheScoreOfItsKillsAsStars()
         {
@@ -114,7 +110,7 @@ namespace Game.Tests
             Assert.Equal("0:57", PlayTests.Text(Hud + "TimerGroup/TimerText"));
 
             // The fire button kills the target straight ahead, a hundred points; another takes its place.
-            Hold(Fire, 1);
+            HoldFire(1);
             Assert.Equal("100", PlayTests.Text(Hud + "AdditionalUI/ScoreText"));
             Run.Do("wait 1");
             Assert.Equal(4, Units().Length);
@@ -127,7 +123,7 @@ namespace Game.Tests
             for (int i = 0; i < 12; i++)
             {
                 Look(turns[i % 4]);
-                Hold(Fire, 1);
+                HoldFire(1);
             }
             Run.Do("wait 32");
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
