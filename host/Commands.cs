@@ -72,17 +72,24 @@ namespace Host
             return why == null ? "" : path + ": " + why + "\n";
         }
 
-        // Drags a Slider to the value, or picks a Dropdown's option by its index (from 0).
+        // Drags a Slider to the value, picks a Dropdown's option by its index (from 0), or types the
+        // value into an InputField and ends the edit.
         static string Set(GameObject go, string value)
         {
             if (!go.activeInHierarchy) return "inactive";
             Slider slider = go.GetComponent<Slider>();
             Dropdown dropdown = go.GetComponent<Dropdown>();
-            Selectable control = slider != null ? slider : dropdown;
-            if (control == null) return "no slider or dropdown";
+            InputField field = go.GetComponent<InputField>();
+            Selectable control = slider != null ? slider : dropdown != null ? dropdown : field;
+            if (control == null) return "no slider, dropdown or input field";
             if (!control.IsInteractable()) return "not interactable";
             if (slider != null) slider.value = Num(value);
-            else dropdown.value = int.Parse(value, CultureInfo.InvariantCulture);
+            else if (dropdown != null) dropdown.value = int.Parse(value, CultureInfo.InvariantCulture);
+            else
+            {
+                field.text = value;
+                field.onEndEdit.Invoke(value);
+            }
             return null;
         }
 

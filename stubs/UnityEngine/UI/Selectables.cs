@@ -163,9 +163,24 @@ namespace UnityEngine.UI
         }
     }
 
+    // The text typed shows in its textComponent; onEndEdit is raised when the typing ends.
     public class InputField : Selectable
     {
         [SerializeField] string m_Text = "";
-        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        [SerializeField] Text m_TextComponent;
+        [SerializeField] UnityEvent<string> m_OnEndEdit = new UnityEvent<string>();
+
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                m_Text = value ?? "";
+                if (m_TextComponent != null) m_TextComponent.text = m_Text;
+            }
+        }
+
+        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
+        public UnityEvent<string> onEndEdit { get { return m_OnEndEdit; } }
     }
 }
