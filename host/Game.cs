@@ -28,6 +28,7 @@ namespace Host
             Engine.RegisterScene("boot", Scenes.Boot.Build);
             Engine.RegisterScene("menu", Scenes.Menu.Build);
             Scenes.Level.Register();
+            Engine.RegisterScene(Scenes.Lobby.Name, Scenes.Lobby.Build);
             SceneManager.LoadScene("boot");
             running = true;
         }

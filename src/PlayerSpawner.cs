@@ -105,9 +105,8 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
         }
         else {
             if (Networking.PrimarySocket.IsServer) {
-                foreach (NetworkingPlayer player in Networking.PrimarySocket.Players) {
-                    Networking.ChangeClientScene(player.PlayerObject.OwningNetWorker, SceneManager.GetActiveScene().name);
-                }
+                // One call tells every client (a player may have no networked object).
+                Networking.ChangeClientScene(Networking.PrimarySocket, SceneManager.GetActiveScene().name);
             }
         }
     }
@@ -342,9 +341,7 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
         }
 
         if (Networking.PrimarySocket != null && Networking.PrimarySocket.IsServer) {
-            foreach (NetworkingPlayer player in Networking.PrimarySocket.Players) {
-                Networking.ChangeClientScene(player.PlayerObject.OwningNetWorker, sceneName);
-            }
+            Networking.ChangeClientScene(Networking.PrimarySocket, sceneName);
         }
     }
 
@@ -378,9 +375,8 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
             playerCountText.text = ": " + playersCount.ToString();
 
         if (ObjectFinder.GetGameModePanelHelper() != null) {
-            // This uses the previous gameMode; the field is only replaced by gm below. The panel
-            // can therefore show the old mode for this call.
-            ObjectFinder.GetGameModePanelHelper().ChangeMode(gameMode);
+            // The panel shows the mode this call brings.
+            ObjectFinder.GetGameModePanelHelper().ChangeMode(gm);
         }
 
         // PlayerPrefs is written only on change, and the saved mode is what FindComponents reads

@@ -20,7 +20,7 @@ namespace Host
             });
             RegisterDirector<DirectorAssault>("DirectorAssault", d => { });
             RegisterDirector<DirectorTraining>("DirectorTraining", d => d.targetPrefab = enemy);
-            RegisterDirector<DirectorPVP>("DirectorPVP", d => { });
+            RegisterDirector<DirectorPVP>("DirectorPVP", d => d.BonusDispencerPrefab = RegisterBonusDispenser());
             RegisterDirector<DirectorDemo>("DirectorDemo", d => { });
         }
 

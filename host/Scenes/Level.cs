@@ -99,8 +99,18 @@ namespace Host.Scenes
             spawner.directorPVP = Prefabs.DirectorPrefab("DirectorPVP");
             spawner.directorDemo = Prefabs.DirectorPrefab("DirectorDemo");
             spawner.models = Prefabs.PlayerModels();
+            Networked(r, spawner);
             Settings.Level(gm);
             gm = null;
+        }
+
+        // A networked match's pieces: StartGame (a client that is not on the host's scene joins it
+        // again), the players' score counters the host spawns and the kill feed under the screens.
+        static void Networked(Transform r, PlayerSpawner spawner)
+        {
+            B.StartGame();
+            spawner.scoreCounter = Prefabs.ScoreCounter();
+            B.Ui("KillFeed", r).AddComponent<NetworkMsgVisualizer>().killMessagePrefab = Prefabs.KillMessage();
         }
 
         // The HUD: the sliders, buttons and texts ObjectFinder, ScoreManager and GameManager find.

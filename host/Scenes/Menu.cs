@@ -213,10 +213,28 @@ namespace Host.Scenes
             ModeButton("btnDeathmatch", p, "DeathmatchText", "PVP");
             ModeButton("btnAssault", p, "AssaultText", "Assault");
             Key("JoinLanText", B.Button("btnJoinLan", p, listener, "StartClientLan").transform);
+            // The player's name, which the match shows, and the frag limit of a deathmatch this player hosts.
+            PlayerNameHandler playerName = Field<PlayerNameHandler>("PlayerNameField", p, "PlayerNameLabelText", "SetPlayerName");
+            playerName.playerNameText = playerName.GetComponent<InputField>().textComponent;
+            FragCountHandler fragLimit = Field<FragCountHandler>("FragLimitField", p, "FragLimitLabelText", "SetFragsCount");
+            fragLimit.fragCountText = fragLimit.GetComponent<InputField>().textComponent;
             Back(p);
             // Shown when the signature check fails (always, off the device); it lives outside the
             // screen, because the screen activates it before the screen object itself is active.
             s.hackedPanel = Dialog<UISingleScreenBase>("HackedPanel", dialogs, "HackedText");
+        }
+
+        // An InputField with its label, the Text that shows what is typed, and the handler on it whose
+        // method saves that text when the typing ends.
+        static T Field<T>(string name, Transform parent, string key, string method) where T : MonoBehaviour
+        {
+            GameObject go = B.Ui(name, parent, typeof(Image));
+            Key(key, go.transform);
+            InputField field = go.AddComponent<InputField>();
+            field.textComponent = B.Label("Text", go.transform, "");
+            T handler = go.AddComponent<T>();
+            field.onEndEdit.AddPersistentListener(handler, method);
+            return handler;
         }
 
         static void ModeButton(string name, Transform parent, string key, string mode)

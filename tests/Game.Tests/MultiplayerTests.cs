@@ -1,22 +1,84 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using BeardedManStudios.Network;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
-    // Multiplayer on this machine: the test is one peer, a child host process (Peer) the other.
+    // Multiplayer on this machine: the test is the host, a child host process (Peer) joins it.
     public class MultiplayerTests : IDisposable
     {
         const string Multiplayer = "MenuManager/MultiplayerUI/AdaptivePanel/";
-        const string LobbyMissing = "ERROR: Scene 'lobby' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.";
+        const string Lobby = "GameManager/GameLobbyUI/";
+        const string Respawn = "GameManager/GameRespawnUI/AdaptivePanel/btnRespawn";
 
         public void Dispose()
         {
             Networking.Disconnect();
             Host.Game.Port = 0;
         }
+
+        // The test hosts a match of the mode's button on level 1 and waits in the lobby, as "Ann".
+        static NetWorker HostMatch(string modeButton)
+        {
+            Host.Game.Port = Run.FreePort();
+            Run.Start();
+            ScreensTests.SeenTutorials();
+            Run.Do("screen MenuMultiplayerUI");
+            Run.Do("set " + Multiplayer + "PlayerNameField Ann");
+            Run.Do("tap " + Multiplayer + modeButton);
+            Run.Do("tap MenuManager/LevelSelectUIMp/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
+            Run.Do("wait 1");
+            return Networking.PrimarySocket;
+        }
+
+        // The peer joins the host it finds on this machine, as "Bob".
+        static Peer Join()
+        {
+            var peer = new Peer(Host.Game.Port);
+            peer.Do("screen MenuMultiplayerUI");
+            peer.Do("set " + Multiplayer + "PlayerNameField Bob");
+            peer.Do("tap " + Multiplayer + "btnJoinLan");
+            return peer;
+        }
+
+        // Whether the peer's `show`, asked again each second, comes to hold the line.
+        static bool Shows(Peer peer, string line)
+        {
+            int from = 0;
+            var clock = Stopwatch.StartNew();
+            return Run.Until(() =>
+            {
+                if (peer.Output.Substring(from).Contains(line)) return true;
+                if (from == 0 || clock.ElapsedMilliseconds > 1000)
+                {
+                    from = peer.Output.Length;
+                    peer.Do("show");
+                    clock.Restart();
+                }
+                return false;
+            });
+        }
+
+        // The match starts from the lobby, and both players take the field.
+        static void StartMatch(NetWorker server, Peer peer)
+        {
+            Assert.True(Shows(peer, Lobby + "PlayerCountPanel/PlayerCountText: : 2"), peer.Output);
+            Run.Do("tap " + Lobby + "StartGamePanel/btnStartGame");
+            Assert.True(Shows(peer, "scene: game_level1"), peer.Output);
+            Run.Do("tap " + Respawn);
+            peer.Do("tap " + Respawn);
+        }
+
+        static string Text(string path) => Host.Commands.At(path).GetComponent<Text>().text;
+
+        static NetworkAgent PlayerOf(ulong owner) =>
+            UnityEngine.Object.FindObjectsOfType<NetworkAgent>().FirstOrDefault(a => a.GetComponent<PlayerController>() != null && a.OwnerId == owner);
 
         [Fact]
         public void TheScreenCommandOpensTheHiddenMultiplayerScreenWhoseJoinFindsNoHostHere()
@@ -33,32 +95,122 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AHostAndAJoinerOnLoopbackBothGoToTheLobbyAndTheHostSeesThePlayerComeAndGo()
+        public void TheNameAndFragLimitFieldsSaveWhatIsTypedWithinTheLimits()
         {
-            Host.Game.Port = Run.FreePort();
             Run.Start();
             Run.Do("screen MenuMultiplayerUI");
-            Run.Do("tap " + Multiplayer + "btnDeathmatch");
-            Run.Do("tap MenuManager/LevelSelectUIMp/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
-            NetWorker server = Networking.PrimarySocket;
-            Assert.True(server.IsServer && server.Connected);
+            Assert.Equal("5", Text(Multiplayer + "FragLimitField/Text"));
+            Run.Do("set " + Multiplayer + "PlayerNameField Ann");
+            Run.Do("set " + Multiplayer + "FragLimitField 80");
+            Assert.Equal("Ann", PlayerPrefs.GetString("PlayerName"));
+            Assert.Equal(50, PlayerPrefs.GetInt("FragLimit"));
+            Run.Do("set " + Multiplayer + "FragLimitField two");
+            Assert.Equal("5", Text(Multiplayer + "FragLimitField/Text"));
+            Assert.Equal(5, PlayerPrefs.GetInt("FragLimit"));
+        }
+
+        [Fact]
+        public void AJoinerWaitsInTheLobbyAndFollowsTheHostIntoTheMatchWhereEachSeesTheOther()
+        {
+            NetWorker server = HostMatch("btnDeathmatch");
+            Assert.Equal("lobby", SceneManager.GetActiveScene().name);
             Assert.Equal("PVP", PlayerPrefs.GetString("GameMode"));
-            Assert.Equal("game_level1", PlayerPrefs.GetString("Selected_scene"));
+            Assert.True(Host.Commands.At(Lobby + "GameModePanel/PVP").activeSelf);
+            Assert.False(Host.Commands.At(Lobby + "GameModePanel/PVE").activeSelf);
+            Assert.Equal(": 1", Text(Lobby + "PlayerCountPanel/PlayerCountText"));
+            using (Peer peer = Join())
+            {
+                // The joiner's lobby shows the host's mode and count, and no start button.
+                Assert.True(Run.Until(() => Text(Lobby + "PlayerCountPanel/PlayerCountText") == ": 2"));
+                Assert.True(Shows(peer, Lobby + "GameModePanel/PVP/DeathmatchBannerText: Deathmatch"), peer.Output);
+                Assert.DoesNotContain("btnStartGame", peer.Output);
+                StartMatch(server, peer);
+                Assert.Equal("game_level1", SceneManager.GetActiveScene().name);
+
+                // The joiner's player and score counter (its name came by RPC) reach the host, and
+                // where the joiner walks its player goes on the host (NetSync fields).
+                Assert.True(Run.Until(() => PlayerOf(1) != null && ScoreCounter.GetMyName(1) == "Bob"));
+                Assert.Equal("Ann", ScoreCounter.GetMyName(0));
+                Vector3 start = PlayerOf(1).transform.position;
+                peer.Do("axis Vertical 1");
+                Assert.True(Run.Until(() => Vector3.Distance(PlayerOf(1).transform.position, start) > 2f));
+                Assert.True(Shows(peer, "screens: GameMainUI"));
+                int from = peer.Output.Length;
+                peer.Do("find PlayerModel");
+                Assert.True(Run.Until(() => peer.Output.Substring(from).Contains("PlayerModel0(Clone)")));
+                Assert.DoesNotContain("ERROR", peer.Output);
+            }
+            Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void KillsCountOnTheHostAndTheFragLimitEndsTheDeathmatchForBothWithTheWinner()
+        {
+            NetWorker server = HostMatch("btnDeathmatch");
+            using (Peer peer = Join())
+            {
+                StartMatch(server, peer);
+                Assert.True(Run.Until(() => PlayerOf(0) != null && ScoreCounter.GetMyName(1) == "Bob"));
+                for (int kill = 1; kill <= 5; kill++)
+                {
+                    // Bob's shot, as a bullet deals it to the host's player.
+                    PlayerOf(0).GetComponent<CharacterStats>().TakeDamage(10000f, Vector3.zero, Bullet.BulletType.Ballistic, 1);
+                    Run.Do("wait 1.5");
+                    if (kill == 1)
+                    {
+                        Transform feed = Host.Commands.At("GameManager/KillFeed").transform;
+                        Assert.Equal("Bob", feed.GetChild(0).Find("KillerText").GetComponent<Text>().text);
+                        Assert.Equal("Ann", feed.GetChild(0).Find("KilledText").GetComponent<Text>().text);
+                    }
+                    if (kill == 5) break;
+                    // The deathmatch respawn waits out its cooldown.
+                    Assert.Equal(new[] { "GameRespawnUI" }, Run.Screens());
+                    Button respawn = Host.Commands.At(Respawn).GetComponent<Button>();
+                    Assert.False(respawn.interactable);
+                    Assert.True(Run.Until(() => respawn.interactable, 5));
+                    Run.Do("tap " + Respawn);
+                    Assert.True(Run.Until(() => PlayerOf(0) != null));
+                }
+                Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
+                Assert.True(Host.Commands.At("GameManager/GameOverUI/AdaptivePanel/LoseText").activeSelf);
+                Assert.False(Host.Commands.At("GameManager/GameOverUI/AdaptivePanel/WinText").activeSelf);
+                Assert.True(Shows(peer, "GameManager/GameOverUI/AdaptivePanel/WinText: Victory"), peer.Output);
+                Assert.DoesNotContain("LoseText", peer.Output);
+            }
+            Assert.Empty(Run.Errors());
+        }
+
+        [Fact]
+        public void AJoinerWhileTheMatchRunsConnectsAgainIntoTheHostsScene()
+        {
+            NetWorker server = HostMatch("btnCoop");
+            Run.Do("tap " + Lobby + "StartGamePanel/btnStartGame");
+            Run.Do("wait 1");
+            Assert.Equal("game_level1", SceneManager.GetActiveScene().name);
+            using (Peer peer = Join())
+            {
+                Assert.True(Shows(peer, "scene: game_level1"), peer.Output);
+                Assert.True(Run.Until(() => server.Players.Count == 1));
+                Assert.Contains("I am on another scene. Reconnect...", peer.Output);
+                Assert.DoesNotContain("ERROR", peer.Output);
+            }
+        }
+
+        [Fact]
+        public void AJoinerOlderThanTheHostLeavesForTheMenuWithTheOutOfDateDialog()
+        {
+            NetWorker server = HostMatch("btnCoop");
+            // The host runs a newer network version.
+            typeof(PlayerSpawner).GetField("networkVersion", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(PlayerSpawner.instance, "11");
             NetworkingPlayer left = null;
             server.playerDisconnected += player => left = player;
-
-            using (var peer = new Peer(Host.Game.Port))
+            using (Peer peer = Join())
             {
-                peer.Do("screen MenuMultiplayerUI");
-                peer.Do("tap " + Multiplayer + "btnJoinLan");
-                // The lobby scene is not built yet: its load is as far as either side goes.
-                Assert.True(Run.Until(() => server.Players.Count == 1 && peer.Output.Contains(LobbyMissing)), peer.Output);
-                Assert.Equal(1UL, server.Players[0].NetworkId);
-                peer.Do("quit");
-                Assert.True(Run.Until(() => left != null && server.Players.Count == 0));
-                Assert.Equal(1UL, left.NetworkId);
+                Assert.True(Run.Until(() => left != null), peer.Output);
+                Assert.True(Shows(peer, "MyClientDepricatedDialog/AdaptivePanel/ClientDepricatedText: Your version of the game is out of date. Please update it."), peer.Output);
+                Assert.Contains("scene: menu", peer.Output);
+                Assert.Empty(server.Players);
             }
-            Assert.Equal(new[] { LobbyMissing }, Run.Errors());
         }
     }
 }
