@@ -17,5 +17,6 @@ public class ShooterMelee : ShooterBullet {
     /// </summary>
     void Start() {       
         shootByRPC = false;
+        sendRpc = false;
 	}
 }
