@@ -130,10 +130,15 @@ namespace Host.Scenes
             B.Label("ScoreText", extra, "0");
             B.Label("CrystalCoutText", extra, "0");
 
+            // The player's controls, wired to ButtonsListener as the inspector would: the slot buttons
+            // (1 primary, 2 energy, 3 explosive), the ability buttons and the hold-to-fire button.
+            ButtonsListener listener = hud.gameObject.AddComponent<ButtonsListener>();
+            Controls(hud, listener);
             Transform weapons = B.Ui("WeaponButtons", h).transform;
+            int slot = 0;
             foreach (WeaponManager.WeaponType type in new[] { WeaponManager.WeaponType.Primary, WeaponManager.WeaponType.Energy, WeaponManager.WeaponType.Explosive })
             {
-                Transform b = B.Button("btn" + type, weapons).transform;
+                Transform b = B.Button("btn" + type, weapons, listener, "PlayerWeaponChange", ++slot).transform;
                 b.gameObject.AddComponent<WeaponButtonHelper>().weaponType = type;
                 B.Label("Text", b, "");
                 B.Ui("CooldownImage", b, typeof(Image));
@@ -144,12 +149,33 @@ namespace Host.Scenes
             for (int i = 1; i <= 3; i++)
             {
                 Transform b = FlashButton("btnSpecial" + i, weapons);
+                b.GetComponent<Button>().onClick.AddPersistentListener(listener, "PlayerWeaponSpecialFire", i);
                 b.gameObject.AddComponent<WeaponSpecialButtonHelper>();
                 B.Label("Text", b, "");
             }
             Transform orbital = FlashButton("btnOrbitalSupport", extra);
             OrbitalSupportButtonHelper helper = orbital.gameObject.AddComponent<OrbitalSupportButtonHelper>();
             orbital.GetComponent<Button>().onClick.AddPersistentListener(helper, "CallOrbitalSupport");
+        }
+
+        // The hold-to-fire button and the drone mode button (the joysticks and the look pad are the
+        // control sets Settings.Level adds).
+        static void Controls(UIScreenGame hud, ButtonsListener listener)
+        {
+            EventTrigger fire = B.Ui("btnFire", hud.transform, typeof(Image)).AddComponent<EventTrigger>();
+            fire.transform.localPosition = new Vector3(760f, -90f, 0f); // right, above the look joystick
+            foreach (EventTriggerType type in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp })
+            {
+                var entry = new EventTrigger.Entry { eventID = type };
+                entry.callback.AddPersistentListener(listener, "PlayerWeaponFireAuto", type == EventTriggerType.PointerDown);
+                fire.triggers.Add(entry);
+            }
+
+            Transform drones = B.Button("btnDroneMode", hud.transform).transform;
+            DroneModeControl mode = drones.gameObject.AddComponent<DroneModeControl>();
+            mode.flashImage = B.Ui("FlashImage", drones, typeof(Image), typeof(CanvasGroup)).GetComponent<Image>();
+            mode.defenciveImage = B.Ui("DefenciveImage", drones).AddComponent<Image>();
+            mode.offenciveImage = B.Ui("OffenciveImage", drones).AddComponent<Image>();
         }
 
         static GameObject HealthSliderTagged(string name, Transform parent)

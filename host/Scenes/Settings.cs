@@ -84,6 +84,11 @@ namespace Host.Scenes
             sm.twinStickControlsMove = Joystick("TwinStickControlsMove", hud, canvas, "Horizontal", "Vertical");
             sm.twinStickControlsLook = Joystick("TwinStickControlsLook", hud, canvas, "HorizontalLook", "VerticalLook");
             sm.thirdPersonControls = B.Ui("ThirdPersonControls", hud, typeof(Image), typeof(MyTouchPad));
+            // Where they sit on the screen (pixels from its centre): the move joystick bottom left,
+            // looking on the right.
+            sm.twinStickControlsMove.transform.localPosition = new Vector3(-760f, -340f, 0f);
+            sm.twinStickControlsLook.transform.localPosition = new Vector3(760f, -340f, 0f);
+            sm.thirdPersonControls.transform.localPosition = new Vector3(480f, 0f, 0f);
 
             Transform login = B.Ui("AdaptivePanel", r.Find("GameLoginUI")).transform;
             Key("LoginTitleText", login);
@@ -101,6 +106,9 @@ namespace Host.Scenes
             j.staticJoystickPositionTr = (RectTransform)B.Ui("StaticPosition", go.transform).transform;
             j.joystickBorderTransform = (RectTransform)B.Ui("Border", go.transform, typeof(Image)).transform;
             j.joystickImageTransform = (RectTransform)B.Ui("Knob", go.transform, typeof(Image)).transform;
+            // The knob travels (200 - 80) / 2 = 60 pixels from the centre at full deflection.
+            j.joystickBorderTransform.sizeDelta = new Vector2(200f, 200f);
+            j.joystickImageTransform.sizeDelta = new Vector2(80f, 80f);
             return go;
         }
 

@@ -31,7 +31,7 @@ namespace Game.Tests
             GameObject player = Commands.At("Player_0");
             Assert.Equal(Commands.At("PlayerSpawnPosPVE").transform.position, player.transform.position);
             Assert.Equal(new[] { 1, 30, 20 }, player.GetComponents<WeaponSlot>().Select(s => s.weaponNum));
-            Assert.Equal(new[] { 1, 20, 30 }, player.GetComponentsInChildren<Shooter>(true).Select(s => s.weaponId).OrderBy(i => i));
+            Assert.Equal(new[] { 1, 20, 30 }, player.GetComponentsInChildren<Shooter>(true).Where(s => !s.specialWeapon).Select(s => s.weaponId).OrderBy(i => i));
             // The survival director spawns wave 1's two enemies once the notice has shown.
             Assert.IsType<DirectorSurvive>(ObjectFinder.GetDirector());
             Assert.Equal(2, Commands.All().Count(t => t.name == "Enemy(Clone)"));
