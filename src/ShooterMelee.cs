@@ -17,6 +17,5 @@ public class ShooterMelee : ShooterBullet {
     /// </summary>
     void Start() {       
         shootByRPC = false;
-        sendRpc = false;
 	}
 }

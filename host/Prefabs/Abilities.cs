@@ -232,6 +232,9 @@ namespace Host
                 wave.bulletType = global::Bullet.BulletType.Explosive;
                 Special(m.transform, "ShockWave", wave.gameObject, 60, wave.maxDamage);
             }
+            // The swing reaches the other peers by the ability's RPC: its shooters send no shot RPC (made
+            // after the player's shooters were numbered, each would go out as shooter 0).
+            foreach (ShooterBullet s in m.GetComponentsInChildren<ShooterBullet>(true)) s.sendRpc = false;
             return m;
         }
 
