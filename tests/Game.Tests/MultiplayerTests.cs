@@ -24,11 +24,12 @@ namespace Game.Tests
         }
 
         // The test hosts a match of the mode's button on level 1 and waits in the lobby, as "Ann".
-        static NetWorker HostMatch(string modeButton)
+        static NetWorker HostMatch(string modeButton, params (string key, int value)[] prefs)
         {
             Host.Game.Port = Run.FreePort();
             Run.Start();
             ScreensTests.SeenTutorials();
+            foreach (var (key, value) in prefs) PlayerPrefs.SetInt(key, value);
             Run.Do("screen MenuMultiplayerUI");
             Run.Do("set " + Multiplayer + "PlayerNameField Ann");
             Run.Do("tap " + Multiplayer + modeButton);
@@ -50,12 +51,13 @@ namespace Game.Tests
         // Whether the peer's `show`, asked again each second, comes to hold the line.
         static bool Shows(Peer peer, string line)
         {
-            int from = 0;
+            int from = peer.Output.Length;
+            peer.Do("show");
             var clock = Stopwatch.StartNew();
             return Run.Until(() =>
             {
                 if (peer.Output.Substring(from).Contains(line)) return true;
-                if (from == 0 || clock.ElapsedMilliseconds > 1000)
+                if (clock.ElapsedMilliseconds > 1000)
                 {
                     from = peer.Output.Length;
                     peer.Do("show");
@@ -69,7 +71,7 @@ namespace Game.Tests
         static void StartMatch(NetWorker server, Peer peer)
         {
             Assert.True(Shows(peer, Lobby + "PlayerCountPanel/PlayerCountText: : 2"), peer.Output);
-            Run.Do("tap " + Lobby + "StartGamePanel/btnStartGame");
+            Assert.Equal("", Run.Do("tap " + Lobby + "StartGamePanel/btnStartGame"));
             Assert.True(Shows(peer, "scene: game_level1"), peer.Output);
             Run.Do("tap " + Respawn);
             peer.Do("tap " + Respawn);
@@ -143,39 +145,72 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // The host's player, in twin-stick mode, walks up to the joiner's player with the move joystick
+        // when it is beyond the rifle's reach, then holds the fire button and turns its gun to it with
+        // the look joystick, again each half second, until that player is gone.
+        static void ShootTheJoiner()
+        {
+            const string Hud = "GameManager/GameMainUI/";
+            Transform me = PlayerOf(0).transform, target = PlayerOf(1).transform;
+            Func<Vector3> toward = () => (target.position - me.position).normalized * 30f;
+            Action<string> stick = control =>
+            {
+                Run.Do("press " + Hud + control);
+                Run.Do("drag " + Hud + control + " " + (int)toward().x + " " + (int)toward().z);
+            };
+            if (Vector3.Distance(me.position, target.position) > 20f)
+            {
+                stick("TwinStickControlsMove");
+                Assert.True(Run.Until(() => Vector3.Distance(me.position, target.position) < 15f, 15));
+                Run.Do("release " + Hud + "TwinStickControlsMove");
+            }
+            Run.Do("press " + Hud + "btnFire");
+            for (var clock = Stopwatch.StartNew(); target != null; Run.Until(() => target == null, 0.5f))
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 20, "the joiner's player still stands");
+                stick("TwinStickControlsLook");
+                Run.Do("release " + Hud + "TwinStickControlsLook");
+            }
+            Run.Do("release " + Hud + "btnFire");
+        }
+
         [Fact]
         public void KillsCountOnTheHostAndTheFragLimitEndsTheDeathmatchForBothWithTheWinner()
         {
-            NetWorker server = HostMatch("btnDeathmatch");
+            NetWorker server = HostMatch("btnDeathmatch", ("enableThirdPerson", 0));
             using (Peer peer = Join())
             {
                 StartMatch(server, peer);
-                Assert.True(Run.Until(() => PlayerOf(0) != null && ScoreCounter.GetMyName(1) == "Bob"));
+                // The host's player steps off the spawn point the joiner's may share.
+                Assert.True(Run.Until(() => PlayerOf(0) != null));
+                Run.Do("press GameManager/GameMainUI/TwinStickControlsMove");
+                Run.Do("drag GameManager/GameMainUI/TwinStickControlsMove 0 60");
+                Run.Do("wait 1");
+                Run.Do("release GameManager/GameMainUI/TwinStickControlsMove");
                 for (int kill = 1; kill <= 5; kill++)
                 {
-                    // Bob's shot, as a bullet deals it to the host's player.
-                    PlayerOf(0).GetComponent<CharacterStats>().TakeDamage(10000f, Vector3.zero, Bullet.BulletType.Ballistic, 1);
-                    Run.Do("wait 1.5");
+                    Assert.True(Run.Until(() => PlayerOf(1) != null), peer.Output);
+                    ShootTheJoiner();
                     if (kill == 1)
                     {
                         Transform feed = Host.Commands.At("GameManager/KillFeed").transform;
-                        Assert.Equal("Bob", feed.GetChild(0).Find("KillerText").GetComponent<Text>().text);
-                        Assert.Equal("Ann", feed.GetChild(0).Find("KilledText").GetComponent<Text>().text);
+                        Assert.Equal("Ann", feed.GetChild(0).Find("KillerText").GetComponent<Text>().text);
+                        Assert.Equal("Bob", feed.GetChild(0).Find("KilledText").GetComponent<Text>().text);
+                        // The deathmatch respawn waits out its cooldown.
+                        Assert.True(Shows(peer, "screens: GameRespawnUI"), peer.Output);
+                        int from = peer.Output.Length;
+                        peer.Do("tap " + Respawn);
+                        Assert.True(Run.Until(() => peer.Output.Substring(from).Contains(Respawn + ": not interactable")), peer.Output);
                     }
                     if (kill == 5) break;
-                    // The deathmatch respawn waits out its cooldown.
-                    Assert.Equal(new[] { "GameRespawnUI" }, Run.Screens());
-                    Button respawn = Host.Commands.At(Respawn).GetComponent<Button>();
-                    Assert.False(respawn.interactable);
-                    Assert.True(Run.Until(() => respawn.interactable, 5));
-                    Run.Do("tap " + Respawn);
-                    Assert.True(Run.Until(() => PlayerOf(0) != null));
+                    peer.Do("wait 3");
+                    peer.Do("tap " + Respawn);
                 }
-                Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
-                Assert.True(Host.Commands.At("GameManager/GameOverUI/AdaptivePanel/LoseText").activeSelf);
-                Assert.False(Host.Commands.At("GameManager/GameOverUI/AdaptivePanel/WinText").activeSelf);
-                Assert.True(Shows(peer, "GameManager/GameOverUI/AdaptivePanel/WinText: Victory"), peer.Output);
-                Assert.DoesNotContain("LoseText", peer.Output);
+                Assert.True(Run.Until(() => Run.Screens().SequenceEqual(new[] { "GameOverUI" })));
+                Assert.True(Host.Commands.At("GameManager/GameOverUI/AdaptivePanel/WinText").activeSelf);
+                Assert.False(Host.Commands.At("GameManager/GameOverUI/AdaptivePanel/LoseText").activeSelf);
+                Assert.True(Shows(peer, "GameManager/GameOverUI/AdaptivePanel/LoseText: Defeat"), peer.Output);
+                Assert.DoesNotContain("WinText", peer.Output);
             }
             Assert.Empty(Run.Errors());
         }
