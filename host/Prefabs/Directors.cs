@@ -25,7 +25,7 @@ namespace Host
                 d.enemyBasePrefab = enemyBase;
             });
             RegisterDirector<DirectorTraining>("DirectorTraining", d => d.targetPrefab = enemy);
-            RegisterDirector<DirectorPVP>("DirectorPVP", d => { });
+            RegisterDirector<DirectorPVP>("DirectorPVP", d => d.BonusDispencerPrefab = RegisterBonusDispenser());
             RegisterDirector<DirectorDemo>("DirectorDemo", d => { });
         }
 
