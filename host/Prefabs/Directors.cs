@@ -11,12 +11,15 @@ namespace Host
         {
             // Each wave marks its spawn points with this effect and clears the marks by their tag.
             GameObject spawnEffect = Engine.RegisterPrefab("SpawnEffect", () => new GameObject("SpawnEffect") { tag = "Spawner" });
-            // Two a tier: from tier 2 on a wave spawns from two points, each with its own prefab.
-            GameObject[] tier = { enemy, enemy };
+            GameObject[][] tiers = EnemyTiers();
             RegisterDirector<DirectorSurvive>("DirectorPVE", d =>
             {
                 d.spawnEffect = spawnEffect;
-                d.actorPrefabsTier1 = d.actorPrefabsTier2 = d.actorPrefabsTier3 = d.actorPrefabsTier4 = d.actorPrefabsTier5 = tier;
+                d.actorPrefabsTier1 = tiers[0];
+                d.actorPrefabsTier2 = tiers[1];
+                d.actorPrefabsTier3 = tiers[2];
+                d.actorPrefabsTier4 = tiers[3];
+                d.actorPrefabsTier5 = tiers[4];
             });
             RegisterDirector<DirectorAssault>("DirectorAssault", d => { });
             RegisterDirector<DirectorTraining>("DirectorTraining", d => d.targetPrefab = enemy);

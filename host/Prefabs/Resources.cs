@@ -21,6 +21,7 @@ namespace Host
             // MaterialCollectionManager.instance: one material set per material id in the game's data.
             Engine.RegisterPrefab("MaterialCollectionManager", MaterialCollectionManager);
             RegisterPlayerModels();
+            RegisterEnemies();
             RegisterDirectors(RegisterEnemy());
         }
 

@@ -108,7 +108,9 @@ namespace Host.Scenes
         {
             Transform h = hud.transform;
             hud.gameAdditionalUI = B.Ui("AdditionalUI", h);
-            hud.HealthBarsCanvas = HealthSliderTagged("HealthBarsCanvas", h).AddComponent<Canvas>();
+            // The units' bars beside the HUD, not in it: the HUD hides its canvas when it goes (units
+            // fight on under the respawn screen, and a bar that shows a change runs a coroutine).
+            hud.HealthBarsCanvas = HealthSliderTagged("HealthBarsCanvas", h.parent).AddComponent<Canvas>();
             HealthSliderTagged("TextCanvasPanel", h);
             foreach (string name in new[] { "PlayerHealthSlider", "AllyBaseHealthSlider", "EnemyBaseHealthSlider" })
             {

@@ -34,7 +34,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 1, 20, 30 }, player.GetComponentsInChildren<Shooter>(true).Where(s => !s.specialWeapon).Select(s => s.weaponId).OrderBy(i => i));
             // The survival director spawns wave 1's two enemies once the notice has shown.
             Assert.IsType<DirectorSurvive>(ObjectFinder.GetDirector());
-            Assert.Equal(2, Commands.All().Count(t => t.name == "Enemy(Clone)"));
+            Assert.Equal(2, PlayTests.Enemies().Length);
             Assert.Empty(Run.Errors());
         }
 

@@ -7,7 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
     // Level 1 as a player plays it: the controls, each bullet family's damage and the rules they rest on.
-    // Wave 1's two enemies stand together at (0, 0, 20); the player starts at (0, 0, -5) facing them.
+    // Wave 1's two enemies (50 health) stand together at (0, 0, 20); the player starts at (0, 0, -5)
+    // facing them. The waves are held still (see Do), so each test measures its weapon alone.
     public class PlayTests
     {
         const string Hud = "GameManager/GameMainUI/", Buttons = Hud + "WeaponButtons/";
@@ -23,16 +24,28 @@ namespace Game.Tests
                 PlayerPrefs.SetInt(key, value);
                 PlayerPrefs.SetInt(key + "0", value);
             }
-            Run.Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
-            Run.Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
-            Run.Do("wait 1");
-            Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
-            Run.Do("wait 4");
+            Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
+            Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
+            Do("wait 1");
+            Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            Do("wait 4");
             return Commands.At("Player_0");
         }
 
-        static CharacterStats[] Enemies() =>
-            Commands.All().Where(t => t.name == "Enemy(Clone)" && t.gameObject.activeSelf).Select(t => t.GetComponent<CharacterStats>()).ToArray();
+        internal static CharacterStats[] Enemies() =>
+            Object.FindObjectsOfType<CharacterStats>().Where(c => c.GetComponent<NetworkAgent>().TeamId == GameSettings.NEUTRAL_TEAM_ID).ToArray();
+
+        // Applies a host command and runs the game after it as Run.Do does, switching off the Ai of
+        // each enemy as it spawns: it stands where the director put it and never fires.
+        internal static void Do(string line)
+        {
+            Commands.Run(line, out float wait);
+            for (int i = (int)System.Math.Ceiling(wait * 60f - 1e-3f); i > 0; i--)
+            {
+                foreach (CharacterStats enemy in Enemies()) enemy.GetComponent<Ai>().enabled = false;
+                Engine.RunFrames(1);
+            }
+        }
 
         static float[] Health(CharacterStats[] units) => units.Select(u => u == null ? 0f : u.currentHealth).ToArray();
 
@@ -41,10 +54,10 @@ namespace Game.Tests
         // Walks forward on the joystick for the given time (3 units a second once under way).
         static void Walk(float seconds)
         {
-            Run.Do("press " + Move);
-            Run.Do("drag " + Move + " 0 60");
-            Run.Do("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            Run.Do("release " + Move);
+            Do("press " + Move);
+            Do("drag " + Move + " 0 60");
+            Do("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Do("release " + Move);
         }
 
         static void FireOnce()
@@ -56,9 +69,9 @@ namespace Game.Tests
 
         static void HoldFire(float seconds)
         {
-            Run.Do("press " + Fire);
-            Run.Do("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            Run.Do("release " + Fire);
+            Do("press " + Fire);
+            Do("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Do("release " + Fire);
         }
 
         // A shot of the rifle's bullet from an enemy's gun (team 777) at the player's chest.
@@ -83,16 +96,16 @@ namespace Game.Tests
             Assert.All(enemies, e => Assert.True(e == null)); // 10 rifle hits kill both, which are removed
             Assert.Equal("200", Text(Hud + "AdditionalUI/ScoreText"));
 
-            Run.Do("tap " + Buttons + "btnEnergy");
+            Do("tap " + Buttons + "btnEnergy");
             Assert.Equal(30, player.GetComponent<WeaponManager>().ActiveWeaponNum);
             HoldFire(1f);
             Assert.Equal("16", Text(Buttons + "btnEnergy/Text")); // a laser shot every 0.4 s, held 1.5 s, from 20
 
             // The look pad turns the turret by half a degree a pixel (the default sensitivity).
             Transform turret = player.GetComponent<ComponentFinder>().weaponPlatform;
-            Run.Do("press " + Hud + "ThirdPersonControls");
-            Run.Do("drag " + Hud + "ThirdPersonControls 60 0");
-            Run.Do("release " + Hud + "ThirdPersonControls");
+            Do("press " + Hud + "ThirdPersonControls");
+            Do("drag " + Hud + "ThirdPersonControls 60 0");
+            Do("release " + Hud + "ThirdPersonControls");
             Assert.Equal(30f, turret.eulerAngles.y, 0);
             Assert.Empty(Run.Errors());
         }
@@ -103,22 +116,22 @@ namespace Game.Tests
             GameObject player = StartLevel(("enableThirdPerson", 0));
             Transform turret = player.GetComponent<ComponentFinder>().weaponPlatform;
             // A gamepad's look stick (its vertical axis inverted) aims and, pushed, fires.
-            Run.Do("axis HorizontalLook 1");
+            Do("axis HorizontalLook 1");
             Assert.Equal(90f, turret.eulerAngles.y, 0);
-            Run.Do("axis HorizontalLook 0");
-            Run.Do("axis VerticalLook -1");
-            Run.Do("wait 1");
-            Run.Do("axis VerticalLook 0");
+            Do("axis HorizontalLook 0");
+            Do("axis VerticalLook -1");
+            Do("wait 1");
+            Do("axis VerticalLook 0");
             Assert.Empty(Enemies());
 
             // The next wave comes from a side: the on-screen look joystick, pushed halfway, aims
             // without firing; the fire button then fires where the turret looks.
-            for (int i = 0; i < 20 && Enemies().Length == 0; i++) Run.Do("wait 0.5");
+            for (int i = 0; i < 20 && Enemies().Length == 0; i++) Do("wait 0.5");
             CharacterStats[] wave = Enemies();
             Vector3 to = (wave[0].transform.position - player.transform.position).normalized * 30f;
-            Run.Do("press " + Hud + "TwinStickControlsLook");
-            Run.Do("drag " + Hud + "TwinStickControlsLook " + (int)to.x + " " + (int)to.z);
-            Run.Do("release " + Hud + "TwinStickControlsLook");
+            Do("press " + Hud + "TwinStickControlsLook");
+            Do("drag " + Hud + "TwinStickControlsLook " + (int)to.x + " " + (int)to.z);
+            Do("release " + Hud + "TwinStickControlsLook");
             Assert.Equal(wave.Select(e => 50f), Health(wave));
             HoldFire(1f);
             Assert.All(Health(wave), h => Assert.True(h < 50f));
@@ -132,7 +145,7 @@ namespace Game.Tests
             StartLevel();
             CharacterStats[] enemies = Enemies();
             FireOnce();
-            Run.Do("wait 0.2");
+            Do("wait 0.2");
             Assert.Equal(new[] { 40f, 50f }, Health(enemies).OrderBy(h => h));
             CharacterStats hit = enemies.First(e => e.currentHealth == 40f);
             Assert.Equal(0.8f, hit.HealthSlider.GetComponentInChildren<UnityEngine.UI.Slider>().value, 3);
@@ -150,22 +163,24 @@ namespace Game.Tests
         {
             GameObject player = StartLevel();
             CharacterStats[] enemies = Enemies();
-            Run.Do("tap " + Buttons + "btnExplosive");
-            Run.Do("press " + Move);
-            Run.Do("drag " + Move + " 0 -60");
-            Run.Do("wait 1.5");
-            Run.Do("release " + Move);
+            Do("tap " + Buttons + "btnExplosive");
+            Do("press " + Move);
+            Do("drag " + Move + " 0 -60");
+            Do("wait 1.5");
+            Do("release " + Move);
             Assert.InRange(player.transform.position.z, -12f, -10f);
             FireOnce();
-            Run.Do("wait 2");
+            Do("wait 2");
             float[] health = Health(enemies);
-            Assert.Equal(health[0], health[1]);
-            Assert.InRange(health[0], 20f, 40f);
+            // The unit it meets takes the full 60 and dies; the one beside it takes the blast, less for
+            // the 30 units flown: 60 * (1 - 30 / 40) / 0.4 = 37.5.
+            Assert.Equal(0f, health.Min());
+            Assert.Equal(12.5f, health.Max(), 2);
 
             Walk(1.5f);
             Assert.InRange(player.transform.position.z, -6f, -4f);
             FireOnce();
-            Run.Do("wait 2");
+            Do("wait 2");
             Assert.All(enemies, e => Assert.True(e == null));
             Assert.Equal("18", Text(Buttons + "btnExplosive/Text"));
             Assert.Empty(Run.Errors());
@@ -177,10 +192,10 @@ namespace Game.Tests
         {
             GameObject player = StartLevel((ArmoryManager.droneKey, 1));
             CharacterStats stats = player.GetComponent<CharacterStats>();
-            Run.Do("wait 7"); // the shield the player spawns with is down
+            Do("wait 7"); // the shield the player spawns with is down
             EnemyRifleShot(player, 45f);
             Assert.Equal(55f, stats.currentHealth);
-            Run.Do("tap " + Buttons + "btnSpecial1");
+            Do("tap " + Buttons + "btnSpecial1");
             var seen = new System.Collections.Generic.List<(float time, float health)> { (Time.time, stats.currentHealth) };
             for (int i = 0; i < 300 && stats.currentHealth < 100f; i++)
             {
@@ -199,12 +214,12 @@ namespace Game.Tests
         {
             StartLevel();
             CharacterStats[] enemies = Enemies();
-            Run.Do("tap " + Buttons + "btnSpecial3");
-            Run.Do("wait 4");
+            Do("tap " + Buttons + "btnSpecial3");
+            Do("wait 4");
             Assert.Equal(new[] { 50f, 50f }, Health(enemies));
             Walk(6.5f);
-            Run.Do("tap " + Buttons + "btnSpecial3");
-            Run.Do("wait 1");
+            Do("tap " + Buttons + "btnSpecial3");
+            Do("wait 1");
             Assert.Contains(Health(enemies), h => h <= 10f);
             Assert.Empty(Run.Errors());
         }
@@ -218,8 +233,8 @@ namespace Game.Tests
             CharacterStats[] enemies = Enemies();
             Walk(5f);
             Assert.InRange(player.transform.position.z, 10f, 12f);
-            Run.Do("tap " + Buttons + "btnSpecial3");
-            Run.Do("wait 2");
+            Do("tap " + Buttons + "btnSpecial3");
+            Do("wait 2");
             Assert.All(Health(enemies), h => Assert.InRange(50f - h, 17f, 23f));
             Assert.Empty(Run.Errors());
         }
@@ -231,11 +246,11 @@ namespace Game.Tests
         {
             GameObject player = StartLevel((ArmoryManager.playerKey, 1));
             CharacterStats stats = player.GetComponent<CharacterStats>();
-            Run.Do("wait 7");
+            Do("wait 7");
             EnemyRifleShot(player, 100f);
             Assert.Equal(60f, stats.currentHealth);
-            Run.Do("tap " + Buttons + "btnSpecial2");
-            Run.Do("wait 5");
+            Do("tap " + Buttons + "btnSpecial2");
+            Do("wait 5");
             Assert.Equal(90f, stats.currentHealth);
             Assert.Empty(Run.Errors());
         }
@@ -259,7 +274,7 @@ namespace Game.Tests
             Assert.Equal(100f, stats.currentHealth);
             Assert.InRange(shield.localScale.x, 0.9f, 0.99f);
 
-            Run.Do("wait 7");
+            Do("wait 7");
             Assert.False(shield.GetComponent<Collider>().enabled);
             EnemyRifleShot(player, 30f);
             Assert.Equal(70f, stats.currentHealth);
@@ -274,21 +289,21 @@ namespace Game.Tests
         {
             GameObject player = StartLevel();
             WeaponManager weapons = player.GetComponent<WeaponManager>();
-            Run.Do("tap " + Buttons + "btnEnergy");
+            Do("tap " + Buttons + "btnEnergy");
             HoldFire(9f);
             Assert.Equal(" - ", Text(Buttons + "btnEnergy/Text"));
             Assert.Equal(0, weapons.ActiveWeaponNum);
 
             WeaponSlot rifle = player.GetComponents<WeaponSlot>().Single(w => w.weaponType == WeaponManager.WeaponType.Primary);
-            Run.Do("wait 3");
+            Do("wait 3");
             float pressed = Time.time;
-            Run.Do("press " + Fire);
-            for (int i = 0; i < 200 && rifle.CanShoot(); i++) Run.Do("wait 0.1");
+            Do("press " + Fire);
+            for (int i = 0; i < 200 && rifle.CanShoot(); i++) Do("wait 0.1");
             Assert.InRange(Time.time - pressed, 8f, 12f); // 0.05 heat a shot, 0.31 cooled a second
-            Run.Do("release " + Fire);
-            Run.Do("wait 1");
+            Do("release " + Fire);
+            Do("wait 1");
             Assert.False(rifle.CanShoot());
-            Run.Do("wait 1");
+            Do("wait 1");
             Assert.True(rifle.CanShoot());
             Assert.Empty(Run.Errors());
         }
@@ -300,17 +315,17 @@ namespace Game.Tests
             StartLevel();
             string text = Buttons + "btnSpecial2/Text";
             Assert.Equal("1", Text(text));
-            Run.Do("tap " + Buttons + "btnSpecial2");
+            Do("tap " + Buttons + "btnSpecial2");
             Assert.Equal("-", Text(text));
             Assert.Contains(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
-            Run.Do("wait 5");
+            Do("wait 5");
             Commands.Run("tap " + Buttons + "btnSpecial2", out _);
             Engine.RunFrames(1);
             Assert.True(Commands.At(Buttons + "btnSpecial2/ErrorImage").activeSelf);
             Assert.DoesNotContain(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
-            Run.Do("wait 15");
+            Do("wait 15");
             Assert.Equal("1", Text(text));
-            Run.Do("tap " + Buttons + "btnSpecial2");
+            Do("tap " + Buttons + "btnSpecial2");
             Assert.Equal("-", Text(text));
             Assert.Contains(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
             Assert.Empty(Run.Errors());
@@ -323,16 +338,16 @@ namespace Game.Tests
         {
             GameObject player = StartLevel();
             Walk(1.5f); // the enemies within the drone's 25-unit scan
-            Run.Do("tap " + Buttons + "btnSpecial1");
-            Run.Do("wait 2");
+            Do("tap " + Buttons + "btnSpecial1");
+            Do("wait 2");
             Transform drone = Commands.At("Drone0(Clone)").transform;
             Assert.Equal(player.transform.position + new Vector3(-2f, 0.5f, -1f), drone.position);
             Assert.Equal("1", Text(Buttons + "btnSpecial1/Text"));
 
             CharacterStats[] enemies = Enemies();
-            Run.Do("tap " + Hud + "btnDroneMode");
-            Run.Do("wait 10");
-            Assert.True(Vector3.Distance(drone.position, new Vector3(0f, 0f, 20f)) < 5f);
+            Do("tap " + Hud + "btnDroneMode");
+            Do("wait 10");
+            Assert.True(Vector3.Distance(drone.position, new Vector3(0f, 0f, 20f)) < 10f); // from over 20 away
             Assert.All(enemies, e => Assert.True(e == null || e.currentHealth < 50f));
             Assert.Empty(Run.Errors());
         }

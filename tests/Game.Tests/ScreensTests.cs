@@ -76,7 +76,7 @@ namespace Game.Tests
         public void OrbitalSupportTakesACrystalAndWithoutOneTheRewardedVideoEarnsIt()
         {
             Play(1);
-            Run.Do("wait 60");
+            PlayTests.Do("wait 60"); // the wave held still, as the player waits for the orbital support
             Hit(30);
             Run.Do("tap GameManager/GameMainUI/AdditionalUI/btnOrbitalSupport");
             Assert.Equal(new[] { "GameOrbitalSupportUI" }, Run.Screens());
@@ -96,7 +96,7 @@ namespace Game.Tests
 
             // The cooldown starts again (75 s now); then an ammo pack refills the energy weapon.
             CrystalsManager.ChangeCrystalsCount(1);
-            Run.Do("wait 75");
+            PlayTests.Do("wait 75");
             WeaponSlot energy = Player().GetComponents<WeaponSlot>().First(s => s.weaponType == WeaponManager.WeaponType.Energy);
             float ammo = energy.ammo;
             Run.Do("tap GameManager/GameMainUI/AdditionalUI/btnOrbitalSupport");
