@@ -1,0 +1,154 @@
+using System.Globalization;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Level 1 (3 waves, a boss every 3rd) in the twin-stick mode, where the gamepad's look stick aims
+    // the turret the way it points and, pushed, fires: the survival director's waves, the enemies'
+    // Ai, their bonuses and the level's end.
+    public class WavesTests
+    {
+        const string Hud = "GameManager/GameMainUI/", Wave = "NotificationsManager/NotificationsRowsPanel/WavePanel(Clone)/Value";
+
+        static GameObject StartLevel()
+        {
+            Run.Start();
+            ScreensTests.SeenTutorials();
+            PlayerPrefs.SetInt("enableThirdPerson", 0);
+            Run.Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
+            Run.Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
+            Run.Do("wait 1");
+            Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            return Commands.At("Player_0");
+        }
+
+        static string Text(string path) => Commands.At(path).GetComponent<UnityEngine.UI.Text>().text;
+
+        static string Num(float v) => v.ToString(CultureInfo.InvariantCulture);
+
+        // Aims the look stick at the unit and holds it there (firing) until the unit is dead.
+        static void Shoot(GameObject player, CharacterStats unit)
+        {
+            Vector3 to = (unit.transform.position - player.transform.position).normalized;
+            PlayTests.Do("axis HorizontalLook " + Num(to.x));
+            PlayTests.Do("axis VerticalLook " + Num(-to.z));
+            for (int i = 0; i < 40 && unit != null; i++) PlayTests.Do("wait 0.25");
+            PlayTests.Do("axis HorizontalLook 0");
+            PlayTests.Do("axis VerticalLook 0");
+        }
+
+        // Waits until count units of the wave stand (held where they spawn).
+        static CharacterStats[] Arrivals(int count)
+        {
+            for (int i = 0; i < 40 && PlayTests.Enemies().Length < count; i++) PlayTests.Do("wait 0.5");
+            return PlayTests.Enemies();
+        }
+
+        // Shoots the wave's units down as they come, never more than two at once (the wave's limit).
+        static void ClearWave(GameObject player)
+        {
+            for (CharacterStats[] units = Arrivals(1); units.Length > 0; units = PlayTests.Enemies())
+            {
+                Assert.InRange(units.Length, 1, 2);
+                Shoot(player, units[0]);
+                PlayTests.Do("wait 1");
+            }
+        }
+
+        static string[] Tier(int tier) => Prefabs.EnemyTiers()[tier - 1].Select(p => p.name + "(Clone)").ToArray();
+
+        [Fact]
+        public void EachWaveBringsItsSceneStatsCountAndTierTheNextFollowsWhenItIsClearedAndTheLastCompletesTheMission()
+        {
+            GameObject player = StartLevel();
+            Assert.Contains(Wave + ": 1/3", Commands.Show());
+            // Wave 1: the start count (2) of tier-1 units, at one spawn point.
+            CharacterStats[] wave = Arrivals(2);
+            Assert.All(wave, u => Assert.Contains(u.name, Tier(1)));
+            Assert.Single(wave.Select(u => u.transform.position).Distinct());
+            ClearWave(player);
+            Assert.Equal("200", Text(Hud + "AdditionalUI/ScoreText")); // 100 a unit of power 1
+            // Wave 2 follows: power 2 * (1.2 + 2 / 20) rounded gives 3 units of tier 1, two at a time.
+            Arrivals(1);
+            Assert.Contains(Wave + ": 2/3", Commands.Show());
+            Assert.All(PlayTests.Enemies(), u => Assert.Contains(u.name, Tier(1)));
+            ClearWave(player);
+            Assert.Equal("500", Text(Hud + "AdditionalUI/ScoreText"));
+            // Wave 3, the boss wave: one boss of power 15 (the wave's power), tier 5.
+            wave = Arrivals(1);
+            Assert.Contains("WaveBossPanel(Clone)/Value: 3/3", Commands.Show());
+            Assert.Equal(Tier(5), wave.Select(u => u.name));
+            Assert.True(wave[0].isBoss);
+            ClearWave(player);
+            Assert.Equal("2000", Text(Hud + "AdditionalUI/ScoreText"));
+            Assert.Equal("1300/5000", Text("GameManager/ExpPanel/XpText")); // 100 a unit, the boss 800
+
+            // Wave 4 is past the last: the mission is complete, the next level unlocked with its bonus.
+            PlayTests.Do("wait 1");
+            Assert.Equal(new[] { "GameMissionCompleteUI" }, Run.Screens());
+            Assert.Equal("3", Text("GameManager/GameMissionCompleteUI/AdaptivePanel/UnlockBonusText"));
+            Assert.Equal(3, CrystalsManager.GetCrystalsCount());
+            Assert.Equal(1, PlayerPrefs.GetInt("game_level2"));
+            Assert.Equal("game_level2", PlayerPrefs.GetString("lastUnlockedLevel"));
+            // Leaving saves the stars: past the last wave, one (saved as rating + 1).
+            Run.Do("tap GameManager/GameMissionCompleteUI/AdaptivePanel/btnExit");
+            Run.Do("wait 1");
+            Assert.Equal("menu", SceneManager.GetActiveScene().name);
+            Assert.Equal(2, PlayerPrefs.GetInt("game_level1"));
+            Assert.Empty(Run.Errors());
+        }
+
+        // The wave's gunners (not held) come at the player, stop within their range and shoot it down;
+        // the first death leaves one respawn, the second loses the game.
+        [Fact]
+        public void TheEnemiesComeAtThePlayerAndShootItDownAndTheLastRespawnSpentLosesTheGame()
+        {
+            GameObject player = StartLevel();
+            CharacterStats stats = player.GetComponent<CharacterStats>();
+            for (int i = 0; i < 40 && PlayTests.Enemies().Length < 2; i++) Run.Do("wait 0.5");
+            CharacterStats gunner = PlayTests.Enemies()[0];
+            Assert.True(Vector3.Distance(gunner.transform.position, player.transform.position) > 20f);
+            for (int i = 0; i < 60 && stats.currentHealth == stats.maxHealth; i++) Run.Do("wait 0.5");
+            Assert.InRange(Vector3.Distance(gunner.transform.position, player.transform.position), 4f, 10f);
+            Assert.True(stats.currentHealth < stats.maxHealth);
+            for (int i = 0; i < 60 && player != null; i++) Run.Do("wait 0.5");
+            Assert.Equal(new[] { "GameRespawnUIPVE" }, Run.Screens());
+            Assert.Equal("1", Text("GameManager/GameRespawnUIPVE/AdaptivePanel/RespawnsLeftCount"));
+
+            Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            player = Commands.At("Player_0");
+            for (int i = 0; i < 60 && player != null; i++) Run.Do("wait 0.5");
+            Run.Do("wait 1");
+            Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
+            Assert.True(Commands.At("GameManager/GameOverUI/AdaptivePanel/LoseText").activeSelf);
+            Assert.Equal(1, PlayerPrefs.GetInt("game_level1")); // no stars within the level's waves
+            Assert.Empty(Run.Errors());
+        }
+
+        // Wave 1 shot down where it stands leaves a bonus (a rocket pack, as the random draw falls);
+        // the player walks up to it, it flies in and fills the rocket slot by 20.
+        [Fact]
+        public void ADeathDropsABonusThatFliesToThePlayerNearItAndGrantsIt()
+        {
+            GameObject player = StartLevel();
+            foreach (CharacterStats unit in Arrivals(2)) Shoot(player, unit);
+            Bonus bonus = Object.FindObjectOfType<Bonus>();
+            Assert.Equal(Bonus.Bonus_type.ammo_rocket, bonus.bonus_type);
+            Assert.InRange(Vector3.Distance(bonus.transform.position, new Vector3(0f, 1f, 20f)), 0f, 4f); // thrown aside
+            Assert.Equal("20", Text(Hud + "WeaponButtons/btnExplosive/Text"));
+            Vector3 to = (bonus.transform.position - player.transform.position).normalized * 60f;
+            PlayTests.Do("press " + Hud + "TwinStickControlsMove");
+            PlayTests.Do("drag " + Hud + "TwinStickControlsMove " + (int)to.x + " " + (int)to.z);
+            for (int i = 0; i < 40 && bonus != null; i++) PlayTests.Do("wait 0.25");
+            PlayTests.Do("release " + Hud + "TwinStickControlsMove");
+            Assert.True(bonus == null);
+            Assert.True(Vector3.Distance(player.transform.position, new Vector3(-2.5f, 0f, 18f)) > 2f); // drawn in from afar
+            Assert.Equal("40", Text(Hud + "WeaponButtons/btnExplosive/Text"));
+            Assert.Empty(Run.Errors());
+        }
+    }
+}
