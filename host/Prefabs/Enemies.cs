@@ -28,7 +28,8 @@ namespace Host
             GameObject slowBullet = weapons.transform.Find("DroneGun").GetComponent<ShooterBullet>().bulletPrefab;
             List<BonusPrefab> drops = Bonuses();
             // Gunners stop at range and shoot, and turn the beams kit on what comes near.
-            GameObject gunner = Network("Gunner", () => Gunner(Enemy("Gunner", 1, 50f, 3f, drops, weapons, GunKit, BeamsKit, 15f, 10f), slowBullet));
+            GameObject gunner = Network("Gunner", () => EnemyGun(Enemy("Gunner", 1, 50f, 3f, drops, weapons, GunKit, BeamsKit, 15f, 10f), slowBullet));
+            // Closes in and strikes with its claw.
             GameObject brawler = Network("Brawler", () =>
             {
                 Ai ai = Enemy("Brawler", 1, 50f, 4f, drops, null, ClawKit, ClawKit, 2.5f, 1.5f);
@@ -59,7 +60,7 @@ namespace Host
             {
                 Ai ai = Enemy("EnemyDrone", 2, 40f, 5f, drops, weapons, GunKit, BeamsKit, 12f, 6f);
                 ai.alwaysMove = true;
-                return Gunner(ai, slowBullet);
+                return EnemyGun(ai, slowBullet);
             });
             // Heals the most hurt of its team near it.
             GameObject medic = Network("Medic", () =>
@@ -78,7 +79,7 @@ namespace Host
                 hack.hackTime = 8f;
                 hack.totalLifeTime = 1f;
                 Gun(ai.GetComponent<ComponentFinder>().weaponPlatform, "Hacker", HackKit, hack.gameObject, 12, null);
-                return Gunner(ai, slowBullet);
+                return EnemyGun(ai, slowBullet);
             });
             // Launches drones from afar, from its hatch on the ground; shoots up close.
             GameObject carrier = Network("Carrier", () =>
@@ -86,7 +87,7 @@ namespace Host
                 Ai ai = Enemy("Carrier", 4, 200f, 2f, drops, null, LauncherKit, GunKit, 20f, 15f);
                 ShooterDrone launcher = Shooter<ShooterDrone>(ai.GetComponent<ComponentFinder>().weaponPlatform, "DroneLauncher", LauncherKit, drone, 6, null);
                 launcher.transform.Find("BarrelEnd").localPosition = new Vector3(0f, -1f, 1.5f);
-                return Gunner(ai, slowBullet);
+                return EnemyGun(ai, slowBullet);
             });
             // The boss waves' unit: the gun drone's kits, and bonuses on its death for sure.
             GameObject boss = Network("Boss", () =>
@@ -108,8 +109,8 @@ namespace Host
             };
         }
 
-        // The enemies' own gun: the gun drone's slow bullets, fewer and weaker.
-        static GameObject Gunner(Ai ai, GameObject slowBullet)
+        // The enemies' own gun (GunKit): the gun drone's slow bullets, fewer and weaker.
+        static GameObject EnemyGun(Ai ai, GameObject slowBullet)
         {
             ShooterBullet gun = Gun(ai.GetComponent<ComponentFinder>().weaponPlatform, "EnemyGun", GunKit, slowBullet, 90, null);
             gun.damage = 4f;
@@ -122,8 +123,8 @@ namespace Host
             int primary, int energy, float shoot, float stop)
         {
             GameObject go = Unit(name, health, speed);
-            // The body is centred on the pivot, which the nav mesh agent holds 1 above the ground (a
-            // unit BonusSpawner lifts by 1 as it spawns there); the eyes are within the body.
+            // Its pivot is the body's centre, which the nav mesh agent holds 1 above the ground (where
+            // BonusSpawner lifts a unit spawned on it); its eyes are within the body.
             go.GetComponent<CapsuleCollider>().center = Vector3.zero;
             go.GetComponent<NavMeshAgent>().baseOffset = 1f;
             go.GetComponent<ComponentFinder>().eyePoint.localPosition = new Vector3(0f, 0.5f, 0f);

@@ -108,8 +108,9 @@ namespace Host.Scenes
         {
             Transform h = hud.transform;
             hud.gameAdditionalUI = B.Ui("AdditionalUI", h);
-            // The units' bars beside the HUD, not in it: the HUD hides its canvas when it goes (units
-            // fight on under the respawn screen, and a bar that shows a change runs a coroutine).
+            // The units' bars beside the HUD, not in it (the HUD only switches their canvas off when
+            // it goes): units fight on under the respawn screen, and a bar shows each change by a
+            // coroutine, which an object hidden with the HUD could not start.
             hud.HealthBarsCanvas = HealthSliderTagged("HealthBarsCanvas", h.parent).AddComponent<Canvas>();
             HealthSliderTagged("TextCanvasPanel", h);
             foreach (string name in new[] { "PlayerHealthSlider", "AllyBaseHealthSlider", "EnemyBaseHealthSlider" })

@@ -9,7 +9,8 @@ namespace Game.Tests
 {
     // Level 1 (3 waves, a boss every 3rd) in the twin-stick mode, where the gamepad's look stick aims
     // the turret the way it points and, pushed, fires: the survival director's waves, the enemies'
-    // Ai, their bonuses and the level's end.
+    // Ai, their bonuses and the level's end. Where the player shoots, the waves are held still
+    // (PlayTests.Do); where the enemies fight, they are not.
     public class WavesTests
     {
         const string Hud = "GameManager/GameMainUI/", Wave = "NotificationsManager/NotificationsRowsPanel/WavePanel(Clone)/Value";
