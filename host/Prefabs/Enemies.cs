@@ -15,10 +15,14 @@ namespace Host
         // The weapon ids of the enemies' own shooters, beside the AI kits of the weapons prefab.
         public const int ClawKit = 45, HackKit = 46, LauncherKit = 47, GunKit = 48;
         static GameObject[][] enemyTiers;
+        static List<BonusPrefab> bonusDrops;
 
         // DirectorSurvive's actorPrefabsTier1..5 (index 0 is tier 1, index 4 the boss waves' tier 5).
         // A wave takes the first one or two of its tier, shuffled, each at its own spawn point.
         public static GameObject[][] EnemyTiers() => enemyTiers;
+
+        // The bonus pickups with their weights, as a BonusSpawner's bonusPrefabs list holds them.
+        public static List<BonusPrefab> BonusDrops() => bonusDrops;
 
         static GameObject RegisterEnemy() => Network("Enemy", () => Unit("Enemy", 50f, 3f));
 
@@ -26,7 +30,7 @@ namespace Host
         {
             GameObject weapons = Engine.Prefab("PlayerWeapons");
             GameObject slowBullet = weapons.transform.Find("DroneGun").GetComponent<ShooterBullet>().bulletPrefab;
-            List<BonusPrefab> drops = Bonuses();
+            List<BonusPrefab> drops = bonusDrops = Bonuses();
             // Gunners stop at range and shoot, and turn the beams kit on what comes near.
             GameObject gunner = Network("Gunner", () => EnemyGun(Enemy("Gunner", 1, 50f, 3f, drops, weapons, GunKit, BeamsKit, 15f, 10f), slowBullet));
             // Closes in and strikes with its claw.

@@ -22,6 +22,7 @@ namespace Host
             Engine.RegisterPrefab("MaterialCollectionManager", MaterialCollectionManager);
             RegisterPlayerModels();
             RegisterEnemies();
+            RegisterMultiplayer();
             RegisterDirectors(RegisterEnemy());
         }
 
