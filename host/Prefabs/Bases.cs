@@ -1,14 +1,14 @@
 // The assault bases DirectorAssault places at "BaseSpawnPos1" (the ally's) and "BaseSpawnPos2" (the
 // enemy's): a standing unit (power 0: it is not counted in the army it sends) with a BaseSpawner that
-// sends tiered units out of its two gates, regenerates, and whose health shows on the HUD's base
-// slider (CharacterStats takes a unit with a BaseSpawner for a base).
+// sends the tiered Ai units of Enemies.cs out of its two gates and regenerates, and whose health
+// shows on the HUD's base slider (CharacterStats takes a unit with a BaseSpawner for a base).
 using UnityEngine;
 
 namespace Host
 {
     public static partial class Prefabs
     {
-        static GameObject RegisterBase(string name, GameObject[] tier) => Network(name, () =>
+        static GameObject RegisterBase(string name, GameObject[][] tiers) => Network(name, () =>
         {
             GameObject go = Unit(name, 1000f, 0f);
             go.GetComponent<CapsuleCollider>().radius = 1f; // twice a unit's: a unit stopping by it stays outside
@@ -16,7 +16,11 @@ namespace Host
             BaseSpawner spawner = go.AddComponent<BaseSpawner>();
             spawner.regenerate = true;
             spawner.respawnPositions = new[] { Gate(go.transform, -4f), Gate(go.transform, 4f) };
-            spawner.actorPrefabsTier1 = spawner.actorPrefabsTier2 = spawner.actorPrefabsTier3 = spawner.actorPrefabsTier4 = spawner.actorPrefabsTier5 = tier;
+            spawner.actorPrefabsTier1 = tiers[0];
+            spawner.actorPrefabsTier2 = tiers[1];
+            spawner.actorPrefabsTier3 = tiers[2];
+            spawner.actorPrefabsTier4 = tiers[3];
+            spawner.actorPrefabsTier5 = tiers[4];
             return go;
         });
 

@@ -30,11 +30,14 @@ namespace Host
             });
         }
 
-        // Its drops are the BonusSpawner's bonus prefabs, none yet.
+        // Shot down, it drops one of the bonus pickups (Enemies.cs).
         static GameObject RegisterBonusDispenser() => Network("BonusDispenser", () =>
         {
             GameObject go = Unit("BonusDispenser", 100f, 0f);
-            go.AddComponent<BonusSpawner>();
+            BonusSpawner drops = go.AddComponent<BonusSpawner>();
+            drops.bonusPrefabs = BonusDrops();
+            drops.overallDropChance = 100f;
+            drops.bonusDropCount = 1;
             return go;
         });
     }
