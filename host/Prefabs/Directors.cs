@@ -24,7 +24,12 @@ namespace Host
             RegisterDirector<DirectorAssault>("DirectorAssault", d => { });
             RegisterDirector<DirectorTraining>("DirectorTraining", d => d.targetPrefab = enemy);
             RegisterDirector<DirectorPVP>("DirectorPVP", d => d.BonusDispencerPrefab = RegisterBonusDispenser());
-            RegisterDirector<DirectorDemo>("DirectorDemo", d => { });
+            // The menu's battle: tier 1 gunners for the autopilot player, each with a flash.
+            RegisterDirector<DirectorDemo>("DirectorDemo", d =>
+            {
+                d.EnemyPrefab = tiers[0][0];
+                d.flashPrefab = hitEffect;
+            });
         }
 
         public static GameObject DirectorPrefab(string name) => Engine.Prefab("Directors/" + name);

@@ -54,6 +54,15 @@ namespace Host
             }
             Abilities(go, id);
             go.AddComponent<PlayerController>();
+            // The menu's autopilot (PlayerSpawner enables it in the demo): fights with the armory's
+            // primary weapon from afar and its energy weapon up close.
+            Ai ai = go.AddComponent<Ai>();
+            ai.enabled = false;
+            ai.autoWeaponChange = true;
+            ai.scanRadius = 40f;
+            ai.shootRadius = 15f;
+            ai.stopRadius = 10f;
+            ai.rotationSpeed = 60f;
             return go;
         }
     }

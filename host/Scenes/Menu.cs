@@ -47,19 +47,38 @@ namespace Host.Scenes
             // The notices: data saved to the cloud, a failed Google Play sign-in, a new level.
             Notifications.Build(null);
 
-            // The menu's demo battle (its directors) is not built yet, so its spawner stays disabled;
-            // the camera's CameraFollow needs it to exist, and the armory's set switch and model
-            // change respawn the menu's player with it (PlayerSpawn) at PlayerSpawnPosPVE.
+            // The battle behind the screens: the spawner takes the "demo" mode in the menu, spawns
+            // DirectorDemo and the autopilot player (respawned by the armory's set switch and model
+            // change) at PlayerSpawnPosPVE, and the director's enemies come from the Respawn points.
+            // Away from the armory's preview at the origin.
             PlayerSpawner spawner = B.Go("PlayerSpawner", null).AddComponent<PlayerSpawner>();
-            spawner.enabled = false;
+            spawner.directorPVE = Prefabs.DirectorPrefab("DirectorPVE");
+            spawner.directorAssault = Prefabs.DirectorPrefab("DirectorAssault");
+            spawner.directorTraining = Prefabs.DirectorPrefab("DirectorTraining");
+            spawner.directorPVP = Prefabs.DirectorPrefab("DirectorPVP");
+            spawner.directorDemo = Prefabs.DirectorPrefab("DirectorDemo");
             spawner.models = Prefabs.PlayerModels();
-            B.Go("PlayerSpawnPosPVE", null);
+            spawner.scoreCounter = Prefabs.ScoreCounter();
+            GameObject ground = B.Go("Ground", null, typeof(BoxCollider));
+            ground.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+            ground.transform.position = new Vector3(0f, -0.5f, 40f);
+            B.Go("PlayerSpawnPosPVE", null).transform.position = new Vector3(0f, 0f, 30f);
+            foreach (Vector3 p in new[] { new Vector3(-15f, 0f, 50f), new Vector3(15f, 0f, 50f), new Vector3(0f, 0f, 55f) })
+            {
+                GameObject point = B.Go("Respawn", null);
+                point.tag = "Respawn";
+                point.transform.position = p;
+            }
             GameObject armoryPos = B.Go("ArmoryCameraPosition", null);
             armoryPos.transform.position = new Vector3(0f, 2f, -6f);
             GameObject cam = B.Go("Main Camera", null, typeof(Camera));
             cam.tag = "MainCamera";
             B.Go("AudioListener", cam.transform, typeof(AudioListener));
-            cam.AddComponent<CameraMenu>().armoryCameraPosition = armoryPos.transform;
+            CameraMenu camMenu = cam.AddComponent<CameraMenu>();
+            camMenu.armoryCameraPosition = armoryPos.transform;
+            // Top-down (third person off): above and behind the player, looking down at it.
+            camMenu.menuCamOffset = new Vector3(0f, 12f, -8f);
+            camMenu.menuCamRotationAngles = new Vector3(55f, 0f, 0f);
 
             B.Go("TimeManager", null).AddComponent<TimeManager>().timeServerUrl = Host.Game.TimeServerUrl;
             B.StartGame();
