@@ -136,10 +136,13 @@ namespace Game.Tests
         public void ADeathDropsABonusThatFliesToThePlayerNearItAndGrantsIt()
         {
             GameObject player = StartLevel();
-            foreach (CharacterStats unit in Arrivals(2)) Shoot(player, unit);
+            CharacterStats[] wave = Arrivals(2);
+            Vector3 stood = wave[0].transform.position; // the wave's spawn point, as the random draw falls
+            foreach (CharacterStats unit in wave) Shoot(player, unit);
             Bonus bonus = Object.FindObjectOfType<Bonus>();
+            Vector3 lay = bonus.transform.position;
             Assert.Equal(Bonus.Bonus_type.ammo_rocket, bonus.bonus_type);
-            Assert.InRange(Vector3.Distance(bonus.transform.position, new Vector3(0f, 1f, 20f)), 0f, 4f); // thrown aside
+            Assert.InRange(Vector3.Distance(lay, stood), 0f, 4f); // thrown aside
             Assert.Equal("20", Text(Hud + "WeaponButtons/btnExplosive/Text"));
             Vector3 to = (bonus.transform.position - player.transform.position).normalized * 60f;
             PlayTests.Do("press " + Hud + "TwinStickControlsMove");
@@ -147,7 +150,7 @@ namespace Game.Tests
             for (int i = 0; i < 40 && bonus != null; i++) PlayTests.Do("wait 0.25");
             PlayTests.Do("release " + Hud + "TwinStickControlsMove");
             Assert.True(bonus == null);
-            Assert.True(Vector3.Distance(player.transform.position, new Vector3(-2.5f, 0f, 18f)) > 2f); // drawn in from afar
+            Assert.True(Vector3.Distance(player.transform.position, lay) > 2f); // drawn in from afar
             Assert.Equal("40", Text(Hud + "WeaponButtons/btnExplosive/Text"));
             Assert.Empty(Run.Errors());
         }
