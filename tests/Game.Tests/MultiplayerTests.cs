@@ -203,7 +203,7 @@ namespace Game.Tests
                         Assert.True(Run.Until(() => peer.Output.Substring(from).Contains(Respawn + ": not interactable")), peer.Output);
                     }
                     if (kill == 5) break;
-                    peer.Do("wait 3");
+                    peer.Do("wait 5"); // past the 3 s cooldown, which starts up to a second after the death
                     peer.Do("tap " + Respawn);
                 }
                 Assert.True(Run.Until(() => Run.Screens().SequenceEqual(new[] { "GameOverUI" })));
