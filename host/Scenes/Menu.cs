@@ -44,8 +44,10 @@ namespace Host.Scenes
 
             adButton.onClick.AddPersistentListener(B.Go("AdManager", null, typeof(AdManager)).GetComponent<AdManager>(), "ShowVideoAds");
             Consent();
-            // The notices: data saved to the cloud, a failed Google Play sign-in, a new level.
-            Notifications.Build(null);
+            // The notices: data saved to the cloud, a failed Google Play sign-in, a new level, and the
+            // crystals the free offer gives (its button calls the manager's int overload, as the inspector does).
+            r.Find("ShopsUI/GetCrystalsUI/AdaptivePanel/Content/Animation/ShopElemFree").GetComponent<Button>().onClick
+                .AddPersistentListener(Notifications.Build(null), "ShowNotificationInstance", NotificationsManager.NotificationType.PlusCrystal);
 
             // The battle behind the screens: the spawner takes the "demo" mode in the menu, spawns
             // DirectorDemo and the autopilot player (respawned by the armory's set switch and model

@@ -37,6 +37,7 @@ namespace Game.Tests
             Assert.Equal("1", Rank());
 
             Run.Do("tap " + Crystals + "ShopElemFree");
+            Assert.Contains("NotificationsRowsPanel/PlusCrystalPanel(Clone)/CrystalsNoticeText: Crystals", Host.Commands.Show());
             Run.Do("tap " + Exp + "ExpBonusButton0");
             Assert.Equal(19, CrystalsManager.GetCrystalsCount());
             Assert.Equal("5", Rank());
