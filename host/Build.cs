@@ -41,6 +41,17 @@ namespace Host
             return s;
         }
 
+        // A text tagged TranslatableText: its name is its localisation key (shown until translated).
+        public static Text Key(string key, Transform parent) => Label(key, parent, key, "TranslatableText");
+
+        // A screen: Canvas + CanvasGroup as UIScreen requires, saved active (it hides itself a frame later).
+        public static T Screen<T>(string name, Transform parent, UIScreen.UIScreenType type) where T : UIScreen
+        {
+            T s = Ui(name, parent, typeof(Canvas), typeof(CanvasGroup)).AddComponent<T>();
+            s.screenType = type;
+            return s;
+        }
+
         // A button whose click calls target.method(argument), wired as the inspector does.
         public static Button Button(string name, Transform parent, UnityEngine.Object target = null, string method = null, object argument = null)
         {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using B = Host.Build;
+using static Host.Build;
 using AT = ArmoryManager.ItemType;
 
 namespace Host.Scenes

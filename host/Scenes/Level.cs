@@ -7,6 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using B = Host.Build;
+using static Host.Build;
 using ST = UIScreen.UIScreenType;
 
 namespace Host.Scenes
@@ -14,7 +15,6 @@ namespace Host.Scenes
     public static class Level
     {
         public const string Prefix = "game_level";
-        const string Translatable = "TranslatableText";
         static GameManager gm;
 
         public static void Register()
@@ -324,17 +324,6 @@ namespace Host.Scenes
             Labelled("btnRate", buttons, "RateText", "Rate");
             Labelled("btnExit", buttons, "ExitText", "exit");
         }
-
-        // A screen: Canvas + CanvasGroup as UIScreen requires, saved active (it hides itself a frame later).
-        static T Screen<T>(string name, Transform parent, ST type) where T : UIScreen
-        {
-            T s = B.Ui(name, parent, typeof(Canvas), typeof(CanvasGroup)).AddComponent<T>();
-            s.screenType = type;
-            return s;
-        }
-
-        // A text tagged TranslatableText: its name is its localisation key (shown until translated).
-        static Text Key(string key, Transform parent) => B.Label(key, parent, key, Translatable);
 
         // A screen's AdaptivePanel with its title.
         static Transform Panel(UIScreen s, string title)

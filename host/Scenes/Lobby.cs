@@ -7,6 +7,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using B = Host.Build;
+using static Host.Build;
 
 namespace Host.Scenes
 {
@@ -36,7 +37,5 @@ namespace Host.Scenes
         }
 
         static GameObject ModePanel(GameModePanelHelper modes, string mode, string key) => Key(key, B.Ui(mode, modes.transform).transform).transform.parent.gameObject;
-
-        static Text Key(string key, Transform parent) => B.Label(key, parent, key, "TranslatableText");
     }
 }

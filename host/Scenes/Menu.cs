@@ -4,13 +4,13 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using B = Host.Build;
+using static Host.Build;
 using ST = UIScreen.UIScreenType;
 
 namespace Host.Scenes
 {
     public static partial class Menu
     {
-        const string Translatable = "TranslatableText";
         static MenuManager mm;
         static ButtonsListener listener;
         static Button adButton;
@@ -325,14 +325,6 @@ namespace Host.Scenes
             decline.onClick.AddPersistentListener(g.GDPRconsentNo, "Localize");
         }
 
-        // A screen: Canvas + CanvasGroup as UIScreen requires, saved active (it hides itself a frame later).
-        static T Screen<T>(string name, Transform parent, ST type) where T : UIScreen
-        {
-            T s = B.Ui(name, parent, typeof(Canvas), typeof(CanvasGroup)).AddComponent<T>();
-            s.screenType = type;
-            return s;
-        }
-
         // A single screen (dialog), saved inactive until shown: AdaptivePanel with its text and,
         // unless told otherwise, a close button wired to its DeactivateScreen.
         static T Dialog<T>(string name, Transform parent, string textKey, bool close = true) where T : UISingleScreenBase
@@ -359,8 +351,5 @@ namespace Host.Scenes
             Key(key, b.transform);
             return b;
         }
-
-        // A text tagged TranslatableText: its name is its localisation key (shown until translated).
-        static Text Key(string key, Transform parent) => B.Label(key, parent, key, Translatable);
     }
 }

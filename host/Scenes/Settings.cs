@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 using B = Host.Build;
+using static Host.Build;
 using ST = UIScreen.UIScreenType;
 
 namespace Host.Scenes
@@ -118,8 +119,5 @@ namespace Host.Scenes
             Key(key, t.transform);
             return t;
         }
-
-        // A text tagged TranslatableText: its name is its localisation key (shown until translated).
-        static Text Key(string key, Transform parent) => B.Label(key, parent, key, "TranslatableText");
     }
 }
