@@ -79,8 +79,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
             Assert.True(Commands.At(Over + "WinText").activeSelf);
             // The win's 10000 points pay a crystal.
-            Assert.Equal("10000", PlayTests.Text(Over + "GameOverScoreText"));
-            Assert.Equal("1", PlayTests.Text(Over + "RewardGroup/RewardText"));
+            Assert.Equal("10000", Run.Text(Over + "GameOverScoreText"));
+            Assert.Equal("1", Run.Text(Over + "RewardGroup/RewardText"));
             Assert.Equal(1, CrystalsManager.GetCrystalsCount());
 
             // Again, the player waiting on the respawn screen while the units fight: a unit's bar
@@ -93,7 +93,7 @@ namespace Game.Tests
             Run.Do("wait 1");
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
             Assert.True(Commands.At(Over + "LoseText").activeSelf);
-            Assert.Equal("0", PlayTests.Text(Over + "GameOverScoreText"));
+            Assert.Equal("0", Run.Text(Over + "GameOverScoreText"));
             Assert.Empty(Run.Errors());
         }
 
@@ -107,15 +107,15 @@ namespace Game.Tests
             Assert.All(targets, t => Assert.Contains(t.transform.position, points));
             Assert.All(targets, t => Assert.Equal(777UL, t.TeamId));
             // The HUD's timer counts down the level's 60 seconds.
-            Assert.Equal("0:57", PlayTests.Text(Hud + "TimerGroup/TimerText"));
+            Assert.Equal("0:57", Run.Text(Hud + "TimerGroup/TimerText"));
 
             // The fire button kills the target straight ahead, a hundred points; another takes its place.
             HoldFire(1);
-            Assert.Equal("100", PlayTests.Text(Hud + "AdditionalUI/ScoreText"));
+            Assert.Equal("100", Run.Text(Hud + "AdditionalUI/ScoreText"));
             Run.Do("wait 1");
             Assert.Equal(4, Units().Length);
             Assert.All(Units(), t => Assert.Contains(t.transform.position, points));
-            Assert.Equal("0:54", PlayTests.Text(Hud + "TimerGroup/TimerText"));
+            Assert.Equal("0:54", Run.Text(Hud + "TimerGroup/TimerText"));
 
             // Then for a while at the targets on the left, ahead and on the right in turn, and the
             // time runs out.
@@ -130,14 +130,14 @@ namespace Game.Tests
             Assert.True(Commands.At(Over + "WinText").activeSelf);
             // 2000 against level 0's StartWaveScore of 3000: a star for each sixth of it past a
             // third, 2, saved one up.
-            Assert.Equal("2000", PlayTests.Text(Over + "GameOverScoreText"));
+            Assert.Equal("2000", Run.Text(Over + "GameOverScoreText"));
             Assert.Equal(3, PlayerPrefs.GetInt("game_level0"));
 
             // A lower score later keeps them.
             Run.Do("tap " + Over + "ButtonsGroup/btnRestart");
             Run.Do("wait 61");
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
-            Assert.Equal("0", PlayTests.Text(Over + "GameOverScoreText"));
+            Assert.Equal("0", Run.Text(Over + "GameOverScoreText"));
             Assert.Equal(3, PlayerPrefs.GetInt("game_level0"));
             Assert.Empty(Run.Errors());
         }

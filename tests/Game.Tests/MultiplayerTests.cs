@@ -77,8 +77,6 @@ namespace Game.Tests
             peer.Do("tap " + Respawn);
         }
 
-        static string Text(string path) => Host.Commands.At(path).GetComponent<Text>().text;
-
         static NetworkAgent PlayerOf(ulong owner) =>
             UnityEngine.Object.FindObjectsOfType<NetworkAgent>().FirstOrDefault(a => a.GetComponent<PlayerController>() != null && a.OwnerId == owner);
 
@@ -101,13 +99,13 @@ namespace Game.Tests
         {
             Run.Start();
             Run.Do("screen MenuMultiplayerUI");
-            Assert.Equal("5", Text(Multiplayer + "FragLimitField/Text"));
+            Assert.Equal("5", Run.Text(Multiplayer + "FragLimitField/Text"));
             Run.Do("set " + Multiplayer + "PlayerNameField Ann");
             Run.Do("set " + Multiplayer + "FragLimitField 80");
             Assert.Equal("Ann", PlayerPrefs.GetString("PlayerName"));
             Assert.Equal(50, PlayerPrefs.GetInt("FragLimit"));
             Run.Do("set " + Multiplayer + "FragLimitField two");
-            Assert.Equal("5", Text(Multiplayer + "FragLimitField/Text"));
+            Assert.Equal("5", Run.Text(Multiplayer + "FragLimitField/Text"));
             Assert.Equal(5, PlayerPrefs.GetInt("FragLimit"));
         }
 
@@ -119,11 +117,11 @@ namespace Game.Tests
             Assert.Equal("PVP", PlayerPrefs.GetString("GameMode"));
             Assert.True(Host.Commands.At(Lobby + "GameModePanel/PVP").activeSelf);
             Assert.False(Host.Commands.At(Lobby + "GameModePanel/PVE").activeSelf);
-            Assert.Equal(": 1", Text(Lobby + "PlayerCountPanel/PlayerCountText"));
+            Assert.Equal(": 1", Run.Text(Lobby + "PlayerCountPanel/PlayerCountText"));
             using (Peer peer = Join())
             {
                 // The joiner's lobby shows the host's mode and count, and no start button.
-                Assert.True(Run.Until(() => Text(Lobby + "PlayerCountPanel/PlayerCountText") == ": 2"));
+                Assert.True(Run.Until(() => Run.Text(Lobby + "PlayerCountPanel/PlayerCountText") == ": 2"));
                 Assert.True(Shows(peer, Lobby + "GameModePanel/PVP/DeathmatchBannerText: Deathmatch"), peer.Output);
                 Assert.DoesNotContain("btnStartGame", peer.Output);
                 StartMatch(server, peer);

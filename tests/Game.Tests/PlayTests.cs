@@ -49,8 +49,6 @@ namespace Game.Tests
 
         static float[] Health(CharacterStats[] units) => units.Select(u => u == null ? 0f : u.currentHealth).ToArray();
 
-        internal static string Text(string path) => Commands.At(path).GetComponent<UnityEngine.UI.Text>().text;
-
         // Walks forward on the joystick for the given time (3 units a second once under way).
         static void Walk(float seconds)
         {
@@ -94,12 +92,12 @@ namespace Game.Tests
             CharacterStats[] enemies = Enemies();
             HoldFire(1f);
             Assert.All(enemies, e => Assert.True(e == null)); // 10 rifle hits kill both, which are removed
-            Assert.Equal("200", Text(Hud + "AdditionalUI/ScoreText"));
+            Assert.Equal("200", Run.Text(Hud + "AdditionalUI/ScoreText"));
 
             Do("tap " + Buttons + "btnEnergy");
             Assert.Equal(30, player.GetComponent<WeaponManager>().ActiveWeaponNum);
             HoldFire(1f);
-            Assert.Equal("16", Text(Buttons + "btnEnergy/Text")); // a laser shot every 0.4 s, held 1.5 s, from 20
+            Assert.Equal("16", Run.Text(Buttons + "btnEnergy/Text")); // a laser shot every 0.4 s, held 1.5 s, from 20
 
             // The look pad turns the turret by half a degree a pixel (the default sensitivity).
             Transform turret = player.GetComponent<ComponentFinder>().weaponPlatform;
@@ -152,7 +150,7 @@ namespace Game.Tests
 
             HoldFire(1f);
             Assert.All(enemies, e => Assert.True(e == null));
-            Assert.Equal("200", Text(Hud + "AdditionalUI/ScoreText"));
+            Assert.Equal("200", Run.Text(Hud + "AdditionalUI/ScoreText"));
             Assert.Empty(Run.Errors());
         }
 
@@ -182,7 +180,7 @@ namespace Game.Tests
             FireOnce();
             Do("wait 2");
             Assert.All(enemies, e => Assert.True(e == null));
-            Assert.Equal("18", Text(Buttons + "btnExplosive/Text"));
+            Assert.Equal("18", Run.Text(Buttons + "btnExplosive/Text"));
             Assert.Empty(Run.Errors());
         }
 
@@ -291,7 +289,7 @@ namespace Game.Tests
             WeaponManager weapons = player.GetComponent<WeaponManager>();
             Do("tap " + Buttons + "btnEnergy");
             HoldFire(9f);
-            Assert.Equal(" - ", Text(Buttons + "btnEnergy/Text"));
+            Assert.Equal(" - ", Run.Text(Buttons + "btnEnergy/Text"));
             Assert.Equal(0, weapons.ActiveWeaponNum);
 
             WeaponSlot rifle = player.GetComponents<WeaponSlot>().Single(w => w.weaponType == WeaponManager.WeaponType.Primary);
@@ -314,9 +312,9 @@ namespace Game.Tests
         {
             StartLevel();
             string text = Buttons + "btnSpecial2/Text";
-            Assert.Equal("1", Text(text));
+            Assert.Equal("1", Run.Text(text));
             Do("tap " + Buttons + "btnSpecial2");
-            Assert.Equal("-", Text(text));
+            Assert.Equal("-", Run.Text(text));
             Assert.Contains(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
             Do("wait 5");
             Commands.Run("tap " + Buttons + "btnSpecial2", out _);
@@ -324,9 +322,9 @@ namespace Game.Tests
             Assert.True(Commands.At(Buttons + "btnSpecial2/ErrorImage").activeSelf);
             Assert.DoesNotContain(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
             Do("wait 15");
-            Assert.Equal("1", Text(text));
+            Assert.Equal("1", Run.Text(text));
             Do("tap " + Buttons + "btnSpecial2");
-            Assert.Equal("-", Text(text));
+            Assert.Equal("-", Run.Text(text));
             Assert.Contains(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
             Assert.Empty(Run.Errors());
         }
@@ -342,7 +340,7 @@ namespace Game.Tests
             Do("wait 2");
             Transform drone = Commands.At("Drone0(Clone)").transform;
             Assert.Equal(player.transform.position + new Vector3(-2f, 0.5f, -1f), drone.position);
-            Assert.Equal("1", Text(Buttons + "btnSpecial1/Text"));
+            Assert.Equal("1", Run.Text(Buttons + "btnSpecial1/Text"));
 
             CharacterStats[] enemies = Enemies();
             Do("tap " + Hud + "btnDroneMode");

@@ -74,6 +74,9 @@ namespace Game.Tests
             return port;
         }
 
+        // What the Text at the scene path shows.
+        public static string Text(string path) => Commands.At(path).GetComponent<UnityEngine.UI.Text>().text;
+
         public static string[] Errors() => Engine.Log.Where(l => l.StartsWith("ERROR")).ToArray();
     }
 }

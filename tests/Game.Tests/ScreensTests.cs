@@ -46,8 +46,6 @@ namespace Game.Tests
         // A hit as a bullet deals it.
         static void Hit(float damage) => Player().TakeDamage(damage, Vector3.zero, Bullet.BulletType.Ballistic, 1);
 
-        static string Text(string path) => Commands.At(path).GetComponent<Text>().text;
-
         [Fact]
         public void EscapeOrThePauseButtonPausesAndResumeRestoresTheTime()
         {
@@ -87,7 +85,7 @@ namespace Game.Tests
             Run.Do("tap GameManager/GameGetCrystalsUI/AdaptivePanel/btnWatchAd");
             Run.Do("wait 1");
             Assert.Equal(1, CrystalsManager.GetCrystalsCount());
-            Assert.Equal("2", Text("GameManager/GameGetCrystalsAdUI/AdaptivePanel/btnWatchAd/AdCount"));
+            Assert.Equal("2", Run.Text("GameManager/GameGetCrystalsAdUI/AdaptivePanel/btnWatchAd/AdCount"));
             Assert.Equal(new[] { "GameOrbitalSupportUI" }, Run.Screens());
             Run.Do("tap " + Orbital + "btnRepair");
             Assert.Equal(0, CrystalsManager.GetCrystalsCount());
@@ -135,7 +133,7 @@ namespace Game.Tests
             Hit(10000);
             Run.Do("wait 1");
             Assert.Equal(new[] { "GameRespawnUIPVE" }, Run.Screens());
-            Assert.Equal("1", Text("GameManager/GameRespawnUIPVE/AdaptivePanel/RespawnsLeftCount"));
+            Assert.Equal("1", Run.Text("GameManager/GameRespawnUIPVE/AdaptivePanel/RespawnsLeftCount"));
             Assert.Equal("", Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn"));
             Assert.Equal(new[] { "GameMainUI" }, Run.Screens());
             Hit(10000);
@@ -168,7 +166,7 @@ namespace Game.Tests
             ObjectFinder.GetPlayerSpawner().DisplayNewWawe(3f, 4, 3, false);
             Run.Do("wait 1");
             Assert.Equal(new[] { "GameMissionCompleteUI" }, Run.Screens());
-            Assert.Equal("3", Text("GameManager/GameMissionCompleteUI/AdaptivePanel/UnlockBonusText"));
+            Assert.Equal("3", Run.Text("GameManager/GameMissionCompleteUI/AdaptivePanel/UnlockBonusText"));
             Assert.Equal(3, CrystalsManager.GetCrystalsCount());
             Assert.Equal(1, PlayerPrefs.GetInt("game_level2"));
             Run.Do("tap GameManager/GameMissionCompleteUI/AdaptivePanel/btnContinue");

@@ -27,8 +27,6 @@ namespace Game.Tests
             return Commands.At("Player_0");
         }
 
-        static string Text(string path) => Commands.At(path).GetComponent<UnityEngine.UI.Text>().text;
-
         static string Num(float v) => v.ToString(CultureInfo.InvariantCulture);
 
         // Aims the look stick at the unit and holds it there (firing) until the unit is dead.
@@ -72,26 +70,26 @@ namespace Game.Tests
             Assert.All(wave, u => Assert.Contains(u.name, Tier(1)));
             Assert.Single(wave.Select(u => u.transform.position).Distinct());
             ClearWave(player);
-            Assert.Equal("200", Text(Hud + "AdditionalUI/ScoreText")); // 100 a unit of power 1
+            Assert.Equal("200", Run.Text(Hud + "AdditionalUI/ScoreText")); // 100 a unit of power 1
             // Wave 2 follows: power 2 * (1.2 + 2 / 20) rounded gives 3 units of tier 1, two at a time.
             Arrivals(1);
             Assert.Contains(Wave + ": 2/3", Commands.Show());
             Assert.All(PlayTests.Enemies(), u => Assert.Contains(u.name, Tier(1)));
             ClearWave(player);
-            Assert.Equal("500", Text(Hud + "AdditionalUI/ScoreText"));
+            Assert.Equal("500", Run.Text(Hud + "AdditionalUI/ScoreText"));
             // Wave 3, the boss wave: one boss of power 15 (the wave's power), tier 5.
             wave = Arrivals(1);
             Assert.Contains("WaveBossPanel(Clone)/Value: 3/3", Commands.Show());
             Assert.Equal(Tier(5), wave.Select(u => u.name));
             Assert.True(wave[0].isBoss);
             ClearWave(player);
-            Assert.Equal("2000", Text(Hud + "AdditionalUI/ScoreText"));
-            Assert.Equal("1300/5000", Text("GameManager/ExpPanel/XpText")); // 100 a unit, the boss 800
+            Assert.Equal("2000", Run.Text(Hud + "AdditionalUI/ScoreText"));
+            Assert.Equal("1300/5000", Run.Text("GameManager/ExpPanel/XpText")); // 100 a unit, the boss 800
 
             // Wave 4 is past the last: the mission is complete, the next level unlocked with its bonus.
             PlayTests.Do("wait 1");
             Assert.Equal(new[] { "GameMissionCompleteUI" }, Run.Screens());
-            Assert.Equal("3", Text("GameManager/GameMissionCompleteUI/AdaptivePanel/UnlockBonusText"));
+            Assert.Equal("3", Run.Text("GameManager/GameMissionCompleteUI/AdaptivePanel/UnlockBonusText"));
             Assert.Equal(3, CrystalsManager.GetCrystalsCount());
             Assert.Equal(1, PlayerPrefs.GetInt("game_level2"));
             Assert.Equal("game_level2", PlayerPrefs.GetString("lastUnlockedLevel"));
@@ -118,7 +116,7 @@ namespace Game.Tests
             Assert.True(stats.currentHealth < stats.maxHealth);
             for (int i = 0; i < 60 && player != null; i++) Run.Do("wait 0.5");
             Assert.Equal(new[] { "GameRespawnUIPVE" }, Run.Screens());
-            Assert.Equal("1", Text("GameManager/GameRespawnUIPVE/AdaptivePanel/RespawnsLeftCount"));
+            Assert.Equal("1", Run.Text("GameManager/GameRespawnUIPVE/AdaptivePanel/RespawnsLeftCount"));
 
             Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
             player = Commands.At("Player_0");
@@ -143,7 +141,7 @@ namespace Game.Tests
             Vector3 lay = bonus.transform.position;
             Assert.Equal(Bonus.Bonus_type.ammo_rocket, bonus.bonus_type);
             Assert.InRange(Vector3.Distance(lay, stood), 0f, 4f); // thrown aside
-            Assert.Equal("20", Text(Hud + "WeaponButtons/btnExplosive/Text"));
+            Assert.Equal("20", Run.Text(Hud + "WeaponButtons/btnExplosive/Text"));
             Vector3 to = (bonus.transform.position - player.transform.position).normalized * 60f;
             PlayTests.Do("press " + Hud + "TwinStickControlsMove");
             PlayTests.Do("drag " + Hud + "TwinStickControlsMove " + (int)to.x + " " + (int)to.z);
@@ -151,7 +149,7 @@ namespace Game.Tests
             PlayTests.Do("release " + Hud + "TwinStickControlsMove");
             Assert.True(bonus == null);
             Assert.True(Vector3.Distance(player.transform.position, lay) > 2f); // drawn in from afar
-            Assert.Equal("40", Text(Hud + "WeaponButtons/btnExplosive/Text"));
+            Assert.Equal("40", Run.Text(Hud + "WeaponButtons/btnExplosive/Text"));
             Assert.Empty(Run.Errors());
         }
     }
