@@ -150,17 +150,15 @@ namespace Host
             return null;
         }
 
-        // False when the UI object or a parent is moved off the screen (half a screen or more from its
-        // parent's centre), as the game hides some panels.
+        // False when the UI object lies off the screen: its place from the screen's centre (its own
+        // and its parents' positions summed) is half a screen or more away, as the game hides some
+        // panels and buttons by moving them.
         static bool OnScreen(Transform t)
         {
+            Vector2 p = Vector2.zero;
             for (; t != null; t = t.parent)
-            {
-                if (!(t is RectTransform r)) continue;
-                foreach (Vector2 p in new[] { r.anchoredPosition, (Vector2)r.localPosition })
-                    if (Math.Abs(p.x) >= Screen.width / 2f || Math.Abs(p.y) >= Screen.height / 2f) return false;
-            }
-            return true;
+                if (t is RectTransform r) p += r.anchoredPosition + (Vector2)r.localPosition;
+            return Math.Abs(p.x) < Screen.width / 2f && Math.Abs(p.y) < Screen.height / 2f;
         }
 
         static string Find(string part)

@@ -261,6 +261,26 @@ public class GameDataContainer : MonoBehaviour
         this.perkStatsCount = perkStats.Length;
 
         this.scenesStatsCount = scenesStats.Length;
+
+        NameItems(playerModelStats, "PlayerModel");
+        NameItems(weaponsStats, "Weapon");
+        NameItems(meleeWeaponsStats, "MeleeWeapon");
+        NameItems(dronesStats, "Drone");
+        NameItems(materialsStats, "Material");
+        NameItems(perkStats, "Perk");
+    }
+
+    /// <summary>
+    /// Fills the display strings of a table: an item's name is the text of its key
+    /// kind + id + "Text", its description key is kind + id + "DescriptionText".
+    /// </summary>
+    private static void NameItems(ItemStats[] stats, string kind)
+    {
+        for (int i = 0; i < stats.Length; i++)
+        {
+            stats[i].Name = LocalisationManager.Translate(kind + i + "Text");
+            stats[i].DescriptionLocKey = kind + i + "DescriptionText";
+        }
     }
 
     public static ItemStats GetItemStats(ArmoryManager.ItemType _itemType, int _id)

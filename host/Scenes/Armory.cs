@@ -1,7 +1,6 @@
 // The menu's armory (part of the "menu" scene): ArmoryManager's type tabs, one item list a type with
 // one button an item of the game's data and the info panel the list fills, and the preview models
-// in front of the armory camera position. Item names and descriptions are texts tagged
-// TranslatableText, named by their key; ItemStats leaves them to the scene.
+// in front of the armory camera position.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -70,8 +69,6 @@ namespace Host.Scenes
                 ib.itemImage = B.Ui("ItemImage", bt, typeof(Image)).GetComponent<Image>();
                 ib.itemImage.sprite = new Sprite { name = key };
                 ib.acteveImage = B.Ui("SelectedImage", bt, typeof(Image)).GetComponent<Image>();
-                Key(key + "Text", bt);
-                Key(key + "DescriptionText", bt);
                 ib.pricePanel = B.Ui("PricePanel", bt);
                 ib.priceText = B.Label("PriceText", ib.pricePanel.transform, "");
                 ib.levReqImage = B.Ui("LevelReqImage", bt, typeof(Image)).GetComponent<Image>();
@@ -79,6 +76,8 @@ namespace Host.Scenes
             }
 
             Transform info = B.Ui("InfoPanel", list.transform).transform;
+            list.nameText = B.Label("NameText", info, "");
+            list.abilityText = B.Label("AbilityText", info, "");
             foreach (string stat in type.stats)
                 typeof(ArmoryItemList).GetField(stat + "Text").SetValue(list, B.Label(char.ToUpper(stat[0]) + stat.Substring(1) + "Text", info, ""));
             Key("CloseText", B.Button("btnClose", list.transform, am, "CloseShop").transform);

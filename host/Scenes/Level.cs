@@ -289,12 +289,12 @@ namespace Host.Scenes
             Labelled("btnExit", p, "ExitText", "exit");
         }
 
-        // A respawn screen: the respawns left and the button that spawns the player.
+        // A respawn screen: the button that spawns the player, and the respawns left where PVE counts them.
         static UIScreenRespawn RespawnScreen(Transform r, string name, ST type, string respawn = "RespawnPlayer")
         {
             UIScreenRespawn s = Screen<UIScreenRespawn>(name, r, type);
             Transform p = B.Ui("AdaptivePanel", s.transform).transform;
-            s.respawnsLeftCount = B.Label("RespawnsLeftCount", p, "");
+            if (type == ST.GameRespawnUIPVE) s.respawnsLeftCount = B.Label("RespawnsLeftCount", p, "");
             s.respawnButton = B.Button("btnRespawn", p, gm, respawn);
             s.activateRespawnButtonOnStart = type == ST.GameRespawnUIPVE;
             Key("RespawnText", s.respawnButton.transform);

@@ -174,7 +174,9 @@ namespace Host.Scenes
             am.toggleSet2 = SetToggle("toggleSet2", group);
 
             // The buy / equip / level-requirement buttons it moves on and off screen.
+            // At the screen's foot, so a button moved 500 down is off the screen.
             Transform buttons = B.Ui("ItemButtonsPanel", amGo.transform).transform;
+            ((RectTransform)buttons).anchoredPosition = new Vector2(0f, -400f);
             am.btnActivate = (RectTransform)B.Button("btnActivate", buttons, am, "EquipItem").transform;
             am.btnBuy = (RectTransform)B.Button("btnBuy", buttons, am, "EquipItem").transform;
             am.btnLevelReq = (RectTransform)B.Button("btnLevelReq", buttons, mm, "ShowGetExpScreen").transform;

@@ -31,11 +31,15 @@ namespace Game.Tests
             Assert.True(Shown("btnBuy"));
             Assert.Contains(A + "ItemButtonsPanel/btnBuy/PriceText: 8", Commands.Show());
             Assert.Contains(A + "PrimaryList/InfoPanel/DamageText: 25", Commands.Show());
+            Assert.Contains(A + "PrimaryList/InfoPanel/NameText: Heavy cannon", Commands.Show());
+            Assert.Contains(A + "PrimaryList/InfoPanel/AbilityText: Slower shots that hit much harder.", Commands.Show());
             // Every text tagged TranslatableText shows its key's English text.
             Assert.All(Commands.At(A.TrimEnd('/')).GetComponentsInChildren<Text>(true).Where(t => t.CompareTag("TranslatableText")),
                 t => Assert.NotEqual(t.name, t.text));
 
             Assert.Equal("", Run.Do("tap " + A + "ItemButtonsPanel/btnBuy"));
+            // The equip button it hides now is off the screen: a tap on it charges nothing more.
+            Assert.Contains("off screen", Run.Do("tap " + A + "ItemButtonsPanel/btnActivate"));
             Assert.Equal(2, CrystalsManager.GetCrystalsCount());
             Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 1));
             Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.primaryWeaponKey + 0));
@@ -68,6 +72,10 @@ namespace Game.Tests
             Assert.True(Shown("btnLevelReq"));
             Assert.False(Shown("btnBuy"));
             Assert.Contains(A + "ItemButtonsPanel/btnLevelReq/LevelReqText: 2", Commands.Show());
+            Assert.Contains(A + "ExplosiveList/InfoPanel/NameText: Rocket launcher", Commands.Show());
+            Assert.Contains(A + "ExplosiveList/InfoPanel/AbilityText: Rockets with a wide blast.", Commands.Show());
+            // The hidden buy button takes no tap: the level requirement holds.
+            Assert.Contains("off screen", Run.Do("tap " + A + "ItemButtonsPanel/btnBuy"));
             Run.Do("tap " + A + "ItemButtonsPanel/btnLevelReq");
             Assert.Contains("GetExpUi", Run.Screens());
             Assert.Equal(107, CrystalsManager.GetCrystalsCount());

@@ -199,6 +199,7 @@ namespace Game.Tests
                         int from = peer.Output.Length;
                         peer.Do("tap " + Respawn);
                         Assert.True(Run.Until(() => peer.Output.Substring(from).Contains(Respawn + ": not interactable")), peer.Output);
+                        Assert.DoesNotContain("RespawnsLeftCount", peer.Output); // PVP counts no respawns
                     }
                     if (kill == 5) break;
                     peer.Do("wait 5"); // past the 3 s cooldown, which starts up to a second after the death
