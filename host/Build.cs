@@ -61,5 +61,13 @@ namespace Host
             else if (target != null) b.onClick.AddPersistentListener(target, method, argument);
             return b;
         }
+
+        // A button labelled by the text of its key, whose click calls target.method(argument).
+        public static Button Labelled(string name, Transform parent, string key, UnityEngine.Object target, string method, object argument = null)
+        {
+            Button b = Button(name, parent, target, method, argument);
+            Key(key, b.transform);
+            return b;
+        }
     }
 }

@@ -57,7 +57,10 @@ public class CrystalsManager : MonoBehaviour
         {
             crystalsCount += changeCount;
             InstanceSetCrystalsCount(crystalsCount);
-            if (OnChangeCrystalsCount != null) OnChangeCrystalsCount(changeCount);
+            if (OnChangeCrystalsCount != null)
+            {
+                OnChangeCrystalsCount(changeCount);
+            }
         }
         if (crystalsText != null)
         {

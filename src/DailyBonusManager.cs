@@ -1,4 +1,6 @@
-// The game's own daily bonus keys, missing from the first commit: where TimeManager saves the launch day.
+/// <summary>
+/// The daily bonus keys: where TimeManager saves the launch day.
+/// </summary>
 public static class DailyBonusManager
 {
     // PlayerPrefs key of the day number (days since 1970) of this launch, B64X-encrypted with dateFormat.

@@ -1,8 +1,9 @@
-// The game's own lobby game-mode panel switcher, missing from the first commit.
 using UnityEngine;
 
-// Shows the lobby panel of the current game mode: each panel is named after its mode ("PVP",
-// "PVE", "Assault", ...), and an unknown mode hides them all.
+/// <summary>
+/// Shows the lobby panel of the current game mode: each panel is named after its mode ("PVP",
+/// "PVE", "Assault", ...), and an unknown mode hides them all.
+/// </summary>
 public class GameModePanelHelper : MonoBehaviour
 {
     public GameObject[] modePanels = new GameObject[0];

@@ -1,4 +1,6 @@
-// The game's own shared settings, missing from the first commit: the AI team id.
+/// <summary>
+/// Settings shared by the scripts: the AI team id.
+/// </summary>
 public static class GameSettings
 {
     // The team every AI unit is set to; the scripts also write it as the literal 777.

@@ -1,12 +1,13 @@
-// The game's own third-person look touch area, missing from the first commit.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityStandardAssets.CrossPlatformInput;
 
-// Drags on this area move the "HorizontalLook" and "VerticalLook" virtual axes. The axes hold an
-// absolute value that each drag adds its pixels to (times the sensitivity), because
-// PlayerController turns by how much the value changed since the last frame; so a release keeps
-// the value instead of zeroing it.
+/// <summary>
+/// The third-person look touch area: drags on it move the "HorizontalLook" and "VerticalLook"
+/// virtual axes. The axes hold an absolute value that each drag adds its pixels to (times the
+/// sensitivity), because PlayerController turns by how much the value changed since the last
+/// frame; so a release keeps the value instead of zeroing it.
+/// </summary>
 public class MyTouchPad : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler
 {
     public string horizontalAxisName = "HorizontalLook";

@@ -1,8 +1,10 @@
-// The game's own kill feed of a networked match, missing from the first commit.
 using UnityEngine;
 
-// Sits on the feed's container (a layout group): each kill adds a KillMessage row under it, which
-// fades and destroys itself. Names come from the players' ScoreCounters.
+/// <summary>
+/// The kill feed of a networked match. Sits on the feed's container (a layout group): each kill
+/// adds a KillMessage row under it, which fades and destroys itself. Names come from the players'
+/// ScoreCounters.
+/// </summary>
 public class NetworkMsgVisualizer : MonoBehaviour
 {
     public enum SenderType { Neutral, Enemy, Ally }

@@ -1,6 +1,8 @@
-// The game's own radar arrow, missing from the first commit: only the type of SearchableCharacter.ScRadarArrow.
 using UnityEngine;
 
+/// <summary>
+/// The radar arrow of a searchable character (SearchableCharacter.ScRadarArrow).
+/// </summary>
 public class RadarArrow2 : MonoBehaviour
 {
 }

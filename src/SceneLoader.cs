@@ -1,6 +1,8 @@
-// The game's own scene loader, missing from the first commit: loads a scene by its name.
 using UnityEngine.SceneManagement;
 
+/// <summary>
+/// Loads a scene by its name.
+/// </summary>
 public static class SceneLoader
 {
     public static void LoadLevel(string sceneName)

@@ -1,12 +1,13 @@
-// The game's own per-player score record of a networked match, missing from the first commit.
 using System;
 using BeardedManStudios.Network;
 using UnityEngine;
 
-// The host spawns one counter per player with Networking.Instantiate (PlayerSpawner) and owns it:
-// name, id and rank reach everyone through a buffered RPC, later ranks through NetSync. Only the
-// host counts frags (NetworkAgent calls AddScore there); reaching the frag limit ends the PVP
-// match for everyone.
+/// <summary>
+/// A player's score record in a networked match. The host spawns one counter per player with
+/// Networking.Instantiate (PlayerSpawner) and owns it: name, id and rank reach everyone through a
+/// buffered RPC, later ranks through NetSync. Only the host counts frags (NetworkAgent calls
+/// AddScore there); reaching the frag limit ends the PVP match for everyone.
+/// </summary>
 public class ScoreCounter : NetworkedMonoBehavior
 {
     public delegate void GameOverPVPEvent(ulong winnerId);
@@ -56,12 +57,12 @@ public class ScoreCounter : NetworkedMonoBehavior
         shownRank = rank;
     }
 
-    // A frag of this player, counted on the host. The limit is the host's "FragLimit", kept in
-    // 5..50 as FragCountHandler does; the match ends once, when the score reaches it.
+    // A frag of this player, counted on the host. The limit is the host's "FragLimit", which
+    // FragCountHandler keeps in 5..50; the match ends once, when the score reaches it.
     public void AddScore()
     {
         score++;
-        if (score == Mathf.Clamp(PlayerPrefs.GetInt("FragLimit"), 5, 50))
+        if (score == PlayerPrefs.GetInt("FragLimit"))
             RPC("GameOverPVPRPC", NetworkReceivers.All, playerId);
     }
 

@@ -46,7 +46,7 @@ namespace Host.Scenes
             // The free videos left, which GameManager counts down after each, and the way to no ads.
             Transform ad = CrystalsScreen(r, "GameGetCrystalsAdUI", ST.GameGetCrystalsAdUI, "GetCrystalsTitleText");
             B.Label("AdCount", ad, "3");
-            Labelled("btnNoAd", ad.parent, "NoAdsText", "ChangeMode", ST.GameNoAdUI);
+            Labelled("btnNoAd", ad.parent, "NoAdsText", gm, "ChangeMode", ST.GameNoAdUI);
             Back(Panel(Screen<UIScreenSimple>("GameNoAdUI", r, ST.GameNoAdUI), "NoAdsTitleText"));
             OrbitalSupportScreen(r);
             Screen<UIScreenSimple>("GameLoginUI", r, ST.GameLoginUI);
@@ -236,7 +236,7 @@ namespace Host.Scenes
         {
             Transform p = Screen<UIScreenPause>("GamePauseUI", r, ST.GamePauseUI).transform;
             Key("PauseText", p);
-            Labelled("btnRestart", p, "RestartText", "restart");
+            Labelled("btnRestart", p, "RestartText", gm, "restart");
         }
 
         // The tutorial: TutorialUIManager shows its first panel not yet seen; each panel's button marks it seen.
@@ -266,7 +266,7 @@ namespace Host.Scenes
         static Transform CrystalsScreen(Transform r, string name, ST type, string title)
         {
             Transform p = Panel(Screen<UIScreenSimple>(name, r, type), title);
-            Button ad = Labelled("btnWatchAd", p, "WatchAdText", "ShowAd", "rewarded");
+            Button ad = Labelled("btnWatchAd", p, "WatchAdText", gm, "ShowAd", "rewarded");
             Back(p);
             return ad.transform;
         }
@@ -275,8 +275,8 @@ namespace Host.Scenes
         static void OrbitalSupportScreen(Transform r)
         {
             Transform p = Panel(Screen<UIScreenSimple>("GameOrbitalSupportUI", r, ST.GameOrbitalSupportUI), "OrbitalSupportTitleText");
-            Labelled("btnRepair", p, "RepairText", "Repair");
-            Labelled("btnAmmoPack", p, "AmmoPackText", "RecieveAmmoPack");
+            Labelled("btnRepair", p, "RepairText", gm, "Repair");
+            Labelled("btnAmmoPack", p, "AmmoPackText", gm, "RecieveAmmoPack");
             Back(p);
         }
 
@@ -285,8 +285,8 @@ namespace Host.Scenes
             UIScreenMissionComplete s = Screen<UIScreenMissionComplete>("GameMissionCompleteUI", r, ST.GameMissionCompleteUI);
             Transform p = Panel(s, "MissionCompleteTitleText");
             s.unlockBonusText = B.Label("UnlockBonusText", p, "");
-            Labelled("btnContinue", p, "ContinueText", "ChangeMode", ST.GameMainUI);
-            Labelled("btnExit", p, "ExitText", "exit");
+            Labelled("btnContinue", p, "ContinueText", gm, "ChangeMode", ST.GameMainUI);
+            Labelled("btnExit", p, "ExitText", gm, "exit");
         }
 
         // A respawn screen: the button that spawns the player, and the respawns left where PVE counts them.
@@ -321,8 +321,8 @@ namespace Host.Scenes
             Key("RestartText", s.restartButton.transform);
             B.Button("btnShare", buttons, gm, "Share");
             B.Button("btnLeaderboard", buttons, gm, "ShowLeaderboard");
-            Labelled("btnRate", buttons, "RateText", "Rate");
-            Labelled("btnExit", buttons, "ExitText", "exit");
+            Labelled("btnRate", buttons, "RateText", gm, "Rate");
+            Labelled("btnExit", buttons, "ExitText", gm, "exit");
         }
 
         // A screen's AdaptivePanel with its title.
@@ -333,14 +333,7 @@ namespace Host.Scenes
             return p;
         }
 
-        static Button Labelled(string name, Transform parent, string key, string method, object argument = null)
-        {
-            Button b = B.Button(name, parent, gm, method, argument);
-            Key(key, b.transform);
-            return b;
-        }
-
         // Back to the game (ChangeMode(Previous) does not go back twice).
-        static Button Back(Transform parent) => Labelled("btnBack", parent, "BackText", "ChangeMode", ST.GameMainUI);
+        static Button Back(Transform parent) => Labelled("btnBack", parent, "BackText", gm, "ChangeMode", ST.GameMainUI);
     }
 }

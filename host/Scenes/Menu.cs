@@ -92,32 +92,32 @@ namespace Host.Scenes
         static void MainScreen(Transform r)
         {
             Transform p = B.Ui("AdaptivePanel", Screen<UIScreenSimple>("MenuUI", r, ST.MenuMainUI).transform).transform;
-            LabelledButton("ButtonMoreGames", p, "MoreGamesText", "ShowMoreGames");
+            Labelled("ButtonMoreGames", p, "MoreGamesText", mm, "ShowMoreGames");
 
             Transform up = B.Ui("UpperButtonsPanel", p).transform;
-            LabelledButton("btnSupport", up, "SupportText", "ChangeMode", ST.MenuSupportUI);
-            LabelledButton("btnLeaderboard", up, "LeaderboardText", "ShowLeaderboard");
-            LabelledButton("btnGooglePlay", up, "GooglePlayText", "ShowGPLoginDialog");
-            LabelledButton("btnNoAd", up, "NoAdsText", "ChangeMode", ST.MenuNoAdUI);
-            LabelledButton("btnSettings", up, "SettingsText", "ChangeMode", ST.MenuSettingsUI);
+            Labelled("btnSupport", up, "SupportText", mm, "ChangeMode", ST.MenuSupportUI);
+            Labelled("btnLeaderboard", up, "LeaderboardText", mm, "ShowLeaderboard");
+            Labelled("btnGooglePlay", up, "GooglePlayText", mm, "ShowGPLoginDialog");
+            Labelled("btnNoAd", up, "NoAdsText", mm, "ChangeMode", ST.MenuNoAdUI);
+            Labelled("btnSettings", up, "SettingsText", mm, "ChangeMode", ST.MenuSettingsUI);
 
             Transform low = B.Ui("LowerButtonsPanel", p).transform;
-            LabelledButton("btnMultiplayer", low, "MultiplayerText", "ChangeMode", ST.MenuMultiplayerUI);
-            LabelledButton("btnArmory", low, "ArmoryText", "ChangeMode", ST.MenuArmoryUI);
-            Button single = LabelledButton("btnSingleplayer", low, "SingleplayerText", "set_GameMode", "single");
+            Labelled("btnMultiplayer", low, "MultiplayerText", mm, "ChangeMode", ST.MenuMultiplayerUI);
+            Labelled("btnArmory", low, "ArmoryText", mm, "ChangeMode", ST.MenuArmoryUI);
+            Button single = Labelled("btnSingleplayer", low, "SingleplayerText", mm, "set_GameMode", "single");
             single.onClick.AddPersistentListener(mm, "ChangeMode", ST.MenuLevelSelectUI);
 
             // The player's crystals and level: CrystalsManager writes "CrystalCoutText" (sic).
             Transform top = B.Ui("TopPanel", p).transform;
             Transform crystals = B.Ui("CrystalsPanel", top).transform;
             B.Label("CrystalCoutText", crystals, "0");
-            LabelledButton("btnGetCrystals", crystals, "GetCrystalsText", "ShowGetCrystalsScreen");
+            Labelled("btnGetCrystals", crystals, "GetCrystalsText", mm, "ShowGetCrystalsScreen");
             GameObject exp = B.Ui("ExpPanel", top);
             ExperienceVisualizer ev = exp.AddComponent<ExperienceVisualizer>();
             ev.rankSprites = new[] { new Sprite { name = "Rank" } };
             ev.rankText1 = B.Label("RankText", exp.transform, "1");
             ev.xpText = B.Label("XpText", exp.transform, "0/0");
-            LabelledButton("btnGetExp", exp.transform, "GetExpText", "ShowGetExpScreen");
+            Labelled("btnGetExp", exp.transform, "GetExpText", mm, "ShowGetExpScreen");
         }
 
         // The single-player level select, and the multiplayer one the mode buttons open.
@@ -214,7 +214,7 @@ namespace Host.Scenes
             s.gpSignedInPanel = B.Ui("SignedInPanel", gp);
             listener = B.Go("ButtonsListener", null).AddComponent<ButtonsListener>();
             Key("SynchroniseText", B.Button("btnSynchronise", s.gpSignedInPanel.transform, listener, "Synchronise").transform);
-            LabelledButton("btnLeaderboard", s.gpSignedInPanel.transform, "LeaderboardText", "ShowLeaderboard");
+            Labelled("btnLeaderboard", s.gpSignedInPanel.transform, "LeaderboardText", mm, "ShowLeaderboard");
             Key("SignOutText", B.Button("btnSignOut", s.gpSignedInPanel.transform, listener, "GPsignOut").transform);
         }
 
@@ -262,7 +262,7 @@ namespace Host.Scenes
 
         static void ModeButton(string name, Transform parent, string key, string mode)
         {
-            LabelledButton(name, parent, key, "set_GameMode", mode).onClick.AddPersistentListener(mm, "ChangeMode", ST.MenuLevelSelectUIMp);
+            Labelled(name, parent, key, mm, "set_GameMode", mode).onClick.AddPersistentListener(mm, "ChangeMode", ST.MenuLevelSelectUIMp);
         }
 
         static Transform SimpleScreen(Transform r, string name, ST type, string title)
@@ -340,18 +340,6 @@ namespace Host.Scenes
             return d;
         }
 
-        static Button Back(Transform parent)
-        {
-            Button b = B.Button("btnBack", parent, mm, "ChangeMode", ST.Previous);
-            Key("BackText", b.transform);
-            return b;
-        }
-
-        static Button LabelledButton(string name, Transform parent, string key, string method, object argument = null)
-        {
-            Button b = B.Button(name, parent, mm, method, argument);
-            Key(key, b.transform);
-            return b;
-        }
+        static Button Back(Transform parent) => Labelled("btnBack", parent, "BackText", mm, "ChangeMode", ST.Previous);
     }
 }

@@ -1,12 +1,13 @@
-// The game's own match starter (hosting and joining through Forge), missing from the first commit.
 using BeardedManStudios.Network;
 using UnityEngine;
 
 namespace BeardedManStudios.Forge.Examples
 {
-	// Hosts a match or joins one found on the local network; either side then waits in the lobby,
-	// from where the host's PlayerSpawner takes everyone into the "Selected_scene" in the saved
-	// "GameMode". Put in each scene whose scripts look it up (menu, lobby, match scenes).
+	/// <summary>
+	/// Hosts a match or joins one found on the local network; either side then waits in the lobby,
+	/// from where the host's PlayerSpawner takes everyone into the "Selected_scene" in the saved
+	/// "GameMode". Put in each scene whose scripts look it up (menu, lobby, match scenes).
+	/// </summary>
 	public class StartGame : MonoBehaviour
 	{
 		const string lobbyScene = "lobby";
