@@ -25,14 +25,10 @@ namespace UnityEngine
 
         public void SetInteger(int id, int value) { m_Ints[id] = value; }
         public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-        public int GetInteger(int id) { int v; return m_Ints.TryGetValue(id, out v) ? v : 0; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
 
         // A trigger is a bool that stays set: no transition consumes it here.
         public void SetBool(int id, bool value) { m_Bools[id] = value; }
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-        public bool GetBool(int id) { bool v; return m_Bools.TryGetValue(id, out v) && v; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public void SetTrigger(int id) { SetBool(id, true); }
         public void SetTrigger(string name) { SetBool(name, true); }
 

@@ -19,7 +19,6 @@ namespace UnityEngine.StandIn
         static readonly List<Behaviour> live = new List<Behaviour>();
         static readonly List<Behaviour> starting = new List<Behaviour>();
         static readonly List<Coroutine> routines = new List<Coroutine>();
-        static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
         static readonly List<GameObject> held = new List<GameObject>();
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -28,14 +27,12 @@ namespace UnityEngine.StandIn
         static int holdDepth, assetDepth, stamps;
         const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        class Invocation { public MonoBehaviour owner; public string name; public double at; public float rate; public bool done; }
-
         // ---- host-facing ----
         public static void Reset(string prefsFile)
         {
             foreach (GameObject g in objects) Kill(g);
             foreach (GameObject g in prefabs.Values) Kill(g.tr.root.gameObject);
-            objects.Clear(); live.Clear(); starting.Clear(); routines.Clear(); invokes.Clear();
+            objects.Clear(); live.Clear(); starting.Clear(); routines.Clear();
             doomed.Clear(); held.Clear(); prefabs.Clear();
             holdDepth = assetDepth = 0;
             SceneManager.Clear();
@@ -81,7 +78,6 @@ namespace UnityEngine.StandIn
 
         public static void KeyDown(KeyCode key) => Input.pendingKeys.Add(key);
         public static void SetAxis(string name, float value) => Input.axes[name] = value;
-        public static void SetMousePosition(Vector3 position) => Input.mouse = position;
 
         // ---- the frame ----
         static void Frame()
@@ -105,14 +101,12 @@ namespace UnityEngine.StandIn
             RunStarts();
             Each("Update");
             ResumeFrame();
-            RunInvokes();
             Each("LateUpdate");
             Resume<WaitForEndOfFrame>();
             RunDestroys();
             objects.RemoveAll(g => g.dead);
             live.RemoveAll(b => b.dead);
             routines.RemoveAll(c => c.done);
-            invokes.RemoveAll(i => i.done);
         }
 
         static void LoadPending()
@@ -123,7 +117,6 @@ namespace UnityEngine.StandIn
             SceneManager.pendingOp = null;
             foreach (GameObject r in Roots()) if (!r.keep) DestroyNow(r);
             SceneManager.active = new Scene(name, SceneManager.names.IndexOf(name));
-            Time.levelD = Time.timeD;
             holdDepth++;
             try { SceneManager.builders[name](); }
             catch (Exception e) { Debug.LogException(e); }
@@ -150,20 +143,6 @@ namespace UnityEngine.StandIn
                 if (!b.started || !b.enableSent || b.dead) continue;
                 MethodInfo m = FindMethod(b.GetType(), message, 0);
                 if (m != null) Call(b, m, null);
-            }
-        }
-
-        static void RunInvokes()
-        {
-            foreach (Invocation it in invokes.ToArray())
-            {
-                if (it.done) continue;
-                if (!it.owner) { it.done = true; continue; }
-                if (Time.timeD < it.at) continue;
-                if (it.rate > 0f) it.at += it.rate; else it.done = true;
-                MethodInfo m = FindMethod(it.owner.GetType(), it.name, 0);
-                if (m == null) Debug.LogError("Trying to Invoke method: " + it.owner.GetType().Name + "." + it.name + " couldn't be called.");
-                else Call(it.owner, m, null);
             }
         }
 
@@ -370,7 +349,7 @@ namespace UnityEngine.StandIn
             return got;
         }
 
-        // ---- coroutines and Invoke ----
+        // ---- coroutines ----
         internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator e, string method)
         {
             if (e == null) { Debug.LogError("Coroutine couldn't be started: the routine is null."); return null; }
@@ -443,18 +422,6 @@ namespace UnityEngine.StandIn
             int now = stamps;
             foreach (Coroutine c in routines.ToArray())
                 if (!c.done && c.wait is T && c.stamp <= now) Step(c);
-        }
-
-        internal static void AddInvoke(MonoBehaviour owner, string name, float time, float rate) =>
-            invokes.Add(new Invocation { owner = owner, name = name, at = Time.timeD + time, rate = rate });
-        internal static void CancelInvokes(MonoBehaviour owner, string name)
-        {
-            foreach (Invocation i in invokes) if (i.owner == (object)owner && (name == null || i.name == name)) i.done = true;
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            foreach (Invocation i in invokes) if (!i.done && i.owner == (object)owner && (name == null || i.name == name)) return true;
-            return false;
         }
 
         // ---- Instantiate: clone the hierarchy, copy serialised fields, remap references inside it ----

@@ -17,29 +17,24 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
-        static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Dictionary<string, float> frameAxes = new Dictionary<string, float>(), prevAxes = new Dictionary<string, float>();
         internal static Vector3 mouse;
 
         public static bool GetKey(KeyCode key) => down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 
         static float Read(Dictionary<string, float> d, string name) => d.TryGetValue(name, out float v) ? v : 0f;
         public static float GetAxis(string axisName) => Read(frameAxes, axisName);
         public static float GetAxisRaw(string axisName) => Read(frameAxes, axisName);
-        public static bool GetButton(string buttonName) => Read(frameAxes, buttonName) != 0f;
         public static bool GetButtonDown(string buttonName) => Read(frameAxes, buttonName) != 0f && Read(prevAxes, buttonName) == 0f;
-        public static bool GetButtonUp(string buttonName) => Read(frameAxes, buttonName) == 0f && Read(prevAxes, buttonName) != 0f;
 
         public static Vector3 mousePosition => mouse;
 
         internal static void Latch()
         {
-            up = down;
             down = new HashSet<KeyCode>(pendingKeys);
-            up.ExceptWith(down);
             pendingKeys.Clear();
             prevAxes = frameAxes;
             frameAxes = new Dictionary<string, float>(axes);
@@ -47,7 +42,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            pendingKeys.Clear(); down.Clear(); up.Clear();
+            pendingKeys.Clear(); down.Clear();
             axes.Clear(); frameAxes.Clear(); prevAxes.Clear();
             mouse = Vector3.zero;
         }

@@ -7,7 +7,7 @@ namespace UnityEngine
     public static class Time
     {
         internal const float Frame = 1f / 60f;
-        internal static double timeD, unscaledD, fixedD, levelD;
+        internal static double timeD, unscaledD, fixedD;
         internal static bool inFixed;
         static float scale = 1f, dt;
 
@@ -15,12 +15,9 @@ namespace UnityEngine
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
         public static float unscaledDeltaTime { get; private set; }
         public static float time => (float)(inFixed ? fixedD : timeD);
-        public static float unscaledTime => (float)unscaledD;
         public static float realtimeSinceStartup => (float)unscaledD;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => (float)fixedD;
         public static int frameCount { get; private set; }
-        public static float timeSinceLevelLoad => (float)(timeD - levelD);
 
         internal static void Advance()
         {
@@ -33,7 +30,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            timeD = unscaledD = fixedD = levelD = 0;
+            timeD = unscaledD = fixedD = 0;
             inFixed = false;
             scale = 1f; dt = 0f;
             unscaledDeltaTime = 0f;
@@ -94,7 +91,6 @@ namespace UnityEngine
     {
         public static int width => 1920;
         public static int height => 1080;
-        public static float dpi => 96f;
     }
 
     public static class Debug

@@ -59,7 +59,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.kids.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
@@ -101,17 +100,6 @@ namespace UnityEngine
             return Div(Quaternion.Inverse(lr) * (v - lp), ls);
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v)
-        {
-            Vector3 r = lr * Vector3.Scale(ls, v);
-            return parentT == null ? r : parentT.TransformVector(r);
-        }
-        public Vector3 InverseTransformVector(Vector3 v)
-        {
-            Vector3 r = parentT == null ? v : parentT.InverseTransformVector(v);
-            return Div(Quaternion.Inverse(lr) * r, ls);
-        }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
             position += relativeTo == Space.Self ? TransformDirection(translation) : translation;

@@ -31,8 +31,6 @@ namespace UnityEngine
 
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * force, mode);
 
-        public void MovePosition(Vector3 position) => transform.position = position;
-
         internal void Integrate(float dt)
         {
             Vector3 a = m_Accel, dv = m_DeltaV;
