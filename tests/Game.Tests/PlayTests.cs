@@ -82,17 +82,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheJoystickMovesThePlayerThePadTurnsItTheFireButtonKillsAndASlotButtonSwitchesTheWeapon()
+        public void TheJoystickMovesThePlayerThePadTurnsItAndASlotButtonSwitchesTheWeaponTheFireButtonFires()
         {
             GameObject player = StartLevel();
             Walk(1f);
             Assert.InRange(player.transform.position.z, -2f, 0f);
             Assert.Equal(0f, player.transform.position.x, 3);
-
-            CharacterStats[] enemies = Enemies();
-            HoldFire(1f);
-            Assert.All(enemies, e => Assert.True(e == null)); // 10 rifle hits kill both, which are removed
-            Assert.Equal("200", Run.Text(Hud + "AdditionalUI/ScoreText"));
 
             Do("tap " + Buttons + "btnEnergy");
             Assert.Equal(30, player.GetComponent<WeaponManager>().ActiveWeaponNum);

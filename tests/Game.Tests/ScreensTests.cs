@@ -127,23 +127,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ADeathOffersARespawnWhileOneIsLeftThenTheGameIsLost()
-        {
-            Play(1);
-            Hit(10000);
-            Run.Do("wait 1");
-            Assert.Equal(new[] { "GameRespawnUIPVE" }, Run.Screens());
-            Assert.Equal("1", Run.Text("GameManager/GameRespawnUIPVE/AdaptivePanel/RespawnsLeftCount"));
-            Assert.Equal("", Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn"));
-            Assert.Equal(new[] { "GameMainUI" }, Run.Screens());
-            Hit(10000);
-            Run.Do("wait 1");
-            Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
-            Assert.True(Commands.At("GameManager/GameOverUI/AdaptivePanel/LoseText").activeSelf);
-            Assert.Empty(Run.Errors());
-        }
-
-        [Fact]
         public void InAssaultTheRespawnButtonWaitsForItsCooldown()
         {
             Play(3);
@@ -155,22 +138,6 @@ namespace Game.Tests
             Assert.Equal("", Run.Do("tap GameManager/GameRespawnUI/AdaptivePanel/btnRespawn"));
             Assert.Equal(new[] { "GameMainUI" }, Run.Screens());
             Assert.NotNull(Commands.At("Player_0"));
-            Assert.Empty(Run.Errors());
-        }
-
-        [Fact]
-        public void ClearingTheLastWaveCompletesTheMissionWithItsBonusAndUnlocksTheNextLevel()
-        {
-            Play(1);
-            // What the survival director announces after the level's last wave (3).
-            ObjectFinder.GetPlayerSpawner().DisplayNewWawe(3f, 4, 3, false);
-            Run.Do("wait 1");
-            Assert.Equal(new[] { "GameMissionCompleteUI" }, Run.Screens());
-            Assert.Equal("3", Run.Text("GameManager/GameMissionCompleteUI/AdaptivePanel/UnlockBonusText"));
-            Assert.Equal(3, CrystalsManager.GetCrystalsCount());
-            Assert.Equal(1, PlayerPrefs.GetInt("game_level2"));
-            Run.Do("tap GameManager/GameMissionCompleteUI/AdaptivePanel/btnContinue");
-            Assert.Equal(new[] { "GameMainUI" }, Run.Screens());
             Assert.Empty(Run.Errors());
         }
 

@@ -93,8 +93,11 @@ namespace Game.Tests
             Assert.Equal(3, CrystalsManager.GetCrystalsCount());
             Assert.Equal(1, PlayerPrefs.GetInt("game_level2"));
             Assert.Equal("game_level2", PlayerPrefs.GetString("lastUnlockedLevel"));
+            Run.Do("tap GameManager/GameMissionCompleteUI/AdaptivePanel/btnContinue");
+            Assert.Equal(new[] { "GameMainUI" }, Run.Screens());
             // Leaving saves the stars: past the last wave, one (saved as rating + 1).
-            Run.Do("tap GameManager/GameMissionCompleteUI/AdaptivePanel/btnExit");
+            Run.Do("key Escape");
+            Run.Do("tap GameManager/GamePauseUI/btnExit");
             Run.Do("wait 1");
             Assert.Equal("menu", SceneManager.GetActiveScene().name);
             Assert.Equal(2, PlayerPrefs.GetInt("game_level1"));
@@ -118,7 +121,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "GameRespawnUIPVE" }, Run.Screens());
             Assert.Equal("1", Run.Text("GameManager/GameRespawnUIPVE/AdaptivePanel/RespawnsLeftCount"));
 
-            Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            Assert.Equal("", Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn"));
+            Assert.Equal(new[] { "GameMainUI" }, Run.Screens());
             player = Commands.At("Player_0");
             for (int i = 0; i < 60 && player != null; i++) Run.Do("wait 0.5");
             Run.Do("wait 1");
