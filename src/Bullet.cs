@@ -156,7 +156,7 @@ public class Bullet : MonoBehaviour
 	{
 		enemyHitted = false;
 		// Lookups are cached per collider and team, so repeated hits on one collider skip
-		// GetComponent; hitEffect is then also kept from the first hit.
+		// GetComponent.
 		if(otherCol != lastHittedCollider || playerId != lastTeamId)
 		{
 			lastHittedCollider = otherCol;
@@ -178,10 +178,6 @@ public class Bullet : MonoBehaviour
 			else
 			{
 				isHittable = healing;
-			}
-			if(spawnHitEffect)
-			{
-				GetHitEffect(otherCol);
 			}
 		}
 		if(characterStats != null)
@@ -226,6 +222,7 @@ public class Bullet : MonoBehaviour
 		}
 		if(spawnHitEffect)
 		{
+			GetHitEffect(otherCol);
 			SpawnHitEffect(otherCol, hitPos);
 		}
 		if(destroyAfterHit)

@@ -175,8 +175,10 @@ namespace Game.Tests
             Assert.Equal(0f, health.Min());
             Assert.Equal(12.5f, health.Max(), 2);
 
-            Walk(1.5f);
-            Assert.InRange(player.transform.position.z, -6f, -4f);
+            // Up close the next rocket leaves the muzzle (a unit ahead) inside the one the blast hurt,
+            // too soon to explode: it hits it all the same, with its hit effect.
+            Walk(9.4f);
+            Assert.InRange(player.transform.position.z, 18.5f, 19f);
             FireOnce();
             Do("wait 2");
             Assert.All(enemies, e => Assert.True(e == null));
