@@ -44,7 +44,9 @@ namespace Host
                 claw.hitCapsulePoint1 = Build.Go("HitPoint1", claw.transform).transform;
                 claw.hitCapsulePoint2 = Build.Go("HitPoint2", claw.transform).transform;
                 claw.hitCapsulePoint2.localPosition = new Vector3(0f, 0f, 1.5f);
-                Gun(ai.GetComponent<ComponentFinder>().weaponPlatform, "Claw", ClawKit, claw.gameObject, 60, null).damage = 15f;
+                ShooterBullet clawKit = Gun(ai.GetComponent<ComponentFinder>().weaponPlatform, "Claw", ClawKit, claw.gameObject, 60, null);
+                clawKit.damage = 15f;
+                clawKit.transform.Find("BarrelEnd").localPosition = Vector3.zero; // from its body, not from inside what it strikes
                 return ai.gameObject;
             });
             // Runs at the nearest enemy and blows itself up there.

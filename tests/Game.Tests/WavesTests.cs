@@ -15,9 +15,11 @@ namespace Game.Tests
     {
         const string Hud = "GameManager/GameMainUI/", Wave = "NotificationsManager/NotificationsRowsPanel/WavePanel(Clone)/Value";
 
-        static GameObject StartLevel()
+        // A draw (a seed of the random draw, 0: the start's own) picks wave 1's units, among others.
+        static GameObject StartLevel(int draw = 0)
         {
             Run.Start();
+            if (draw != 0) Random.InitState(draw);
             ScreensTests.SeenTutorials();
             PlayerPrefs.SetInt("enableThirdPerson", 0);
             Run.Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
@@ -125,6 +127,24 @@ namespace Game.Tests
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
             Assert.True(Commands.At("GameManager/GameOverUI/AdaptivePanel/LoseText").activeSelf);
             Assert.Equal(1, PlayerPrefs.GetInt("game_level1")); // no stars within the level's waves
+            Assert.Empty(Run.Errors());
+        }
+
+        // Wave 1's brawlers (as draw 46 falls) close in and claw the player down; it respawns a second
+        // later beside them, where they claw it down again, and the game is lost.
+        [Fact]
+        public void TheBrawlersClawThePlayerDownAgainWhereItRespawnsBesideThem()
+        {
+            GameObject player = StartLevel(46);
+            for (int i = 0; i < 60 && player != null; i++) Run.Do("wait 0.5");
+            Assert.All(PlayTests.Enemies(), u => Assert.Equal("Brawler(Clone)", u.name));
+            Run.Do("wait 1");
+            Run.Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            player = Commands.At("Player_0");
+            Assert.Contains(PlayTests.Enemies(), u => Vector3.Distance(u.transform.position, player.transform.position) < 2f);
+            for (int i = 0; i < 60 && player != null; i++) Run.Do("wait 0.5");
+            Run.Do("wait 1");
+            Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
             Assert.Empty(Run.Errors());
         }
 

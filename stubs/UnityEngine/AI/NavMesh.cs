@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.AI navigation: the nav mesh is everywhere, agents walk straight (level) to their destination.
+// Stand-in for UnityEngine.AI navigation: the nav mesh is everywhere, agents walk straight (level) to their destination
+// and keep out of each other.
 using System;
 
 namespace UnityEngine.AI
@@ -25,6 +26,7 @@ namespace UnityEngine.AI
         public float angularSpeed = 120f;
         public float stoppingDistance;
         public float baseOffset;
+        public float radius = 0.5f;
         public bool isStopped;
 
         Vector3 m_Destination;
@@ -70,6 +72,16 @@ namespace UnityEngine.AI
                     t.rotation = angle <= turn ? look : Quaternion.Slerp(t.rotation, look, turn / angle);
                 }
             }
+            // On its way it keeps out of the other agents, as Unity's avoidance steers it around them.
+            if (m_HasPath)
+                foreach (NavMeshAgent other in FindObjectsOfType<NavMeshAgent>())
+                {
+                    Vector3 off = new Vector3(pos.x - other.transform.position.x, 0f, pos.z - other.transform.position.z);
+                    float gap = radius + other.radius;
+                    if (other == this || !other.isActiveAndEnabled || off.sqrMagnitude >= gap * gap) continue;
+                    Vector3 away = off == Vector3.zero ? -t.forward : off.normalized;
+                    pos += away * gap - off;
+                }
             if (pos != start) t.position = pos;
         }
     }
