@@ -3,6 +3,7 @@
 // sends the tiered Ai units of Enemies.cs out of its two gates and regenerates, and whose health
 // shows on the HUD's base slider (CharacterStats takes a unit with a BaseSpawner for a base).
 using UnityEngine;
+using UnityEngine.AI;
 
 namespace Host
 {
@@ -12,6 +13,7 @@ namespace Host
         {
             GameObject go = Unit(name, 1000f, 0f);
             go.GetComponent<CapsuleCollider>().radius = 1f; // twice a unit's: a unit stopping by it stays outside
+            go.GetComponent<NavMeshAgent>().radius = 1f; // as wide: the agents walking up to it stop outside
             go.GetComponent<CharacterStats>().power = 0;
             BaseSpawner spawner = go.AddComponent<BaseSpawner>();
             spawner.regenerate = true;
