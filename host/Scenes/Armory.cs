@@ -80,7 +80,7 @@ namespace Host.Scenes
             list.abilityText = B.Label("AbilityText", info, "");
             foreach (string stat in type.stats)
                 typeof(ArmoryItemList).GetField(stat + "Text").SetValue(list, B.Label(char.ToUpper(stat[0]) + stat.Substring(1) + "Text", info, ""));
-            Key("CloseText", B.Button("btnClose", list.transform, am, "CloseShop").transform);
+            Labelled("btnClose", list.transform, "CloseText", am, "CloseShop");
         }
 
         // The ids of a type's items in the game's data; a weapon's tab follows the ids the weapon

@@ -258,7 +258,7 @@ namespace Host.Scenes
         {
             Transform t = B.Ui(key, tm.transform).transform;
             Key(key + "Text", t);
-            Key("OkText", B.Button("btnOk", t, tm, "TutorialFinished", key).transform);
+            Labelled("btnOk", t, "OkText", tm, "TutorialFinished", key);
             return t.gameObject;
         }
 
@@ -295,9 +295,8 @@ namespace Host.Scenes
             UIScreenRespawn s = Screen<UIScreenRespawn>(name, r, type);
             Transform p = B.Ui("AdaptivePanel", s.transform).transform;
             if (type == ST.GameRespawnUIPVE) s.respawnsLeftCount = B.Label("RespawnsLeftCount", p, "");
-            s.respawnButton = B.Button("btnRespawn", p, gm, respawn);
+            s.respawnButton = Labelled("btnRespawn", p, "RespawnText", gm, respawn);
             s.activateRespawnButtonOnStart = type == ST.GameRespawnUIPVE;
-            Key("RespawnText", s.respawnButton.transform);
             // The loadout set to respawn with; EquipmentSetManager writes "Set N" into each label.
             ToggleGroup group = B.Ui("SetsPanel", p).AddComponent<ToggleGroup>();
             EquipmentSetManager sets = group.gameObject.AddComponent<EquipmentSetManager>();
@@ -317,8 +316,7 @@ namespace Host.Scenes
             s.rewardGroup = B.Ui("RewardGroup", p);
             s.rewardText = B.Label("RewardText", s.rewardGroup.transform, "");
             Transform buttons = B.Ui("ButtonsGroup", p).transform;
-            s.restartButton = B.Button("btnRestart", buttons, gm, "restart").gameObject;
-            Key("RestartText", s.restartButton.transform);
+            s.restartButton = Labelled("btnRestart", buttons, "RestartText", gm, "restart").gameObject;
             B.Button("btnShare", buttons, gm, "Share");
             B.Button("btnLeaderboard", buttons, gm, "ShowLeaderboard");
             Labelled("btnRate", buttons, "RateText", gm, "Rate");

@@ -30,8 +30,7 @@ namespace Host.Scenes
 
             // The host's button (hidden on the clients, and until the host's spawner is on the network).
             StartGameButton start = B.Ui("StartGamePanel", lobby).AddComponent<StartGameButton>();
-            Button button = B.Button("btnStartGame", start.transform, GameObject.Find("PlayerSpawner").GetComponent<PlayerSpawner>(), "ChangeServerScene");
-            Key("StartGameText", button.transform);
+            Button button = Labelled("btnStartGame", start.transform, "StartGameText", GameObject.Find("PlayerSpawner").GetComponent<PlayerSpawner>(), "ChangeServerScene");
             start.sgButton = button.gameObject;
             start.sgButton.SetActive(false);
         }

@@ -37,7 +37,7 @@ namespace Host.Scenes
             SimpleScreen(r, "NoAdUI", ST.MenuNoAdUI, "NoAdsTitleText");
             Shops(r);
             mm.exitDialogPanel = Dialog<UISingleScreenBase>("ExitDialog", dialogs, "ExitDialogText");
-            Key("YesText", B.Button("btnYes", mm.exitDialogPanel.transform.GetChild(0), mm, "Exit").transform);
+            Labelled("btnYes", mm.exitDialogPanel.transform.GetChild(0), "YesText", mm, "Exit");
             mm.myClientDepricatedPanel = Dialog<UISingleScreenBase>("MyClientDepricatedDialog", dialogs, "ClientDepricatedText");
             mm.serverDepricatedPanel = Dialog<UISingleScreenBase>("ServerDepricatedDialog", dialogs, "ServerDepricatedText");
             mm.updateDialogPanel = Dialog<UISingleScreenBase>("UpdateDialog", dialogs, "UpdateDialogText");
@@ -210,19 +210,19 @@ namespace Host.Scenes
             // Google Play: the sign-in area, one of its two panels moved on screen by UIScreenSettings.
             Transform gp = B.Ui("GooglePlayPanel", upper).transform;
             s.gpSignInPanel = B.Ui("SignInPanel", gp);
-            Key("SignInText", B.Button("btnSignIn", s.gpSignInPanel.transform, mm, "ShowGPLoginDialog").transform);
+            Labelled("btnSignIn", s.gpSignInPanel.transform, "SignInText", mm, "ShowGPLoginDialog");
             s.gpSignedInPanel = B.Ui("SignedInPanel", gp);
             listener = B.Go("ButtonsListener", null).AddComponent<ButtonsListener>();
-            Key("SynchroniseText", B.Button("btnSynchronise", s.gpSignedInPanel.transform, listener, "Synchronise").transform);
+            Labelled("btnSynchronise", s.gpSignedInPanel.transform, "SynchroniseText", listener, "Synchronise");
             Labelled("btnLeaderboard", s.gpSignedInPanel.transform, "LeaderboardText", mm, "ShowLeaderboard");
-            Key("SignOutText", B.Button("btnSignOut", s.gpSignedInPanel.transform, listener, "GPsignOut").transform);
+            Labelled("btnSignOut", s.gpSignedInPanel.transform, "SignOutText", listener, "GPsignOut");
         }
 
         // The login screen: its button signs in and goes back to the screen that asked.
         static void LoginScreen(Transform r)
         {
             Transform p = SimpleScreen(r, "LoginUI", ST.MenuLoginUI, "LoginTitleText");
-            Key("SignInText", B.Button("btnSignIn", p, listener, "GPsignIn", true).transform);
+            Labelled("btnSignIn", p, "SignInText", listener, "GPsignIn", true);
         }
 
         static void MultiplayerScreen(Transform r, Transform dialogs)
@@ -235,7 +235,7 @@ namespace Host.Scenes
             ModeButton("btnCoop", p, "CoopText", "PVE");
             ModeButton("btnDeathmatch", p, "DeathmatchText", "PVP");
             ModeButton("btnAssault", p, "AssaultText", "Assault");
-            Key("JoinLanText", B.Button("btnJoinLan", p, listener, "StartClientLan").transform);
+            Labelled("btnJoinLan", p, "JoinLanText", listener, "StartClientLan");
             // The player's name, which the match shows, and the frag limit of a deathmatch this player hosts.
             PlayerNameHandler playerName = Field<PlayerNameHandler>("PlayerNameField", p, "PlayerNameLabelText", "SetPlayerName");
             playerName.playerNameText = playerName.GetComponent<InputField>().textComponent;
@@ -316,10 +316,10 @@ namespace Host.Scenes
             GDPRmanager g = go.AddComponent<GDPRmanager>();
             g.GDPRconsentMain = Dialog<UISingleScreenBase>("GDPRconsentMain", go.transform, "GDPRConsentText", false);
             Transform p = g.GDPRconsentMain.transform.GetChild(0);
-            Key("AcceptText", B.Button("btnAccept", p, g, "GDPRaccepted").transform);
+            Labelled("btnAccept", p, "AcceptText", g, "GDPRaccepted");
             Button decline = B.Button("btnDecline", p, g, "GDPRdeclined");
             Key("DeclineText", decline.transform);
-            Key("PrivacyPolicyText", B.Button("btnPrivacyPolicy", p, g, "ShowPrivacyPolicy").transform);
+            Labelled("btnPrivacyPolicy", p, "PrivacyPolicyText", g, "ShowPrivacyPolicy");
             g.GDPRconsentYes = Dialog<UISingleScreenBase>("GDPRconsentYes", go.transform, "GDPRConsentYesText");
             g.GDPRconsentNo = Dialog<UISingleScreenBase>("GDPRconsentNo", go.transform, "GDPRConsentNoText");
             // GDPRdeclined shows no answer itself: the button shows the decline's dialog.
@@ -335,7 +335,7 @@ namespace Host.Scenes
             T d = go.AddComponent<T>();
             Transform p = B.Ui("AdaptivePanel", go.transform).transform;
             Key(textKey, p);
-            if (close) Key("CloseText", B.Button("btnClose", p, d, "DeactivateScreen").transform);
+            if (close) Labelled("btnClose", p, "CloseText", d, "DeactivateScreen");
             go.SetActive(false);
             return d;
         }

@@ -52,18 +52,18 @@ namespace Host.Scenes
 
             Transform hud = r.Find("GameMainUI");
             Transform pause = r.Find("GamePauseUI");
-            Key("PauseText", B.Button("btnPause", hud, gm, "ChangeMode", ST.GamePauseUI).transform);
+            Labelled("btnPause", hud, "PauseText", gm, "ChangeMode", ST.GamePauseUI);
             // Back to the screen paused: Escape pauses over any screen (respawn, tutorial, game over).
-            Key("ResumeText", B.Button("btnResume", pause, gm, "ChangeMode", ST.Previous).transform);
-            Key("SettingsText", B.Button("btnSettings", pause, gm, "ShowSettingsScreen").transform);
-            Key("ExitText", B.Button("btnExit", pause, gm, "exit").transform);
+            Labelled("btnResume", pause, "ResumeText", gm, "ChangeMode", ST.Previous);
+            Labelled("btnSettings", pause, "SettingsText", gm, "ShowSettingsScreen");
+            Labelled("btnExit", pause, "ExitText", gm, "exit");
 
             GameObject panel = B.Ui("SettingsPanel", r, typeof(Canvas), typeof(CanvasGroup));
             gm.settingsPanel = panel.AddComponent<UISingleScreenBase>();
             Transform p = B.Ui("AdaptivePanel", panel.transform).transform;
             Key("SettingsTitleText", p);
             SettingsManager sm = Controls(r.gameObject, p, true);
-            Key("CloseText", B.Button("btnClose", p, gm.settingsPanel, "DeactivateScreen").transform);
+            Labelled("btnClose", p, "CloseText", gm.settingsPanel, "DeactivateScreen");
 
             // Sign in and out: each button signs in or out and swaps itself for the other; sign-out
             // shows first, as the game signs in by itself at its start.
@@ -93,8 +93,8 @@ namespace Host.Scenes
 
             Transform login = B.Ui("AdaptivePanel", r.Find("GameLoginUI")).transform;
             Key("LoginTitleText", login);
-            Key("SignInText", B.Button("btnSignIn", login, listener, "GPsignIn", true).transform);
-            Key("BackText", B.Button("btnBack", login, gm, "ChangeMode", ST.Previous).transform);
+            Labelled("btnSignIn", login, "SignInText", listener, "GPsignIn", true);
+            Labelled("btnBack", login, "BackText", gm, "ChangeMode", ST.Previous);
         }
 
         static GameObject Joystick(string name, Transform parent, Canvas canvas, string horizontal, string vertical)
