@@ -80,6 +80,7 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
     Transform spawnPosTransform;
     Transform spawnPosPVETransform;
     Transform spawnPosAssaultTransform;
+    BasicEvent spawnOnConnected;
     private void Awake() {
         ObjectFinder.Initialise();
         instance = this;
@@ -569,10 +570,15 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
                             NetworkReceivers.AllBuffered, OnPlayerCreate);
             }
             else {
-                Networking.PrimarySocket.connected += delegate () {
+                // One deferred spawn at most: a later request before the connection replaces it, and
+                // it removes itself when it runs.
+                Networking.PrimarySocket.connected -= spawnOnConnected;
+                spawnOnConnected = delegate () {
+                    Networking.PrimarySocket.connected -= spawnOnConnected;
                     Networking.Instantiate(models[activeModel], spawnPosTransform.position, spawnPosTransform.rotation,
                             NetworkReceivers.AllBuffered, OnPlayerCreate);
                 };
+                Networking.PrimarySocket.connected += spawnOnConnected;
             }
         }
         else {
@@ -716,22 +722,22 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
 
         showScores = gameMode == "PVP";
 
-        // Subscribed on every Awake to a static event, so handlers from earlier instances stay
-        // attached.
+        // Subscribed on every Awake to a static event; OnDestroy removes it again.
         ButtonsListener.PlayerModelChangeEvent += PlayerSpawn;
     }
 
     private void OnDisable() {
-        // The unsubscribe is skipped in demo. The Awake subscription only happens when a server
-        // socket exists.
-        if (!demo) {
-            if (Networking.PrimarySocket != null && Networking.PrimarySocket.IsServer) {
-                Networking.PrimarySocket.playerConnected -= MyOnPlayerConnected;
-                Networking.PrimarySocket.playerDisconnected -= MyOnPlayerDisconnected;
-            }
+        // The Awake subscription only happens when a server socket exists, in any scene.
+        if (Networking.PrimarySocket != null && Networking.PrimarySocket.IsServer) {
+            Networking.PrimarySocket.playerConnected -= MyOnPlayerConnected;
+            Networking.PrimarySocket.playerDisconnected -= MyOnPlayerDisconnected;
         }
 
         StopAllCoroutines();
+    }
+
+    private void OnDestroy() {
+        ButtonsListener.PlayerModelChangeEvent -= PlayerSpawn;
     }
 
     protected override void OnApplicationQuit() {

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -123,6 +124,9 @@ namespace Game.Tests
             Assert.Equal("menu", SceneManager.GetActiveScene().name);
             Assert.Equal(new[] { "MenuUI" }, Run.Screens());
             Assert.Equal(1f, Time.timeScale);
+            // The spawners of the scenes left behind no longer answer a player model change.
+            var modelChange = (System.Delegate)typeof(ButtonsListener).GetField("PlayerModelChangeEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Equal(new object[] { PlayerSpawner.instance }, modelChange.GetInvocationList().Select(d => d.Target));
             Assert.Empty(Run.Errors());
         }
 
