@@ -69,7 +69,7 @@ public class MovingMetricsHelper : MonoBehaviour
             rotLocalFrameAgo = rotLocal;
             rotLocal = weaponPlatform.localEulerAngles.y;
 
-            rotationSpeed = Mathf.Abs(rotLocal - rotLocalFrameAgo) / Time.deltaTime;
+            rotationSpeed = Mathf.Abs(Mathf.DeltaAngle(rotLocalFrameAgo, rotLocal)) / Time.deltaTime;
             networkAgent.WpRotSpeed = rotationSpeed;
         }
     }
@@ -90,6 +90,12 @@ public class MovingMetricsHelper : MonoBehaviour
         networkAgent = transform.GetComponent<NetworkAgent>();
         if(networkAgent != null) localControl = networkAgent.LocalControl;
         else localControl = false;
+        if (localControl)
+        {
+            // The first Update measures from where it stands and the platform faces now, not from zero.
+            posOneFrameAgo = myTransform.position;
+            rotLocal = weaponPlatform.localEulerAngles.y;
+        }
     }
 
     private void OnDisable()
