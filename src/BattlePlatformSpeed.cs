@@ -147,12 +147,13 @@ public class BattlePlatformSpeed : MonoBehaviour
             if (animMultipleStates)
             {
                 //if this animator used to two states
+                float animSpeed = linearSpeed;
                 if (linearSpeed < 1.01f)
                 {
-                    linearSpeed = 0.99f;
+                    animSpeed = 0.99f;
                 }
 
-                animator.SetFloat(speedId, linearSpeed * coefficient);
+                animator.SetFloat(speedId, animSpeed * coefficient);
             }
             else
             {
@@ -193,16 +194,20 @@ public class BattlePlatformSpeed : MonoBehaviour
     //particles need some time to finish emitting 
     private IEnumerator DisableMoveParticles()
     {
-        // Shares the timer with CheckSpeedCor, so both loops cut each other's countdown short.
-        checkSpeedCurTime = 0;
-        while (checkSpeedCurTime < checkSpeedCdTime)
+        // Its own timer, so the speed loop's countdown is left alone.
+        float disableCurTime = 0;
+        while (disableCurTime < checkSpeedCdTime)
         {
 
-            checkSpeedCurTime += Time.deltaTime;
+            disableCurTime += Time.deltaTime;
 
             yield return null;
         }
-        moveParticles.gameObject.SetActive(false);
+        // Left on if the platform has sped up again meanwhile.
+        if (linearSpeed <= 0.15f)
+        {
+            moveParticles.gameObject.SetActive(false);
+        }
 
     }
 }
