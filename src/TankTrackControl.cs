@@ -33,12 +33,13 @@ public class TankTrackControl : MonoBehaviour
     void Start()
     {
         mat = rend.material;
-        StartCoroutine(RotateTracksCor());
 
         if(engineAudio != null)
         {
             startVolume = engineAudio.volume;
         }
+
+        StartCoroutine(RotateTracksCor());
     }
 
     IEnumerator RotateTracksCor()
@@ -52,20 +53,20 @@ public class TankTrackControl : MonoBehaviour
         {
             if(speed != 0)
             {
-                if(textureOffsetNext < -1000)
+                if(textureOffset < -1000)
                 {
-                    textureOffsetNext = 0;
+                    textureOffset += 1000;
                 }
 
                 textureOffsetNext = textureOffset + speed * speedCoeff;
                 textureOffset = Mathf.Lerp(textureOffset, textureOffsetNext, Time.deltaTime);
 
                 mat.mainTextureOffset = new Vector2(textureOffset, 0);
+            }
 
-                if(engineAudio != null)
-                {
-                    engineAudio.volume = startVolume * 0.1f + speed / 5;
-                }
+            if(engineAudio != null)
+            {
+                engineAudio.volume = startVolume * 0.1f + speed / 5;
             }
 
             yield return null;
