@@ -186,7 +186,7 @@ public class CrystalsManager : MonoBehaviour
         float loadedLevel = 0f;
         try
         {
-            loadedLevel = float.Parse(_clodData);
+            loadedLevel = float.Parse(_clodData.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (System.Exception)
         {
@@ -234,9 +234,9 @@ public class CrystalsManager : MonoBehaviour
 
     public static string CreateCloudData()
     {
-        // Float ToString follows the current culture, so the parse above must use the same
-        // culture.
-        return ExperienceVisualizer.GetLevelFloat().ToString();
+        // Written with a decimal point whatever the device's culture; the parse above also reads
+        // the decimal comma of data saved before.
+        return ExperienceVisualizer.GetLevelFloat().ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public static void ReadCloudData(string _data)

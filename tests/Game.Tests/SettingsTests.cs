@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -101,25 +102,33 @@ namespace Game.Tests
         [Fact]
         public void ProgressSynchronisedWithTheCloudIsRestoredAfterTheLocalProgressIsLost()
         {
-            string prefs = Run.Start();
-            PlayerPrefs.SetInt(ArmoryManager.wpUnl + 1, 1);
-            CrystalsManager.SetExperienceCount(ExperienceVisualizer.GetExpCount(3.5f), false);
-            int level = ExperienceVisualizer.GetLevel();
-            Run.Do("tap " + Settings);
-            Run.Do("tap " + GooglePlay + "SignedInPanel/btnSynchronise");
-            Assert.Contains("NotificationsManager/NotificationsRowsPanel/DataSavedPanel(Clone)/DataSavedNoticeText: Progress saved", Host.Commands.Show());
+            CultureInfo before = CultureInfo.CurrentCulture;
+            try
+            {
+                string prefs = Run.Start();
+                PlayerPrefs.SetInt(ArmoryManager.wpUnl + 1, 1);
+                CrystalsManager.SetExperienceCount(ExperienceVisualizer.GetExpCount(3.5f), false);
+                int level = ExperienceVisualizer.GetLevel();
+                // Saved on a device that writes decimal commas, restored on one that writes points.
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Run.Do("tap " + Settings);
+                Run.Do("tap " + GooglePlay + "SignedInPanel/btnSynchronise");
+                Assert.Contains("NotificationsManager/NotificationsRowsPanel/DataSavedPanel(Clone)/DataSavedNoticeText: Progress saved", Host.Commands.Show());
 
-            // The local progress is lost; the saved games, kept by Google Play, stay.
-            Host.Game.Stop();
-            File.Delete(prefs);
-            Run.Start(prefs);
-            Assert.Equal(0, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 1));
-            Assert.NotEqual(level, ExperienceVisualizer.GetLevel());
-            Run.Do("tap " + Settings);
-            Run.Do("tap " + GooglePlay + "SignedInPanel/btnSynchronise");
-            Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 1));
-            Assert.Equal(level, ExperienceVisualizer.GetLevel());
-            Assert.Empty(Run.Errors());
+                // The local progress is lost; the saved games, kept by Google Play, stay.
+                Host.Game.Stop();
+                File.Delete(prefs);
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                Run.Start(prefs);
+                Assert.Equal(0, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 1));
+                Assert.NotEqual(level, ExperienceVisualizer.GetLevel());
+                Run.Do("tap " + Settings);
+                Run.Do("tap " + GooglePlay + "SignedInPanel/btnSynchronise");
+                Assert.Equal(1, PlayerPrefs.GetInt(ArmoryManager.wpUnl + 1));
+                Assert.Equal(level, ExperienceVisualizer.GetLevel());
+                Assert.Empty(Run.Errors());
+            }
+            finally { CultureInfo.CurrentCulture = before; }
         }
 
         [Fact]
