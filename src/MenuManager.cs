@@ -467,8 +467,8 @@ public class MenuManager : UIManager
     private void Update()
     {
         // escapeCooldown stops one press from being handled on several frames while the key is
-        // held. Open dialogs close first, then the main menu hands exit to the Android bridge, and
-        // any other screen returns to the default one.
+        // held. Open dialogs close first, then the main menu exits, and any other screen returns to
+        // the default one.
         if (Input.GetKey(KeyCode.Escape) && !escapeCooldown) //返回键的控制
         {
             if (singleScreens.Count > 0) //存在消息框
@@ -477,11 +477,17 @@ public class MenuManager : UIManager
             }
             else if(activeUiScreen.screenType == defaultScreen) //游戏主菜单
             {
-                // This calls Android classes with no platform check, unlike Share.
-                AndroidJavaClass ajc = new AndroidJavaClass("org.roid.sharp.ILBridge");
-                AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-                ajc.CallStatic("exit", activity);
-                
+                // Android exits through its bridge; elsewhere the application quits.
+                if (Application.platform == RuntimePlatform.Android)
+                {
+                    AndroidJavaClass ajc = new AndroidJavaClass("org.roid.sharp.ILBridge");
+                    AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+                    ajc.CallStatic("exit", activity);
+                }
+                else
+                {
+                    Exit();
+                }
             }
             else //其他界面
             {
@@ -551,7 +557,7 @@ public class MenuManager : UIManager
     {
         if (instance == null)
         {
-            instance = new MenuManager();
+            instance = (MenuManager)FindObjectOfType(typeof(MenuManager));
         }
         return instance;
     }
@@ -566,10 +572,9 @@ public class MenuManager : UIManager
     //获取最大等级
     public void getMaxLevel() {
         Debug.Log("获取最大等级");
-        // The check is strictly greater than, so a player with exactly 1000 crystals is sent to
-        // the crystal shop instead. The crystals are taken before experience is set to the
-        // maximum.
-        if (CrystalsManager.GetCrystalsCount() > 1000)
+        // With fewer than 1000 crystals the player is sent to the crystal shop instead. The
+        // crystals are taken before experience is set to the maximum.
+        if (CrystalsManager.GetCrystalsCount() >= 1000)
         {
             CrystalsManager.ChangeCrystalsCount(-1000);
             CrystalsManager.SetExperienceCount(ExperienceVisualizer.GetMaxExpCount(), true); 
@@ -588,6 +593,8 @@ public class MenuManager : UIManager
 
     private void toastText(object str)
     {
+        // The toast is an Android one; elsewhere nothing is shown.
+        if (Application.platform != RuntimePlatform.Android) return;
         //获取当前活动实例
         AndroidJavaObject unityActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
 

@@ -47,20 +47,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMaxLevelNeedsMoreThanAThousandCrystals()
+        public void TheMaxLevelCostsAThousandCrystals()
         {
             Run.Start();
-            CrystalsManager.ChangeCrystalsCount(1000);
+            CrystalsManager.ChangeCrystalsCount(999);
             Run.Do("tap " + Top + "ExpPanel/btnGetExp");
             Assert.Contains(Exp + "ExpBonusButton2/PricePanel/PriceText: 1000", Host.Commands.Show());
             Run.Do("tap " + Exp + "ExpBonusButton2");
             Assert.Contains("GetCrystalsUI", Run.Screens());
-            Assert.Equal(1000, CrystalsManager.GetCrystalsCount());
+            Assert.Equal(999, CrystalsManager.GetCrystalsCount());
             Assert.Equal("1", Rank());
 
             CrystalsManager.ChangeCrystalsCount(1);
             Run.Do("tap " + Exp + "ExpBonusButton2");
-            Assert.Equal(1, CrystalsManager.GetCrystalsCount());
+            Assert.Equal(0, CrystalsManager.GetCrystalsCount());
             Assert.Equal(ExperienceVisualizer.maxLevel.ToString(), Rank());
             Assert.False(Shown(Exp + "ExpBonusButton2"));
             Assert.Empty(Run.Errors());
