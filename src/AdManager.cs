@@ -115,6 +115,7 @@ public class AdManager : MonoBehaviour, AppodealAds.Unity.Common.IRewardedVideoA
     public void onRewardedVideoFailedToLoad()
     {
         Debug.Log("Rewarded Video failed");
+        if (onVideoAdLoaded != null) onVideoAdLoaded(false);
     }
 
     public void onRewardedVideoShown()

@@ -15,12 +15,12 @@ public class LanguageHelper
             case SystemLanguage.Afrikaans: iso2Letter = "af"; break;
             case SystemLanguage.Arabic: iso2Letter = "ar"; break;
             case SystemLanguage.Basque: iso2Letter = "eu"; break;
-            case SystemLanguage.Belarusian: iso2Letter = "by"; break;
+            case SystemLanguage.Belarusian: iso2Letter = "be"; break;
             case SystemLanguage.Bulgarian: iso2Letter = "bg"; break;
             case SystemLanguage.Catalan: iso2Letter = "ca"; break;
             case SystemLanguage.Chinese: iso2Letter = "zh"; break;
             case SystemLanguage.Czech: iso2Letter = "cs"; break;
-            case SystemLanguage.Danish: iso2Letter = "ds"; break;
+            case SystemLanguage.Danish: iso2Letter = "da"; break;
             case SystemLanguage.Dutch: iso2Letter = "nl"; break;
             case SystemLanguage.English: iso2Letter = "en"; break;
             case SystemLanguage.Estonian: iso2Letter = "et"; break;
