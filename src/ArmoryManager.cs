@@ -104,9 +104,8 @@ public class ArmoryManager : MonoBehaviour
         else
         {
             ChangeMode(lastActivatedItemType);
-            // Id 0 is treated as nothing to restore, so an item with id 0 is not reselected on
-            // reopen.
-            if (lastActivatedItemId > 0)
+            // Every id, 0 included, is a valid item to reselect on reopen.
+            if (lastActivatedItemId >= 0)
                 SelectItem(lastActivatedItemType, lastActivatedItemId);
         }
 

@@ -15,6 +15,11 @@ public class RemoteSettingsManager : MonoBehaviour
 		RemoteSettings.Updated += new RemoteSettings.UpdatedEventHandler(HandleRemoteUpdate);
 	}
 
+	private void OnDestroy()
+	{
+		RemoteSettings.Updated -= new RemoteSettings.UpdatedEventHandler(HandleRemoteUpdate);
+	}
+
 	private void SetDefaultValues()
 	{
 		string decodeRes = null;

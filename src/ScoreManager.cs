@@ -108,8 +108,8 @@ public class ScoreManager : MonoBehaviour
     public int InstanceGetScore()
     {
         this.scoreStringDecrypted = B64X.Decode(this.scoreStringEncrypted);
-        // Only digits are matched, so a minus sign is lost: a score of -5 reads back as 5.
-        Match match = Regex.Match(this.scoreStringDecrypted, @"(\d+)");
+        // A leading minus sign is kept, so a score of -5 reads back as -5.
+        Match match = Regex.Match(this.scoreStringDecrypted, @"(-?\d+)");
         if (match.Success)
         {
             return Int32.Parse(match.Groups[1].Value);

@@ -29,8 +29,8 @@ public class TimeManager : MonoBehaviour
 
 	private void ProcessRecievedTime(string recievedTime)
 	{
-		float parsedFloatValue = 0;
-		float.TryParse (recievedTime, out parsedFloatValue);
+		double parsedFloatValue = 0;
+		double.TryParse (recievedTime, out parsedFloatValue);
 
 		if(parsedFloatValue == 0)
 		{
@@ -38,7 +38,7 @@ public class TimeManager : MonoBehaviour
 			return;
 		}
 
-		float launchedDay = Mathf.Floor(parsedFloatValue / 86400);
+		double launchedDay = System.Math.Floor(parsedFloatValue / 86400);
 
 		PlayerPrefs.SetString(DailyBonusManager.thisLaunchedDayKey,
 		                      Assets.Scripts.Common.B64X.Encrypt(launchedDay.ToString(), DailyBonusManager.dateFormat));
