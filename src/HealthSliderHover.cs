@@ -145,11 +145,15 @@ public class HealthSliderHover : HealthSlider
     //some mal-invoked start-stops
     void OnEnable()
     {
-        // OnDisable stops every coroutine, so following restarts here when the object is enabled
-        // again; before Initialize there is no owner to follow.
+        // OnDisable stops every coroutine, so following, and a Show it cut short, restart here when
+        // the object is enabled again; before Initialize there is no owner to follow.
         if (!followCorRunning && initialized)
         {
             followOwnerCor = StartCoroutine(FollowOwner());
+        }
+        if (showCorRunning && maxLifeTime > 0)
+        {
+            showCor = StartCoroutine(Show());
         }
         SettingsManager.OnThirdPersonModeChange += SetThirdPersonMode;
     }
@@ -157,6 +161,7 @@ public class HealthSliderHover : HealthSlider
     void OnDisable()
     {
         StopAllCoroutines();
+        followCorRunning = false;
         SettingsManager.OnThirdPersonModeChange -= SetThirdPersonMode;
     }
 
@@ -172,6 +177,9 @@ public class HealthSliderHover : HealthSlider
             if (!myTransform.gameObject.activeSelf)
             {
                 myTransform.gameObject.SetActive(true);
+                // DisableHealthSlider hid the name too, on its own canvas.
+                if (nameText != null)
+                    textTransform.gameObject.SetActive(true);
             }
 
             //to prevent multiple starts
@@ -182,7 +190,7 @@ public class HealthSliderHover : HealthSlider
             else //restart anim if value to show is changed again but on frames when it's running - restart fade out
             {
                 // Restarts the countdown in place instead of starting a second Show coroutine.
-                canvasGroup.alpha = 1;
+                canvasGroup.alpha = maxAlpha;
                 lifeTime = 0;
             }
         }

@@ -149,6 +149,32 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // A hit shows the unit's bar for its life time (2 s), then hides it, also when the bar was
+        // switched off and on meanwhile; a cloaked unit's bar stays unseen when hit again.
+        [Fact]
+        public void AHitShowsTheUnitsBarForItsTimeAndACloakedUnitsBarStaysUnseen()
+        {
+            StartLevel();
+            FireOnce();
+            Do("wait 0.2");
+            CharacterStats hit = Enemies().First(e => e.currentHealth == 40f);
+            GameObject bar = hit.HealthSlider.gameObject;
+            Assert.True(bar.activeSelf);
+            bar.SetActive(false);
+            bar.SetActive(true);
+            Do("wait 3");
+            Assert.False(bar.activeSelf);
+
+            hit.HealthSlider.SetInvisible(true); // as the cloak of the unit's player does
+            FireOnce();
+            Do("wait 0.5");
+            FireOnce();
+            Do("wait 0.2");
+            Assert.Equal(20f, hit.currentHealth);
+            Assert.Equal(0f, bar.GetComponent<CanvasGroup>().alpha);
+            Assert.Empty(Run.Errors());
+        }
+
         // A rocket explodes where it meets a unit or the ground: its blast hurts every unit within 3
         // units, less with their distance and, past 60% of its 40-unit range, with the distance flown.
         [Fact]
