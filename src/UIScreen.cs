@@ -64,11 +64,10 @@ public class UIScreen : MonoBehaviour
     public float forcedTimeScale = 1.0f;
 
     /// <summary>
-    /// Starts true so that the first DeactivateScreen or the delayed disable is not skipped by its
-    /// early-return check.
+    /// Starts false: until a manager activates the screen, the delayed disable hides it.
     /// </summary>
     [SerializeField]
-    private bool screenActivated = true;
+    private bool screenActivated = false;
     public bool ScreenActivated
     {
         get { return screenActivated; }
@@ -133,8 +132,8 @@ public class UIScreen : MonoBehaviour
         ActionsOnDeactivation();
 
         screenActivated = false;
-        // Fade-out is not guarded by StopAllCoroutines, so reactivating mid-fade relies on
-        // ActivateScreen stopping it.
+        // Stops a running fade-in so it cannot make the screen interactable again.
+        StopAllCoroutines();
         StartCoroutine(DeactivateScreenCor());
     }
 

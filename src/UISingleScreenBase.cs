@@ -43,6 +43,8 @@ public class UISingleScreenBase : MonoBehaviour
 		screenActivated = true;
 		this.gameObject.SetActive (true);
 		ActionsOnActivation ();
+		// Stops a running fade-out so it cannot hide the object after this fade-in.
+		StopAllCoroutines ();
 		StartCoroutine (ActivateScreenCor ());
 	}
 

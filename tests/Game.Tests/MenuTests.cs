@@ -1,6 +1,8 @@
 using System;
+using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
@@ -48,6 +50,31 @@ namespace Game.Tests
             Assert.Equal(new[] { "ArmoryUI" }, Run.Screens());
             Run.Do("key Escape");
             Assert.Equal(new[] { "MenuUI" }, Run.Screens());
+            Assert.Empty(Run.Errors());
+        }
+
+        // A player who changes their mind within a fade (0.2 s): the armory left while it fades in
+        // takes no tap while it fades out, and the crystal shop opened again while it fades out stays.
+        [Fact]
+        public void AScreenOrDialogSwitchedAgainWithinItsFadeEndsAsLastAsked()
+        {
+            Run.Start();
+            const string Back = "MenuManager/ArmoryUI/AdaptivePanel/btnBack";
+            Commands.Run("tap " + Lower + "btnArmory", out _);
+            Engine.RunFrames(6);
+            Assert.Equal("", Commands.Run("tap " + Back, out _));
+            Engine.RunFrames(9);
+            Assert.Contains("not interactable", Commands.Run("tap " + Back, out _));
+            Run.Do("wait 1");
+            Assert.Equal(new[] { "MenuUI" }, Run.Screens());
+
+            const string GetCrystals = "MenuManager/MenuUI/AdaptivePanel/TopPanel/CrystalsPanel/btnGetCrystals";
+            Run.Do("tap " + GetCrystals);
+            Commands.Run("key Escape", out _);
+            Engine.RunFrames(3);
+            Assert.Equal("", Commands.Run("tap " + GetCrystals, out _));
+            Run.Do("wait 1");
+            Assert.Equal(new[] { "MenuUI", "GetCrystalsUI" }, Run.Screens());
             Assert.Empty(Run.Errors());
         }
 
