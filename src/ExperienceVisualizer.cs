@@ -372,16 +372,24 @@ public class ExperienceVisualizer : MonoBehaviour {
 		while (effectShowTime < effectMaxShowTime) {
 			effectShowTime += Time.deltaTime;
 			// Slider colour fades from the flash colour back to its original over the show time.
-			sliderImage.color = Color.Lerp (flashEfectColor, startSliderColor, effectShowTime / effectMaxShowTime);
+			if (sliderImage != null) {
+				sliderImage.color = Color.Lerp (flashEfectColor, startSliderColor, effectShowTime / effectMaxShowTime);
+			}
 			yield return null;
 		}
 		expEffectGameObject.SetActive (false);
 		effectCorRunning = false;
 	}
 
-	void Disable(){
+	void OnDisable(){
 		if (expEffectCoroutine != null) {
 			StopAllCoroutines ();
+			// The stopped pop-up cannot end itself, so it is ended here as it would end.
+			expEffectGameObject.SetActive (false);
+			effectCorRunning = false;
+			if (sliderImage != null) {
+				sliderImage.color = startSliderColor;
+			}
 		}
 	}
 

@@ -18,6 +18,7 @@ public class LightBlink : MonoBehaviour
 	void OnDisable()
 	{
 		StopAllCoroutines ();
+		courWork = false;
 	}
 
 	/// <summary>

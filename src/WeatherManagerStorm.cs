@@ -21,6 +21,8 @@ public class WeatherManagerStorm : MonoBehaviour {
 
     void OnDisable () {
         StopAllCoroutines ();
+        // A flash cut short would leave the light bright, and OnEnable would take that as the base.
+        mainGameLight.intensity = effectOffLightPower;
     }
     float GetNextRainTime () {
         return UnityEngine.Random.Range (0.7f, 1.2f) * maxStepTime;
