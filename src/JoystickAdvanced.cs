@@ -239,6 +239,10 @@ public class JoystickAdvanced : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     void OnDisable()
     {
         StopAllCoroutines();
+        // No pointer-up comes to a disabled joystick, so its axes and touch end here.
+        m_HorizontalVirtualAxis.Update(0f);
+        m_VerticalVirtualAxis.Update(0f);
+        touched = false;
         correctJoystickStart = false;
     }
 }
