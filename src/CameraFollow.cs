@@ -101,6 +101,8 @@ public class CameraFollow : MonoBehaviour {
 		twinStickOffset = offsetPlatform + new Vector3(0f, 0f, -12f);
 		twinStickOffsetStart = twinStickOffset;
 		twinStickOffsetTemp = twinStickOffset + new Vector3(0f, 0f, 5f);
+		offsetStart = twinStickOffsetStart;
+		offsetTemp = twinStickOffsetTemp;
 
 		offsetShake = Vector3.zero;
 
@@ -156,8 +158,12 @@ public class CameraFollow : MonoBehaviour {
 					cameraFollowSpeed = cameraFollowSpeedTP;
 				}
 
+			// In top-down mode the anchor sits at offset, which the wave zoom animates.
 			if(!thirdPersonMode)
+			{
 				offsetJoystick = joystickPosition * joystickMaxOffset;
+				target.localPosition = offset;
+			}
 
 			newPos = target.position + offsetShake + offsetJoystick;
 
@@ -174,8 +180,7 @@ public class CameraFollow : MonoBehaviour {
 					StopCoroutine(cameraInCor);
 					offset = Vector3.zero;
 				}
-				// Only targetPlayer is set by the search; target itself is assigned by
-				// SetCameraMode.
+				// The search sets targetPlayer, and SetCameraMode then assigns target from it.
 				findPlayerCor = StartCoroutine(FindPlayer());
 			}
 		}
@@ -224,6 +229,7 @@ public class CameraFollow : MonoBehaviour {
 				if(!closeCorRunning)
 					offset = offsetStart;
 			}
+			SetCameraMode();
 		}catch{}
 
 		cooldown = false;
@@ -410,9 +416,15 @@ public class CameraFollow : MonoBehaviour {
 	#region OnDisable()
 	void OnDisable()
 	{
-		// Stops shake and zoom coroutines; isShaking and closeCorRunning may stay true on
-		// re-enable.
+		// Stops shake, search and zoom coroutines, and resets what they would have reset at their
+		// end, so shakes and the player search run again on re-enable.
 		StopAllCoroutines();
+		isShaking = false;
+		offsetShake = Vector3.zero;
+		cooldown = false;
+		if(closeCorRunning)
+			offset = offsetStart;
+		closeCorRunning = false;
 		PlayerSpawner.OnDisplayNewWawe -= NewWaweHandler;
 		HitEffect.OnExplosionCameraShake -= CameraShake;
 		CharacterStats.OnHitCameraShake	-= CameraShake;

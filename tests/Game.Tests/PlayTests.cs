@@ -119,6 +119,40 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // The camera, off while the player spawns (its search for a player under way) and on again,
+        // finds the player and follows it; off mid-shake and on again, it shakes at the next hit.
+        [Fact]
+        public void TheCameraFindsAPlayerSpawnedWhileItWasOffAndShakesAgainAfterBeingOffMidShake()
+        {
+            Run.Start();
+            ScreensTests.SeenTutorials();
+            Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
+            Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level1");
+            Do("wait 1");
+            GameObject camera = Commands.At("Main Camera");
+            camera.SetActive(false);
+            Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            camera.SetActive(true);
+            Do("wait 2");
+            CharacterStats player = Commands.At("Player_0").GetComponent<CharacterStats>();
+            Transform anchor = player.GetComponent<ComponentFinder>().cameraPosThirdPerson;
+            Assert.True(Vector3.Distance(camera.transform.position, anchor.position) < 0.1f);
+
+            player.TakeDamage(20f, Vector3.zero, Bullet.BulletType.Ballistic, 1);
+            camera.SetActive(false);
+            camera.SetActive(true);
+            Do("wait 1");
+            player.TakeDamage(20f, Vector3.zero, Bullet.BulletType.Ballistic, 1);
+            float shake = 0f;
+            for (int i = 0; i < 8; i++)
+            {
+                Engine.RunFrames(1);
+                shake = Mathf.Max(shake, Vector3.Distance(camera.transform.position, anchor.position));
+            }
+            Assert.True(shake > 0.1f);
+            Assert.Empty(Run.Errors());
+        }
+
         [Fact]
         public void InTwinStickModeTheLookStickAimsAndFiresAndTheFireButtonFiresWhereTheTurretLooks()
         {
