@@ -598,8 +598,8 @@ public class GameManager : UIManager {
     }
 
     /// <summary>
-    /// The label refreshes every half second rather than every frame. When time runs out, the match
-    /// ends as a win.
+    /// The label refreshes every half second rather than every frame. When time runs out, a match
+    /// not yet over ends as a win.
     /// </summary>
     private void UpdateTimer()
     {
@@ -623,7 +623,7 @@ public class GameManager : UIManager {
             timerText.text = string.Format("{0:0}:{1:00}", minutesLeft, secondsLeft);
         }
 
-        if (timeLeft < 0)
+        if (timeLeft < 0 && !gameOver)
         {
             win = true;
             ChangeMode(UIScreen.UIScreenType.GameOverUI);

@@ -126,6 +126,21 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // A training match lost (its last respawn spent) stays lost when its timer then runs out.
+        [Fact]
+        public void ATrainingMatchLostBeforeTheTimerEndsStaysLost()
+        {
+            Play(0);
+            Object.FindObjectOfType<Director>().respawnCount = 1;
+            Hit(10000);
+            Run.Do("wait 1");
+            Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
+            Assert.True(Commands.At("GameManager/GameOverUI/AdaptivePanel/LoseText").activeSelf);
+            Run.Do("wait 60");
+            Assert.False(Commands.At("GameManager").GetComponent<GameManager>().Win);
+            Assert.Empty(Run.Errors());
+        }
+
         [Fact]
         public void InAssaultTheRespawnButtonWaitsForItsCooldown()
         {
