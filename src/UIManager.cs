@@ -86,12 +86,11 @@ public class UIManager : MonoBehaviour
         //Finding screen to activate
         for (int i = 0; i < uiScreens.Length; i++)
         {
-            // activeUiScreen is overwritten while searching; if no screen has targetScreen it is
-            // left pointing at the last array entry.
-            activeUiScreen = uiScreens[i];
-
-            if (activeUiScreen.screenType == targetScreen)
+            // activeUiScreen changes only when a screen has targetScreen.
+            if (uiScreens[i].screenType == targetScreen)
             {
+                activeUiScreen = uiScreens[i];
+
                 // Overlay screens leave the others shown; any other screen hides every screen
                 // except itself.
                 if (!activeUiScreen.overlayScreen)

@@ -33,6 +33,12 @@ namespace Game.Tests
             Assert.NotNull(Host.Commands.At("MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/Banners/SingleplayerBanner/SingleplayerBannerText"));
             Run.Do("tap MenuManager/LevelSelectUI/AdaptivePanel/btnBack");
             Assert.Equal(new[] { "MenuUI" }, Run.Screens());
+
+            // A request for a screen the menu lacks changes nothing; the next button opens its screen.
+            Run.Do("screen GameOverUI");
+            Assert.Equal(new[] { "MenuUI" }, Run.Screens());
+            Run.Do("tap MenuManager/MenuUI/AdaptivePanel/UpperButtonsPanel/btnNoAd");
+            Assert.Equal(new[] { "NoAdUI" }, Run.Screens());
             Assert.Empty(Run.Errors());
         }
 
