@@ -237,7 +237,7 @@ public class PlayerController : MonoBehaviour
 			direction_x = joystickInput.x;
 			direction_z = joystickInput.y;
 
-			if(Mathf.Abs(direction_x + direction_z) > 0.1f)
+			if(Mathf.Abs(direction_x) + Mathf.Abs(direction_z) > 0.1f)
 				useGamepad = true;
 		}
 
