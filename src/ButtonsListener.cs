@@ -89,8 +89,9 @@ public class ButtonsListener : MonoBehaviour {
 		{
 			FindPlayerController();
 		}
-		// Throws if the lookup above still finds no owner controller.
-		ownerPlayerController.WeaponChange(weaponSlot);
+		// Before the owner has spawned the lookup finds no controller, and the press does nothing.
+		if(ownerPlayerController != null)
+			ownerPlayerController.WeaponChange(weaponSlot);
 	}
 
 	public void PlayerWeaponSpecialFire(int weaponSpecialNum)
@@ -100,7 +101,8 @@ public class ButtonsListener : MonoBehaviour {
 		else
 		{
 			FindPlayerController();
-			ownerPlayerController.WeaponSpecialFire(weaponSpecialNum);
+			if(ownerPlayerController != null)
+				ownerPlayerController.WeaponSpecialFire(weaponSpecialNum);
 		}
 	}
 

@@ -320,7 +320,11 @@ public class Shooter : MonoBehaviour
 		cooldownCorRunning = true;
 		while (cooldownTimeLeft > 0f)
 		{
-			cooldownTimeLeft -= Time.deltaTime;
+			// A shooting coroutine still waiting out its interval lowers the time itself.
+			if (!shootCorRunning)
+			{
+				cooldownTimeLeft -= Time.deltaTime;
+			}
 			yield return null;
 		}
 		cooldownCorRunning = false;

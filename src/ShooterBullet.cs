@@ -101,15 +101,15 @@ public class ShooterBullet : Shooter
 					barrelEndRotation = Quaternion.Euler(UnityEngine.Random.Range(0f - spreadX, spreadX) * (float)(1 + bulletInQueue / maxBulletInQueue), UnityEngine.Random.Range(0f - spreadY, spreadY) * (float)(1 + bulletInQueue / maxBulletInQueue), 0f);
 					if (bulletsAtOnce > 1)
 					{
-						bulletInQueue = ((bulletInQueue > maxBulletInQueue) ? maxBulletInQueue : (bulletInQueue + 1));
+						bulletInQueue = ((bulletInQueue >= maxBulletInQueue) ? maxBulletInQueue : (bulletInQueue + 1));
 					}
 				}
 				else
 				{
 					// Fixed spread fans pellets evenly across spreadY, centred on zero; with 3
 					// pellets and spreadY 3 the angles are -1.5, 0 and 1.5 degrees. A single
-					// pellet divides by zero.
-					barrelEndRotation = Quaternion.Euler(0f, spreadY * ((float)bulletNum * 1f / ((float)bulletsAtOnce * 1f - 1f) - 0.5f), 0f);
+					// pellet flies straight.
+					barrelEndRotation = ((bulletsAtOnce > 1) ? Quaternion.Euler(0f, spreadY * ((float)bulletNum * 1f / ((float)bulletsAtOnce * 1f - 1f) - 0.5f), 0f) : Quaternion.identity);
 				}
 				// A valid network rotation replaces the random spread so every client fires the
 				// same direction.

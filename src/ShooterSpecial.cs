@@ -104,7 +104,7 @@ public class ShooterSpecial : MonoBehaviour {
         if (startAmmo == 999)
             return;
 
-        if (isPlayer && networkAgent.LocalControl) {
+        if (isPlayer && localControl) {
             if (ownerGameManager != null && myButton != null) {
                 myButton.SetText(GetButtonText());
             }
@@ -138,9 +138,9 @@ public class ShooterSpecial : MonoBehaviour {
         UpdateButton();
         if( cooldown == true )
         {
-            // Bonus ammo ends a running cooldown at once, but this also stops every other
-            // coroutine on this component.
-            StopAllCoroutines();
+            // Bonus ammo ends a running cooldown at once: its wait is cut short, and any other
+            // coroutine on this component (a fire sequence) runs on.
+            cooldownTimePassed = cooldownTime;
             myButton.ResetCooldown();
             cooldown = false;
         }

@@ -41,8 +41,8 @@ public class ShooterSpecialBullet : ShooterSpecial {
 	
 	// Shoot the weapon - start rotation
 	public override bool Shoot(int _weaponId = -1) {
-		// if we are cooling down we return false
-		if (cooldown) {
+		// if we are cooling down, or the owner has no ammo left, we return false
+		if (cooldown || (localControl && ammo == 0)) {
             // tempo
             if (myButton != null) {
                 myButton.VisualiseError();

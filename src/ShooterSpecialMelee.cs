@@ -178,7 +178,7 @@ public class ShooterSpecialMelee : ShooterSpecial {
         meleeWeaponModelGo.SetActive(true);
         weaponCustomizerMelee.SetVisibilityCoeff(0);
 
-        if (isHumanoid == false) {
+        if (isHumanoid == false && ownWeaponAnimator != null) {
             ownWeaponAnimator.SetInteger(meleeHitType_i, animationIndex);
             ownWeaponAnimator.SetTrigger(meleeHitTrigger_t);
         }

@@ -71,7 +71,7 @@ public class SpawnerLocal : MonoBehaviour {
 
 	void OnEnable(){
 		flashPrefab.CreatePool (5);
-		angle = transform.rotation.z;
+		angle = transform.eulerAngles.y;
 		// Stops the old cooldowns so that re-enabling starts clean with a full resource.
 		StopAllCoroutines ();
 		spownResource = startSpownResource;

@@ -55,9 +55,18 @@ public class SpecialBulletEffectApplyer : MonoBehaviour {
             StopCoroutine(fireCor);
         }
 
-        // Coroutines end without restoring speed or clearing the running flags, so a frozen
-        // character disabled mid-freeze keeps its reduced speed and flag.
         StopAllCoroutines();
+
+        // The stopped coroutines never reach their ends, so the speed and flags are restored here.
+        if (frostCorRunning) {
+            if (isPlayer) {
+                playerController.PlayerSpeed = playerController.MaxSpeed;
+            } else {
+                navMeshAgent.speed = ai.MaxSpeed;
+            }
+        }
+        frostCorRunning = false;
+        fireCorRunning = false;
     }
 
     // applies a special bullet effect

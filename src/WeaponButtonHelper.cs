@@ -45,6 +45,7 @@ public class WeaponButtonHelper : MonoBehaviour {
     /// </summary>
     private void OnEnable(){
         errorImage.gameObject.SetActive (false);
+        errorIsShown = false;
         SetHeat (0);
     }
    

@@ -560,19 +560,19 @@ public class WeaponManager : MonoBehaviour
         for (int a = 0; a < count; a++)
         {
             // Destroy is deferred until the frame ends, so the entries cannot read as null yet
-            // here.
+            // here; each is set to null for the removal below.
             if (shooters[a].weaponId != primaryWeaponNum && shooters[a].weaponId != energyWeaponNum && shooters[a].weaponId != explosiveWeaponNum)
             {
                 Destroy(shooters[a].gameObject);
+                shooters[a] = null;
             }
         }
-        // The count is fixed before removals, so removing entries while indexing forward can skip
-        // items or go out of range.
-        for (int a = 0; a < count; a++)
+        // Indexing backward, so removals skip no entry and stay in range.
+        for (int a = count - 1; a >= 0; a--)
         {
             if (shooters[a] == null)
             {
-                shooters.Remove(shooters[a]);
+                shooters.RemoveAt(a);
             }
         }
     }

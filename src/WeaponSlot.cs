@@ -153,6 +153,8 @@ public class WeaponSlot : MonoBehaviour
     private void OnDisable()
     {
         this.StopAllCoroutines();
+        // The stopped lockout never clears its flag; Update starts it again if still overheated.
+        overHeat = false;
         if (myButton != null)
             myButton.SetHeat(0);
     }

@@ -149,6 +149,55 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // A gun of fixed spread with a single pellet fires it straight ahead; a trigger released and
+        // pressed again within a shot's interval waits the whole interval (the laser's 0.4 s).
+        [Fact]
+        public void ASinglePelletOfFixedSpreadFliesStraightAndAReleasedTriggerKeepsTheShotInterval()
+        {
+            GameObject player = StartLevel();
+            CharacterStats[] enemies = Enemies();
+            player.GetComponentsInChildren<ShooterBullet>().Single(s => s.name == "Weapon0").chaoticSpread = false;
+            FireOnce();
+            Do("wait 0.2");
+            Assert.Equal(new[] { 40f, 50f }, Health(enemies).OrderBy(h => h));
+
+            Do("tap " + Buttons + "btnEnergy");
+            WeaponSlot energy = player.GetComponents<WeaponSlot>().Single(w => w.weaponType == WeaponManager.WeaponType.Energy);
+            Commands.Run("press " + Fire, out _);
+            for (int i = 0; i < 60 && energy.ammo == 20f; i++) Engine.RunFrames(1);
+            float shot = Time.time;
+            Engine.RunFrames(6);
+            Commands.Run("release " + Fire, out _);
+            Engine.RunFrames(8);
+            Commands.Run("press " + Fire, out _);
+            for (int i = 0; i < 60 && energy.ammo == 19f; i++) Engine.RunFrames(1);
+            Commands.Run("release " + Fire, out _);
+            Assert.InRange(Time.time - shot, 0.39f, 0.45f);
+            Assert.Empty(Run.Errors());
+        }
+
+        // Frost slows a unit for its time; a unit put away frozen (as the pool does) comes back at its
+        // speed, and frost slows it again.
+        [Fact]
+        public void FrostSlowsAUnitForItsTimeAndAUnitPutAwayFrozenComesBackAtItsSpeed()
+        {
+            StartLevel();
+            CharacterStats enemy = Enemies()[0];
+            UnityEngine.AI.NavMeshAgent agent = enemy.GetComponent<UnityEngine.AI.NavMeshAgent>();
+            SpecialBulletEffectApplyer effects = enemy.GetComponent<SpecialBulletEffectApplyer>();
+            float speed = agent.speed;
+            effects.ApplyEffect(Bullet.BulletSpecialEffect.Frost, 0.5f, 2f, 0);
+            Assert.Equal(speed / 2f, agent.speed, 3);
+            enemy.gameObject.SetActive(false);
+            enemy.gameObject.SetActive(true);
+            Assert.Equal(speed, agent.speed, 3);
+            effects.ApplyEffect(Bullet.BulletSpecialEffect.Frost, 0.5f, 2f, 0);
+            Assert.Equal(speed / 2f, agent.speed, 3);
+            Do("wait 3");
+            Assert.Equal(speed, agent.speed, 3);
+            Assert.Empty(Run.Errors());
+        }
+
         // A rocket explodes where it meets a unit or the ground: its blast hurts every unit within 3
         // units, less with their distance and, past 60% of its 40-unit range, with the distance flown.
         [Fact]
@@ -203,15 +252,18 @@ namespace Game.Tests
         }
 
         // The blade reaches a few units ahead: a swing from afar misses, a swing up close hits the
-        // nearest enemy with the blade's 40 (and its spinning blades hit what they touch).
+        // nearest enemy with the blade's 40 (and its spinning blades hit what they touch). Its model
+        // here has no Animator of its own: the swing runs on without one.
         [Fact]
         public void AMeleeSwingHurtsOnlyWhatIsWithinReach()
         {
-            StartLevel();
+            GameObject player = StartLevel();
+            Object.DestroyImmediate(Engine.Prefab("Melee/Melee0").GetComponent<ShooterMelee>().meleeWeaponModel.GetComponent<Animator>());
             CharacterStats[] enemies = Enemies();
             Do("tap " + Buttons + "btnSpecial3");
             Do("wait 4");
             Assert.Equal(new[] { 50f, 50f }, Health(enemies));
+            Assert.False(player.GetComponent<PlayerController>().ActionRunning);
             Walk(6.5f);
             Do("tap " + Buttons + "btnSpecial3");
             Do("wait 1");
@@ -288,6 +340,15 @@ namespace Game.Tests
             HoldFire(9f);
             Assert.Equal(" - ", Run.Text(Buttons + "btnEnergy/Text"));
             Assert.Equal(0, weapons.ActiveWeaponNum);
+            // Tapped, the empty slot's button flashes its error, again after a pause in the flash.
+            for (int i = 0; i < 2; i++)
+            {
+                Commands.Run("tap " + Buttons + "btnEnergy", out _);
+                Engine.RunFrames(1);
+                Assert.True(Commands.At(Buttons + "btnEnergy/ErrorImage").activeSelf);
+                Do("key Escape");
+                Do("tap GameManager/GamePauseUI/btnResume");
+            }
 
             WeaponSlot rifle = player.GetComponents<WeaponSlot>().Single(w => w.weaponType == WeaponManager.WeaponType.Primary);
             Do("wait 3");
@@ -300,6 +361,22 @@ namespace Game.Tests
             Assert.False(rifle.CanShoot());
             Do("wait 1");
             Assert.True(rifle.CanShoot());
+
+            // A slot switched off in its lockout starts the lockout again when switched on, and ends it.
+            Do("press " + Fire);
+            for (int i = 0; i < 200 && rifle.CanShoot(); i++) Do("wait 0.1");
+            Do("release " + Fire);
+            rifle.enabled = false;
+            rifle.enabled = true;
+            Do("wait 2.5");
+            Assert.True(rifle.CanShoot());
+
+            // The player put away and out again gets its slots anew, and its slot buttons switch by them.
+            player.SetActive(false);
+            player.SetActive(true);
+            Do("wait 1");
+            Do("tap " + Buttons + "btnEnergy");
+            Assert.Equal(30, weapons.ActiveWeaponNum);
             Assert.Empty(Run.Errors());
         }
 
@@ -323,6 +400,13 @@ namespace Game.Tests
             Do("tap " + Buttons + "btnSpecial2");
             Assert.Equal("-", Run.Text(text));
             Assert.Contains(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
+
+            // A charge given while the strike still fires ends the cooldown, and the strike ends on time.
+            Do("wait 0.5");
+            Commands.At("Player_0").GetComponent<WeaponManager>().RecieveSpecialBonusAmmo(2, false);
+            Assert.Equal("1", Run.Text(text));
+            Do("wait 4");
+            Assert.DoesNotContain(Commands.All(), t => t.name == "AirStrike(Clone)" && t.gameObject.activeSelf);
             Assert.Empty(Run.Errors());
         }
 
