@@ -30,6 +30,7 @@ public class BonusSpawner : MonoBehaviour {
 			return null;
 
 		totalDropChance = 0;
+		bonusPack.Clear();
 
 		foreach(var bp in bonusPrefabs)
 		{
@@ -47,8 +48,6 @@ public class BonusSpawner : MonoBehaviour {
 				dropCounter += bonusPrefabs[j].dropChance;
 				if(dropPointer <= dropCounter)
 				{
-					// bonusPack is never cleared, so each successful call appends to the same list
-					// returned before.
 					bonusPack.Add(bonusPrefabs[j].bp);
 					break;
 				}
