@@ -152,6 +152,22 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // A unit with no one in its scan range, far out on the map, wanders to a point 20 m from where
+        // it stands (kept to by a long think cooldown), not to one turned about the map's centre.
+        [Fact]
+        public void AUnitWithNoTargetWandersToAPointTwentyMetresFromItselfWhereverItStands()
+        {
+            StartLevel();
+            Ai unit = Arrivals(1)[0].GetComponent<Ai>();
+            Vector3 far = new Vector3(300f, 1f, 300f);
+            unit.thinkCooldownTime = 20f;
+            unit.transform.position = far;
+            unit.enabled = true;
+            Run.Do("wait 15");
+            Assert.InRange(Vector3.Distance(unit.transform.position, far), 15f, 20.5f);
+            Assert.Empty(Run.Errors());
+        }
+
         // Wave 1 shot down where it stands leaves a bonus (a rocket pack, as the random draw falls);
         // the player walks up to it, it flies in and fills the rocket slot by 20.
         [Fact]
