@@ -183,7 +183,7 @@ public class Ai : MonoBehaviour
             return;
         }
 
-        if (networkAgent.PlayerId != ObjectFinder.GetPlayerSpawner().MyOwnerId) {
+        if (networkAgent != null && networkAgent.PlayerId != ObjectFinder.GetPlayerSpawner().MyOwnerId) {
             return;
         }
 
@@ -440,14 +440,18 @@ public class Ai : MonoBehaviour
             }
             // The active number is read back from the network agent after the switch so local and
             // remote copies agree.
-            activeVeaponNum = networkAgent.ActiveVeaponNum;
+            if (networkAgent != null) {
+                activeVeaponNum = networkAgent.ActiveVeaponNum;
+            }
         }
         else {
             rotationSpeedCorrect = rotationSpeedFar;
             if (activeVeaponNum != weaponManager.primaryWeaponNum) {
                 WeaponChange(weaponManager.primaryWeaponNum);
             }
-            activeVeaponNum = networkAgent.ActiveVeaponNum;
+            if (networkAgent != null) {
+                activeVeaponNum = networkAgent.ActiveVeaponNum;
+            }
         }
     }
 
@@ -518,7 +522,9 @@ public class Ai : MonoBehaviour
     Transform findNewTarget() {
 
         target = null;
-        myTeamId = networkAgent.TeamIdAi;
+        if (networkAgent != null) {
+            myTeamId = networkAgent.TeamIdAi;
+        }
 
         searchableCharacters = CharacterStats.searhableCharacters;
 

@@ -168,6 +168,24 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // A unit without a network agent is under local control: it goes on searching for targets
+        // and wandering, its think loop no longer ended by the search.
+        [Fact]
+        public void AUnitWithoutANetworkAgentGoesOnSearchingAndWandering()
+        {
+            StartLevel();
+            Ai unit = Arrivals(1)[0].GetComponent<Ai>();
+            Object.Destroy(unit.GetComponent<NetworkAgent>());
+            unit.transform.position = new Vector3(300f, 1f, 300f);
+            Run.Do("wait 0.1");
+            unit.enabled = true;
+            Run.Do("wait 9"); // past its first wander point, 20 m away
+            Vector3 was = unit.transform.position;
+            Run.Do("wait 2");
+            Assert.NotEqual(was, unit.transform.position);
+            Assert.Empty(Run.Errors());
+        }
+
         // Wave 1 shot down where it stands leaves a bonus (a rocket pack, as the random draw falls);
         // the player walks up to it, it flies in and fills the rocket slot by 20.
         [Fact]
