@@ -17,8 +17,8 @@ public class DirectorAssault : Director
     NetworkAgent na;
 
     /// <summary>
-    /// playerId and teamId are fields shared by all spawns, so callbacks that run later read
-    /// whatever the latest SpawnBase set.
+    /// playerId and teamId are fields shared by all spawns, holding whatever the latest SpawnBase
+    /// set.
     /// </summary>
     ulong playerId = 999, teamId = 999;
 
@@ -75,7 +75,8 @@ public class DirectorAssault : Director
 
             else
             {
-                // If the server is not yet connected, creation waits for the connected event.
+                // If the server is not yet connected, creation waits for the connected event, and
+                // takes this spawn's own ids, as the shared fields may hold a later spawn's by then.
                 Networking.PrimarySocket.connected += delegate()
                 {
                     Networking.Instantiate(prefab, positionTransform.position, positionTransform.rotation, BeardedManStudios.Network.NetworkReceivers.AllBuffered, (x) =>
@@ -83,7 +84,7 @@ public class DirectorAssault : Director
                         na = x.GetComponent<NetworkAgent>();
                         if (na != null)
                         {
-                            na.SetCharacter(playerId, teamId);
+                            na.SetCharacter(newPlayerId, newTeamId);
                         }
                     });
                 };
