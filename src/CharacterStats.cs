@@ -579,7 +579,8 @@ public class CharacterStats : MonoBehaviour
             searhableCharacters.Remove(mySearchableCharacter);
             Destroy(mySearchableCharacter);
 
-            healthSlider.DestroyHealthSlider();
+            if (healthSlider != null)
+                healthSlider.DestroyHealthSlider();
             // Non-player units with power report power * 100 for their team on removal.
             if(power != 0 && OnUpdateBattleState != null && !isPlayer)
                 OnUpdateBattleState(networkAgent.TeamId, power * 100);

@@ -15,10 +15,11 @@ namespace Game.Tests
     {
         const string Hud = "GameManager/GameMainUI/", Wave = "NotificationsManager/NotificationsRowsPanel/WavePanel(Clone)/Value";
 
-        // A draw (a seed of the random draw, 0: the start's own) picks wave 1's units, among others.
-        static GameObject StartLevel(int draw = 0)
+        // A draw (a seed of the random draw, 0: the start's own) picks wave 1's units, among others;
+        // without start, the game a test has started already.
+        static GameObject StartLevel(int draw = 0, bool start = true)
         {
-            Run.Start();
+            if (start) Run.Start();
             if (draw != 0) Random.InitState(draw);
             ScreensTests.SeenTutorials();
             PlayerPrefs.SetInt("enableThirdPerson", 0);
@@ -183,6 +184,19 @@ namespace Game.Tests
             Vector3 was = unit.transform.position;
             Run.Do("wait 2");
             Assert.NotEqual(was, unit.transform.position);
+            Assert.Empty(Run.Errors());
+        }
+
+        // Units of a prefab with no health bar of their own (they never get a slider) still score as
+        // they are shot down.
+        [Fact]
+        public void UnitsWithoutAHealthBarStillScoreWhenShotDown()
+        {
+            Run.Start();
+            foreach (GameObject prefab in Prefabs.EnemyTiers()[0]) prefab.GetComponent<CharacterStats>().healthBarPrefab = null;
+            GameObject player = StartLevel(0, false);
+            ClearWave(player);
+            Assert.Equal("200", Run.Text(Hud + "AdditionalUI/ScoreText")); // 100 a unit of power 1
             Assert.Empty(Run.Errors());
         }
 
