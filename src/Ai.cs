@@ -100,6 +100,8 @@ public class Ai : MonoBehaviour
     private Vector3 targetPosFrameAgo;
     private Vector3 myPosFrameAgo;
     private Shooter shooterScript;
+    private Coroutine hackCor;
+    private bool protectBeforeHack;
 
     #region Properties
 
@@ -617,7 +619,12 @@ public class Ai : MonoBehaviour
         if (!localControl) {
             return;
         }
-        StartCoroutine(HackCor(hackerId, hackDuration));
+        // A new hack replaces one that still runs, so the earlier one's end does not give the unit
+        // back while the later one lasts.
+        if (hackCor != null) {
+            StopCoroutine(hackCor);
+        }
+        hackCor = StartCoroutine(HackCor(hackerId, hackDuration));
     }
 
     /// <summary>
@@ -627,9 +634,12 @@ public class Ai : MonoBehaviour
     /// </summary>
     IEnumerator HackCor(ulong hackerId, float hackDuration) {
         networkAgent.TeamIdAi = hackerId;
-        bool protect = protector;
+        // Under overlapping hacks the flag from before the first is the one to restore.
+        if (hackCor == null) {
+            protectBeforeHack = protector;
+        }
 
-        if (protect) {
+        if (protectBeforeHack) {
             protector = false;
             protectableObjectTransform = null;
         }
@@ -641,8 +651,9 @@ public class Ai : MonoBehaviour
             yield return null;
         }
 
-        protector = protect;
+        protector = protectBeforeHack;
         networkAgent.TeamIdAi = 1000;
+        hackCor = null;
     }
 
     #region Protector
@@ -847,8 +858,13 @@ public class Ai : MonoBehaviour
         }
         targetTransform = null;
         protectableObjectTransform = null;
-        // Stopping the coroutines also ends any hack in progress without restoring the team or
-        // protector flag.
+        // Stopping the coroutines also ends any hack in progress, so the team and protector flag
+        // are restored as its end would.
+        if (hackCor != null) {
+            protector = protectBeforeHack;
+            networkAgent.TeamIdAi = 1000;
+            hackCor = null;
+        }
         StopAllCoroutines();
 
         SubscribeArmoryEvent(false);

@@ -346,5 +346,29 @@ namespace Game.Tests
             Assert.All(enemies, e => Assert.True(e == null || e.currentHealth < 50f));
             Assert.Empty(Run.Errors());
         }
+
+        // An enemy hacker's field (8 s on the drone) turns the drone to its team; a second one while
+        // the first lasts holds it to the second's end, after which it is the player's again and
+        // guards the player as before.
+        [Fact]
+        public void ADroneHackedAgainWhileHackedStaysSoToTheLastHacksEndAndThenGuardsThePlayerAgain()
+        {
+            StartLevel();
+            Do("tap " + Buttons + "btnSpecial1");
+            Do("wait 2");
+            GameObject drone = Commands.At("Drone0(Clone)");
+            NetworkAgent agent = drone.GetComponent<NetworkAgent>();
+            GameObject field = Engine.Prefab("NetworkPrefabs/Hacker").GetComponentsInChildren<ShooterBullet>(true).First(s => s.name == "Hacker").bulletPrefab;
+            void Hack() => field.Spawn(drone.transform.position, Quaternion.identity).GetComponent<Bullet>().SetBullet(777);
+            Hack();
+            Do("wait 5");
+            Hack();
+            Do("wait 5"); // past the first hack's end
+            Assert.Equal(777UL, agent.TeamIdAi);
+            Do("wait 4"); // past the second's
+            Assert.Equal(0UL, agent.TeamIdAi);
+            Assert.True(drone.GetComponent<Ai>().Protector);
+            Assert.Empty(Run.Errors());
+        }
     }
 }
