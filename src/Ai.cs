@@ -468,11 +468,11 @@ public class Ai : MonoBehaviour
 
         if (protectableObjectTransform == null) {
             if (targetTransform == null) {
-                // With no target the unit wanders to a point 20 m away from it in a random
-                // direction: its forward turned by a random yaw about the unit.
-                randomPos = myTransform.forward * 20f;
+                // With no target a point 20 m ahead is rotated about the world origin by a random
+                // yaw, not about the unit, so the wander point can land far away.
+                randomPos = myTransform.position + myTransform.forward * 20f;
                 randomRot = Random.Range(0f, 360f);
-                randomPos = myTransform.position + Quaternion.Euler(0f, randomRot, 0f) * randomPos;
+                randomPos = Quaternion.Euler(0f, randomRot, 0f) * randomPos;
                 tp = randomPos;
             }
             else {

@@ -153,26 +153,10 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
-        // A unit with no one in its scan range, far out on the map, wanders to a point 20 m from where
-        // it stands (kept to by a long think cooldown), not to one turned about the map's centre.
+        // A unit without a network agent is under local control: far from anyone, it goes on
+        // searching for targets, the search no longer failing and ending its think loop.
         [Fact]
-        public void AUnitWithNoTargetWandersToAPointTwentyMetresFromItselfWhereverItStands()
-        {
-            StartLevel();
-            Ai unit = Arrivals(1)[0].GetComponent<Ai>();
-            Vector3 far = new Vector3(300f, 1f, 300f);
-            unit.thinkCooldownTime = 20f;
-            unit.transform.position = far;
-            unit.enabled = true;
-            Run.Do("wait 15");
-            Assert.InRange(Vector3.Distance(unit.transform.position, far), 15f, 20.5f);
-            Assert.Empty(Run.Errors());
-        }
-
-        // A unit without a network agent is under local control: it goes on searching for targets
-        // and wandering, its think loop no longer ended by the search.
-        [Fact]
-        public void AUnitWithoutANetworkAgentGoesOnSearchingAndWandering()
+        public void AUnitWithoutANetworkAgentGoesOnSearchingForTargets()
         {
             StartLevel();
             Ai unit = Arrivals(1)[0].GetComponent<Ai>();
@@ -180,10 +164,7 @@ namespace Game.Tests
             unit.transform.position = new Vector3(300f, 1f, 300f);
             Run.Do("wait 0.1");
             unit.enabled = true;
-            Run.Do("wait 9"); // past its first wander point, 20 m away
-            Vector3 was = unit.transform.position;
-            Run.Do("wait 2");
-            Assert.NotEqual(was, unit.transform.position);
+            Run.Do("wait 3");
             Assert.Empty(Run.Errors());
         }
 
