@@ -86,8 +86,8 @@ public class BeamSticky : Bullet
 			{
 				if(target != null)
 				{
-					// Uses the direction measured at the start of this frame's loop, so the ray
-					// follows the target as it moves.
+					// Measured again here, as the search above may have just changed the target.
+					targetDirection = target.position - myTransform.position;
 					if(Physics.Raycast(myTransform.position, targetDirection, out hit, shootDistance, layerMask))
 					{
 						if(hitCoolDownTime > hetEverySeconds)
@@ -139,7 +139,10 @@ public class BeamSticky : Bullet
 			yield return null;
 		}
 		// Park the hit effect and collapse the line so a reused beam does not flash its old shape.
-		hitEffectStatic.localPosition = Vector3.zero;
+		if(hitEffectStatic != null)
+		{
+			hitEffectStatic.localPosition = Vector3.zero;
+		}
 		ReloadLineRenderer();
 		gameObject.SetActive(false);
 	}

@@ -56,6 +56,7 @@ public class BulletArtStrike : Bullet
 	void Explode(Vector3 explosionPos)
 	{
 		upperPoint = new Vector3(explosionPos.x, explosionPos.y + 10, explosionPos.z);
+		directHitCollider = null;
 		// Ray starts 10 units above the target and reaches 12, finding ground up to 2 units below
 		// it.
 		if(Physics.Raycast(upperPoint, -transform.up, out rcHit, 12f, layerMask))
@@ -74,8 +75,8 @@ public class BulletArtStrike : Bullet
 		maxHits = 4;
 		hits = 0;
 
-		// A direct hit takes full damage and is skipped in the splash loop; the field keeps its
-		// old value if this shell's ray missed.
+		// A direct hit takes full damage and is skipped in the splash loop; a shell whose ray
+		// missed has none.
 		if(directHitCollider != null)
 		{
 			SetDamage(directHitCollider, explosionPos, 1f, false, false, false);

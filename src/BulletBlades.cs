@@ -127,8 +127,9 @@ public class BulletBlades : Bullet {
 		// do damage
 		collided = this.SetDamage (other, other.transform.position, 1f, true, false, true);
 
-		// Only a hit that SetDamage reports counts toward the budget and starts the cooldown.
-		if (collided) {
+		// Only a hit that SetDamage lands on a character (or its force field) counts toward the
+		// budget and starts the cooldown.
+		if (enemyHitted) {
 			cooldown = true;
 			damageDone += damage;
 		}

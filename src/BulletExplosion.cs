@@ -49,8 +49,8 @@ public class BulletExplosion : Bullet {
 			SetDamage(col, myTransform.position, damageReduceDist, false, false, false);
 			
 			hits++;
-			// Checked after the increment, so up to maxHits + 1 colliders (6) are damaged.
-			if (hits > maxHits){
+			// Checked after the increment, so at most maxHits colliders (5) are damaged.
+			if (hits >= maxHits){
 				break;
 			}
 		}

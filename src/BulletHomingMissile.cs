@@ -75,6 +75,7 @@ public class BulletHomingMissile : BulletSlow {
 
 			if (myParticleSystem != null)
 				emission.enabled = true;
+			ResetTrailGradient();
 		}
 	}
 
@@ -88,6 +89,9 @@ public class BulletHomingMissile : BulletSlow {
 		// A positive lockAngle uses the cone, visibility and priority search; otherwise it uses
 		// the nearest enemy in range.
 		LockOnTarget = (lockAngle > 0f) ? FindNewTargetAdvanced () : FindNewTarget ();
+		if (LockOnTarget != null) {
+			oneFrameAgo = LockOnTarget.position; // the target's speed is measured from here
+		}
 
 	}
 
@@ -97,9 +101,8 @@ public class BulletHomingMissile : BulletSlow {
 		}
 
 		// proper lock, with all methods - don't use Tranform.LookAt because we need turn smoothening
-		if (LockOnTarget != null) {
-			// On the first locked frame oneFrameAgo still holds its previous value, so this speed
-			// may be off for that frame.
+		// A stopped time (zero frame time) leaves the aim as it is, as the lead divides by it.
+		if (LockOnTarget != null && Time.deltaTime > 0f) {
 			targetSpeed = LockOnTarget.position - oneFrameAgo; // speed of target
 			oneFrameAgo = LockOnTarget.position; // position before one frame (needed for speed vector)
 			
@@ -316,8 +319,8 @@ public class BulletHomingMissile : BulletSlow {
 			SetDamage (col, myTransform.position, damageReduceDist, false, false, false); // set damage to all enemies, with damage reducing depending of distance from explosion sphere center
 			
 			hits++;
-			// Allows maxHits + 1 splash targets, not counting the direct hit.
-			if (hits > maxHits) {
+			// Allows maxHits splash targets, not counting the direct hit.
+			if (hits >= maxHits) {
 				break; // skip others
 			}
 		}

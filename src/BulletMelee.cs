@@ -94,7 +94,7 @@ public class BulletMelee : Bullet {
 			}
 
 			// check if we already hit a respected amount of enemies
-			if (count >= maxHitCount-1) {
+			if (count >= maxHitCount) {
 				break;
 			}
 		}

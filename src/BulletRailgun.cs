@@ -55,9 +55,9 @@ public class BulletRailgun : Bullet
     {
         yield return null;
 
-        // RaycastAll results are not sorted by distance, so hit order and the last element are not
-        // guaranteed nearest or farthest.
+        // RaycastAll results are not sorted by distance, so they are sorted here, nearest first.
         hits = Physics.RaycastAll(myTransform.position, myTransform.forward, 50f, layerMask.value);
+        System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
         rcHit = new RaycastHit();
         int counter = 0;
         float distance = 0.0f;

@@ -28,6 +28,10 @@ public class BulletShockWave : Bullet
 
     void OnEnable()
     {
+        if (myTrailRenderer != null)
+        {
+            myTrailRenderer.Clear();
+        }
         start = true;
         damageDiff = maxDamage - minDamage;
         // Pooled object: the damage budget is refilled on every reuse, since each hit drains
@@ -71,6 +75,7 @@ public class BulletShockWave : Bullet
         if (travelledDistance > shootDistance)
         {
             DisableBullet();
+            return;
         }
 
         // Goes negative only after hits have used up the whole budget, so one wave cannot damage

@@ -36,6 +36,7 @@ public class BulletShrapnel : BulletSlow
                 em = myParticleSystem.emission;
                 em.enabled = true;
             }
+            ResetTrailGradient();
         }
 
         if (chaoticSpeed)

@@ -83,6 +83,10 @@ public class BulletSmart : BulletSlow
         // its position and forward.
         yield return null;
         LockOnTarget = lockAngle > 0 ? FindNewTargetAdvanced() : FindNewTarget();
+        if (LockOnTarget != null)
+        {
+            oneFrameAgo = LockOnTarget.position;
+        }
     }
 
     void Update()
@@ -92,10 +96,10 @@ public class BulletSmart : BulletSlow
             return;
         }
 
-        if (LockOnTarget != null)
+        // A stopped time (zero frame time) leaves the aim as it is, as the lead divides by it.
+        if (LockOnTarget != null && Time.deltaTime > 0)
         {
-            // Movement over the last frame; on the first locked frame oneFrameAgo is stale, so the
-            // first lead point can be off.
+            // Movement over the last frame, from the position recorded at the lock.
             targetSpeed = LockOnTarget.position - oneFrameAgo;
 
             oneFrameAgo = LockOnTarget.position;
