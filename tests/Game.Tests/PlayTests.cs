@@ -202,6 +202,50 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // A sticky beam without a static hit effect (which its loop takes as optional) still goes out at
+        // the end of its life, so the drone's next shot lights it again and it heals once more.
+        [Fact]
+        public void AStickyBeamWithoutItsStaticHitEffectGoesOutAtTheEndOfItsLife()
+        {
+            GameObject player = StartLevel((ArmoryManager.droneKey, 1));
+            CharacterStats stats = player.GetComponent<CharacterStats>();
+            Do("wait 7");
+            EnemyRifleShot(player, 45f);
+            Do("tap " + Buttons + "btnSpecial1");
+            BeamSticky beam = Commands.At("Drone1(Clone)").GetComponentInChildren<BeamSticky>(true);
+            beam.hitEffectStatic = null;
+            var lit = new System.Collections.Generic.List<bool> { beam.gameObject.activeSelf };
+            for (int i = 0; i < 300; i++)
+            {
+                Engine.RunFrames(1);
+                if (beam.gameObject.activeSelf != lit[lit.Count - 1]) lit.Add(beam.gameObject.activeSelf);
+            }
+            Assert.Equal(new[] { false, true, false }, lit);
+            Assert.Equal(100f, stats.currentHealth);
+            EnemyRifleShot(player, 45f);
+            Do("wait 3");
+            Assert.Equal(100f, stats.currentHealth);
+            Assert.Empty(Run.Errors());
+        }
+
+        // The artillery strike's last shell lands on the front enemy: 10 to it, the blasts around it
+        // hurt both a little. A later strike whose shells find no ground below (past the field's far
+        // edge) hurts nothing there, and not the unit the earlier shell hit.
+        [Fact]
+        public void AnArtilleryShellHurtsWhereItLandsNotWhereAnEarlierShellLanded()
+        {
+            GameObject player = StartLevel();
+            CharacterStats[] enemies = Enemies();
+            GameObject strike = player.GetComponentsInChildren<ShooterBullet>(true).Single(s => s.name == "ArtStrike").bulletPrefab;
+            foreach (float z in new[] { 5f, 45f }) // the last shell 15 ahead: at the enemies, past the edge
+            {
+                strike.Spawn(new Vector3(0f, 0f, z), Quaternion.identity).GetComponent<Bullet>().SetBullet(0, 10f);
+                Do("wait 2");
+                Assert.Equal(new[] { 38.75f, 41.25f }, Health(enemies).OrderBy(h => h));
+            }
+            Assert.Empty(Run.Errors());
+        }
+
         // The blade reaches a few units ahead: a swing from afar misses, a swing up close hits the
         // nearest enemy with the blade's 40 (and its spinning blades hit what they touch).
         [Fact]
