@@ -263,6 +263,30 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // A melee hit strikes up to three enemies at once (level 2's first wave brings three, set here
+        // side by side within the blade's reach, none hiding another), each with the hit's damage.
+        [Fact]
+        public void AMeleeHitStrikesUpToThreeEnemiesAtOnce()
+        {
+            Run.Start();
+            ScreensTests.SeenTutorials();
+            PlayerPrefs.SetInt("game_level2", 1);
+            Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
+            Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level2");
+            Do("wait 1");
+            Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            for (int i = 0; i < 20 && Enemies().Length < 3; i++) Do("wait 0.5");
+            CharacterStats[] enemies = Enemies();
+            Assert.Equal(3, enemies.Length);
+            float y = enemies[0].transform.position.y;
+            for (int i = 0; i < 3; i++) enemies[i].transform.position = new Vector3(i * 1.2f - 1.2f, y, i == 1 ? 10.6f : 9.6f);
+            GameObject hit = Engine.Prefab("Melee/Melee0").GetComponent<ShooterMelee>().bulletPrefab;
+            hit.Spawn(new Vector3(0f, y + 0.5f, 8.5f), Quaternion.identity).GetComponent<Bullet>().SetBullet(0, 10f);
+            Do("wait 0.5");
+            Assert.Equal(enemies.Select(e => e.maxHealth - 10f), Health(enemies));
+            Assert.Empty(Run.Errors());
+        }
+
         // The hammer's shock wave hurts 40 at the muzzle, falling to 10 at its 10-unit range: the
         // enemies it meets some 6.5 units out take about 20 each.
         [Fact]
