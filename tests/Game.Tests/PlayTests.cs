@@ -263,6 +263,26 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // The blade's spinning blades spin for their 3 seconds: what they touch and do not hurt (here
+        // eight enemy bullets crossing them) spends none of their damage, so they do not end early.
+        [Fact]
+        public void TheSpinningBladesSpendTheirDamageOnlyOnWhatTheyHurt()
+        {
+            StartLevel();
+            Do("tap " + Buttons + "btnSpecial3");
+            BulletBlades blades = Object.FindObjectsOfType<BulletBlades>().Single();
+            Do("wait 0.5");
+            GameObject slow = Engine.Prefab("PlayerWeapons").transform.Find("DroneGun").GetComponent<ShooterBullet>().bulletPrefab;
+            for (int i = 0; i < 8; i++)
+            {
+                slow.Spawn(new Vector3(-8f, 0.5f, -2f), Quaternion.LookRotation(Vector3.right)).GetComponent<Bullet>().SetBullet(777, 1f);
+                Engine.RunFrames(6);
+            }
+            Do("wait 1.5");
+            Assert.True(blades.gameObject.activeSelf);
+            Assert.Empty(Run.Errors());
+        }
+
         // A melee hit strikes up to three enemies at once (level 2's first wave brings three, set here
         // side by side within the blade's reach, none hiding another), each with the hit's damage.
         [Fact]
