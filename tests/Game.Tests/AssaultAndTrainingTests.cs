@@ -98,15 +98,15 @@ namespace Game.Tests
         }
 
         // With the player idle, the units the bases send fight their way to the other side's base, stop
-        // beside it and strike it until it falls: here the enemy's army takes the ally base within six
-        // minutes, and the match is lost.
+        // beside it and strike it until it falls: here the ally's army takes the enemy base within six
+        // minutes, and the match is won.
         [Fact]
         public void TheArmiesTheBasesSendStrikeTheBaseTheyReachUntilItFallsAndTheMatchEnds()
         {
             ScreensTests.Play(3);
             for (int i = 0; i < 36 && !Run.Screens().Contains("GameOverUI"); i++) Run.Do("wait 10");
             Assert.Equal(new[] { "GameOverUI" }, Run.Screens());
-            Assert.True(Commands.At(Over + "LoseText").activeSelf);
+            Assert.True(Commands.At(Over + "WinText").activeSelf);
             Assert.Empty(Run.Errors());
         }
 
