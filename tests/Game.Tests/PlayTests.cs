@@ -327,6 +327,50 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
+        // A sticky beam without a static hit effect (which its loop takes as optional) still goes out at
+        // the end of its life, so the drone's next shot lights it again and it heals once more.
+        [Fact]
+        public void AStickyBeamWithoutItsStaticHitEffectGoesOutAtTheEndOfItsLife()
+        {
+            GameObject player = StartLevel((ArmoryManager.droneKey, 1));
+            CharacterStats stats = player.GetComponent<CharacterStats>();
+            Do("wait 7");
+            EnemyRifleShot(player, 45f);
+            Do("tap " + Buttons + "btnSpecial1");
+            BeamSticky beam = Commands.At("Drone1(Clone)").GetComponentInChildren<BeamSticky>(true);
+            beam.hitEffectStatic = null;
+            var lit = new System.Collections.Generic.List<bool> { beam.gameObject.activeSelf };
+            for (int i = 0; i < 300; i++)
+            {
+                Engine.RunFrames(1);
+                if (beam.gameObject.activeSelf != lit[lit.Count - 1]) lit.Add(beam.gameObject.activeSelf);
+            }
+            Assert.Equal(new[] { false, true, false }, lit);
+            Assert.Equal(100f, stats.currentHealth);
+            EnemyRifleShot(player, 45f);
+            Do("wait 3");
+            Assert.Equal(100f, stats.currentHealth);
+            Assert.Empty(Run.Errors());
+        }
+
+        // The artillery strike's last shell lands on the front enemy: 10 to it, the blasts around it
+        // hurt both a little. A later strike whose shells find no ground below (past the field's far
+        // edge) hurts nothing there, and not the unit the earlier shell hit.
+        [Fact]
+        public void AnArtilleryShellHurtsWhereItLandsNotWhereAnEarlierShellLanded()
+        {
+            GameObject player = StartLevel();
+            CharacterStats[] enemies = Enemies();
+            GameObject strike = player.GetComponentsInChildren<ShooterBullet>(true).Single(s => s.name == "ArtStrike").bulletPrefab;
+            foreach (float z in new[] { 5f, 45f }) // the last shell 15 ahead: at the enemies, past the edge
+            {
+                strike.Spawn(new Vector3(0f, 0f, z), Quaternion.identity).GetComponent<Bullet>().SetBullet(0, 10f);
+                Do("wait 2");
+                Assert.Equal(new[] { 38.75f, 41.25f }, Health(enemies).OrderBy(h => h));
+            }
+            Assert.Empty(Run.Errors());
+        }
+
         // The blade reaches a few units ahead: a swing from afar misses, a swing up close hits the
         // nearest enemy with the blade's 40 (and its spinning blades hit what they touch). Its model
         // here has no Animator of its own: the swing runs on without one.
@@ -344,6 +388,50 @@ namespace Game.Tests
             Do("tap " + Buttons + "btnSpecial3");
             Do("wait 1");
             Assert.Contains(Health(enemies), h => h <= 10f);
+            Assert.Empty(Run.Errors());
+        }
+
+        // The blade's spinning blades spin for their 3 seconds: what they touch and do not hurt (here
+        // eight enemy bullets crossing them) spends none of their damage, so they do not end early.
+        [Fact]
+        public void TheSpinningBladesSpendTheirDamageOnlyOnWhatTheyHurt()
+        {
+            StartLevel();
+            Do("tap " + Buttons + "btnSpecial3");
+            BulletBlades blades = Object.FindObjectsOfType<BulletBlades>().Single();
+            Do("wait 0.5");
+            GameObject slow = Engine.Prefab("PlayerWeapons").transform.Find("DroneGun").GetComponent<ShooterBullet>().bulletPrefab;
+            for (int i = 0; i < 8; i++)
+            {
+                slow.Spawn(new Vector3(-8f, 0.5f, -2f), Quaternion.LookRotation(Vector3.right)).GetComponent<Bullet>().SetBullet(777, 1f);
+                Engine.RunFrames(6);
+            }
+            Do("wait 1.5");
+            Assert.True(blades.gameObject.activeSelf);
+            Assert.Empty(Run.Errors());
+        }
+
+        // A melee hit strikes up to three enemies at once (level 2's first wave brings three, set here
+        // side by side within the blade's reach, none hiding another), each with the hit's damage.
+        [Fact]
+        public void AMeleeHitStrikesUpToThreeEnemiesAtOnce()
+        {
+            Run.Start();
+            ScreensTests.SeenTutorials();
+            PlayerPrefs.SetInt("game_level2", 1);
+            Do("tap MenuManager/MenuUI/AdaptivePanel/LowerButtonsPanel/btnSingleplayer");
+            Do("tap MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/LevelScrollGrid/Content/LevelRow_1/game_level2");
+            Do("wait 1");
+            Do("tap GameManager/GameRespawnUIPVE/AdaptivePanel/btnRespawn");
+            for (int i = 0; i < 20 && Enemies().Length < 3; i++) Do("wait 0.5");
+            CharacterStats[] enemies = Enemies();
+            Assert.Equal(3, enemies.Length);
+            float y = enemies[0].transform.position.y;
+            for (int i = 0; i < 3; i++) enemies[i].transform.position = new Vector3(i * 1.2f - 1.2f, y, i == 1 ? 10.6f : 9.6f);
+            GameObject hit = Engine.Prefab("Melee/Melee0").GetComponent<ShooterMelee>().bulletPrefab;
+            hit.Spawn(new Vector3(0f, y + 0.5f, 8.5f), Quaternion.identity).GetComponent<Bullet>().SetBullet(0, 10f);
+            Do("wait 0.5");
+            Assert.Equal(enemies.Select(e => e.maxHealth - 10f), Health(enemies));
             Assert.Empty(Run.Errors());
         }
 
