@@ -36,8 +36,8 @@ public class BulletNapalmMissile : BulletHomingMissile
         foreach (Collider col in colliders)
         {
 
-            // This uses the same linear falloff as the mine, and up to 6 colliders per tick
-            // because the break comes after the increment.
+            // This uses the same linear falloff as the mine, and up to maxHits colliders (5) per
+            // tick.
             damageReduceDist = 1f - (Vector3.Distance(col.transform.root.position, myTransform.position) / explosionRadius);
             damageReduceDist = Mathf.Max(0f, damageReduceDist);
 
@@ -45,7 +45,7 @@ public class BulletNapalmMissile : BulletHomingMissile
 
             hits++;
 
-            if (hits > maxHits)
+            if (hits >= maxHits)
             {
                 break;
             }
