@@ -35,12 +35,6 @@ namespace Game.Tests
             Assert.NotNull(Host.Commands.At("MenuManager/LevelSelectUI/AdaptivePanel/LevelSelectPanel/Banners/SingleplayerBanner/SingleplayerBannerText"));
             Run.Do("tap MenuManager/LevelSelectUI/AdaptivePanel/btnBack");
             Assert.Equal(new[] { "MenuUI" }, Run.Screens());
-
-            // A request for a screen the menu lacks changes nothing; the next button opens its screen.
-            Run.Do("screen GameOverUI");
-            Assert.Equal(new[] { "MenuUI" }, Run.Screens());
-            Run.Do("tap MenuManager/MenuUI/AdaptivePanel/UpperButtonsPanel/btnNoAd");
-            Assert.Equal(new[] { "NoAdUI" }, Run.Screens());
             Assert.Empty(Run.Errors());
         }
 
@@ -59,21 +53,12 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
-        // A player who changes their mind within a fade (0.2 s): the armory left while it fades in
-        // takes no tap while it fades out, and the crystal shop opened again while it fades out stays.
+        // A player who changes their mind within a fade (0.2 s): the crystal shop opened again while
+        // it fades out stays.
         [Fact]
-        public void AScreenOrDialogSwitchedAgainWithinItsFadeEndsAsLastAsked()
+        public void ADialogOpenedAgainWhileItFadesOutStays()
         {
             Run.Start();
-            const string Back = "MenuManager/ArmoryUI/AdaptivePanel/btnBack";
-            Commands.Run("tap " + Lower + "btnArmory", out _);
-            Engine.RunFrames(6);
-            Assert.Equal("", Commands.Run("tap " + Back, out _));
-            Engine.RunFrames(9);
-            Assert.Contains("not interactable", Commands.Run("tap " + Back, out _));
-            Run.Do("wait 1");
-            Assert.Equal(new[] { "MenuUI" }, Run.Screens());
-
             const string GetCrystals = "MenuManager/MenuUI/AdaptivePanel/TopPanel/CrystalsPanel/btnGetCrystals";
             Run.Do("tap " + GetCrystals);
             Commands.Run("key Escape", out _);

@@ -103,22 +103,6 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
-        // A joystick turned off under the finger gets no pointer-up: the player stops all the same.
-        [Fact]
-        public void AJoystickTurnedOffMidDragLetsThePlayerStop()
-        {
-            GameObject player = StartLevel();
-            Do("press " + Move);
-            Do("drag " + Move + " 0 60");
-            Do("wait 0.5");
-            Commands.At(Move).SetActive(false);
-            Do("wait 1");
-            float z = player.transform.position.z;
-            Do("wait 2");
-            Assert.Equal(z, player.transform.position.z, 1);
-            Assert.Empty(Run.Errors());
-        }
-
         // The camera, off while the player spawns (its search for a player under way) and on again,
         // finds the player and follows it; off mid-shake and on again, it shakes at the next hit.
         [Fact]

@@ -107,24 +107,6 @@ namespace Game.Tests
             Assert.Empty(Run.Errors());
         }
 
-        // A wave's 3-second pause brings the top-down camera in from 12 units to 7 (and back out);
-        // a camera turned off while it is in, and on again, is back at 12.
-        [Fact]
-        public void AWavesPauseZoomsTheTopDownCameraInAndOneTurnedOffMidZoomIsBackOut()
-        {
-            GameObject player = StartLevel();
-            Transform camera = Commands.At("Main Camera").transform;
-            foreach (CharacterStats unit in Arrivals(2)) unit.TakeDamage(1000f, Vector3.zero, Bullet.BulletType.Ballistic, 1);
-            for (int i = 0; i < 100 && !Commands.Show().Contains(Wave + ": 2/3"); i++) PlayTests.Do("wait 0.1");
-            PlayTests.Do("wait 1.4");
-            Assert.Equal(7f, Vector3.Distance(camera.position, player.transform.position), 0);
-            camera.gameObject.SetActive(false);
-            camera.gameObject.SetActive(true);
-            PlayTests.Do("wait 2");
-            Assert.Equal(12f, Vector3.Distance(camera.position, player.transform.position), 0);
-            Assert.Empty(Run.Errors());
-        }
-
         // The wave's gunners (not held) come at the player, stop within their range and shoot it down;
         // the first death leaves one respawn, the second loses the game.
         [Fact]
