@@ -76,9 +76,9 @@ public class BaseSpawner : MonoBehaviour
         playerId = myNetworkAgent.PlayerId;
         teamId = myNetworkAgent.TeamId;
 
-        // Team 777 is the player's side: health scales with start tier, e.g. tier 3 gives 1 + 2/10
+        // The AI team's base: health scales with start tier, e.g. tier 3 gives 1 + 2/10
         // = 1.2.
-        if (teamId == 777)
+        if (teamId == GameSettings.NEUTRAL_TEAM_ID)
         {
             //если игрок - задаем здоровье от уровня
             characterStats.SetAlive(1 + (startTier - 1) / 10f);
@@ -89,7 +89,7 @@ public class BaseSpawner : MonoBehaviour
         {
             //запускаем корутины
             StartCoroutine(ReinforcementsCor());
-            if (teamId == 777)
+            if (teamId == GameSettings.NEUTRAL_TEAM_ID)
             {
                 StartCoroutine(GameTimer());
             }
@@ -196,7 +196,7 @@ public class BaseSpawner : MonoBehaviour
         {
             currentTier = startTier;
             //для игрока после 300 секунд игры тир повышается
-            if (teamId == 777 && gameTime > 300)
+            if (teamId == GameSettings.NEUTRAL_TEAM_ID && gameTime > 300)
             {
                 currentTier = startTier + 1;
 
@@ -217,7 +217,7 @@ public class BaseSpawner : MonoBehaviour
         else
         {
             currentTier = 5;
-            if (teamId == 777)
+            if (teamId == GameSettings.NEUTRAL_TEAM_ID)
             {
                 // Only the player's team changes power at tier 5; other teams keep the last value.
                 currentPower = (startTier + 1) * 15;
@@ -226,7 +226,7 @@ public class BaseSpawner : MonoBehaviour
 
         // After 600 seconds the player's base overrides everything, e.g. start tier 1 gives power
         // (1+2)*15 = 45.
-        if (teamId == 777 && gameTime > 600)
+        if (teamId == GameSettings.NEUTRAL_TEAM_ID && gameTime > 600)
         {
             currentTier = 5;
             currentPower = (startTier + 2) * 15;

@@ -111,7 +111,7 @@ public class Bullet : MonoBehaviour
 		}
 		// Team 777 gains 33% damage per extra player; with 3 players, 10 damage becomes 10 * 1.66
 		// = 16.6.
-		if(playerId == 777)
+		if(playerId == GameSettings.NEUTRAL_TEAM_ID)
 		{
 			playersCount = ScoreCounter.playersCount;
 			if(playersCount > 1)

@@ -21,7 +21,7 @@ public class BulletKamikadze : Bullet {
 		yield return null;
 
 		// damage self 
-		characterStats.TakeDamage (1000f, transform.position, bulletType, 777);
+		characterStats.TakeDamage (1000f, transform.position, bulletType, GameSettings.NEUTRAL_TEAM_ID);
 	}
 
 }

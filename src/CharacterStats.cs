@@ -160,7 +160,7 @@ public class CharacterStats : MonoBehaviour
 
         // Team 777 units that are not bases get health scaled by player count. For example, 3
         // players give 1 + 2 * 0.4 = 1.8, so 100 becomes 180.
-        if(networkAgent.TeamId == 777 && GetComponent<BaseSpawner>() == null)
+        if(networkAgent.TeamId == GameSettings.NEUTRAL_TEAM_ID && GetComponent<BaseSpawner>() == null)
         {
             int playersCount = ScoreCounter.playersCount;
             string  gameMode = ObjectFinder.GetPlayerSpawner().GameMode;
@@ -221,7 +221,7 @@ public class CharacterStats : MonoBehaviour
         // screen slider. Everything else gets its own bar from the prefab.
         if (isBase)
         {
-            healthSlider = (myTeamId != 777) ? ObjectFinder.GetAllyHealthSlidery() : ObjectFinder.GetEnemyBaseHealthSlider();
+            healthSlider = (myTeamId != GameSettings.NEUTRAL_TEAM_ID) ? ObjectFinder.GetAllyHealthSlidery() : ObjectFinder.GetEnemyBaseHealthSlider();
             LocalisationManager.Initialise(healthSlider.gameObject);
         }
         else if (isPlayer && networkAgent.LocalControl && playerController.isActiveAndEnabled)

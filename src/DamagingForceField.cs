@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class DamagingForceField : Bullet
 {
-    public ulong myTeamId = 777;
+    public ulong myTeamId = GameSettings.NEUTRAL_TEAM_ID;
     public float maxDamageCooldown = 1;
     private float hitDistance;
     private float distance;
@@ -19,7 +19,7 @@ public class DamagingForceField : Bullet
     private void OnEnable()
     {
         StartCoroutine(DamageAllInCollider());
-        SetBullet(777, -999);
+        SetBullet(GameSettings.NEUTRAL_TEAM_ID, -999);
         // Radius is read on every enable, so a shootDistance set before enabling takes effect.
         hitDistance = shootDistance;
     }

@@ -38,7 +38,7 @@ public class DirectorAssault : Director
         yield return new WaitForSeconds(1f);
 
         if (basePositionEnemy != null)
-            SpawnBase(enemyBasePrefab, basePositionEnemy.transform, 777, 777);
+            SpawnBase(enemyBasePrefab, basePositionEnemy.transform, GameSettings.NEUTRAL_TEAM_ID, GameSettings.NEUTRAL_TEAM_ID);
     }
 
     void SpawnBase(GameObject prefab, Transform positionTransform, ulong newPlayerId, ulong newTeamId)

@@ -25,7 +25,7 @@ public class DirectorDemo : Director
     /// <summary>
     /// Enemies are tagged with team 777, which is also the team counted to enforce the limit.
     /// </summary>
-    ulong playerId = 777, teamId = 777;
+    ulong playerId = GameSettings.NEUTRAL_TEAM_ID, teamId = GameSettings.NEUTRAL_TEAM_ID;
 
     public override void DirectorStart()
     {

@@ -35,7 +35,7 @@ public class DroneSelfDestrucor : MonoBehaviour {
 			lifeTime += Time.deltaTime;
 			yield return null;
 		}
-		cs.TakeDamage (1000, transform.position, Bullet.BulletType.Explosive, 777);
+		cs.TakeDamage (1000, transform.position, Bullet.BulletType.Explosive, GameSettings.NEUTRAL_TEAM_ID);
 	}
 
 }

@@ -3,6 +3,6 @@
 /// </summary>
 public static class GameSettings
 {
-    // The team every AI unit is set to; the scripts also write it as the literal 777.
+    // The team every AI unit is set to.
     public const ulong NEUTRAL_TEAM_ID = 777;
 }

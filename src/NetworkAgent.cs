@@ -418,7 +418,7 @@ public class NetworkAgent : NetworkedMonoBehavior
 
         if (playerId == 10000 && teamId == 10000)
         {
-            SetCharacter(777, 777);
+            SetCharacter(GameSettings.NEUTRAL_TEAM_ID, GameSettings.NEUTRAL_TEAM_ID);
         }
         else
         {
@@ -554,7 +554,7 @@ public class NetworkAgent : NetworkedMonoBehavior
         if ((object)ScoreCounter.ScoreCounters == null) return;
 
         if (killerId == PlayerSpawner.PlayerId) NetworkMsgVisualizer.ShowKillMessage(killerId, teamId, KillMessage.KillMessageType.MyFrag);
-        else if (killerId == 777) NetworkMsgVisualizer.ShowKillMessage(killerId, teamId, KillMessage.KillMessageType.Regular);
+        else if (killerId == GameSettings.NEUTRAL_TEAM_ID) NetworkMsgVisualizer.ShowKillMessage(killerId, teamId, KillMessage.KillMessageType.Regular);
         else if (PlayerId == PlayerSpawner.PlayerId) NetworkMsgVisualizer.ShowKillMessage(killerId, teamId, KillMessage.KillMessageType.MeFragged);
         else NetworkMsgVisualizer.ShowKillMessage(killerId, teamId, KillMessage.KillMessageType.Regular);
 

@@ -48,8 +48,8 @@ public class Spawner : MonoBehaviour
         }
         else
         {
-            this.playerId = 777;
-            this.teamId = 777;
+            this.playerId = GameSettings.NEUTRAL_TEAM_ID;
+            this.teamId = GameSettings.NEUTRAL_TEAM_ID;
         }
     }
 
