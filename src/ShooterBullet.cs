@@ -120,13 +120,13 @@ public class ShooterBullet : Shooter
 					{
 						if (ai.isActiveAndEnabled)
 						{
-							Vector3 vector = ai.TargetPositionCorrected - base.transform.position;
-							float magnitude = vector.magnitude;
+							Vector3 offsetToTarget = ai.TargetPositionCorrected - base.transform.position;
+							float magnitude = offsetToTarget.magnitude;
 							// Mortar shells land at least minMortarHitDistance away, scattered by
 							// the spread, at the target's height.
 							magnitude = ((!(magnitude < minMortarHitDistance)) ? magnitude : minMortarHitDistance);
-							vector = vector.normalized * magnitude + new Vector3(UnityEngine.Random.Range(0f - spreadX, spreadX), 0f, UnityEngine.Random.Range(0f - spreadY, spreadY));
-							barrelEndPosition = base.transform.position + vector;
+							offsetToTarget = offsetToTarget.normalized * magnitude + new Vector3(UnityEngine.Random.Range(0f - spreadX, spreadX), 0f, UnityEngine.Random.Range(0f - spreadY, spreadY));
+							barrelEndPosition = base.transform.position + offsetToTarget;
 							barrelEndPosition.y = ai.TargetPositionCorrected.y;
 						}
 					}
