@@ -258,12 +258,12 @@ public class Shooter : MonoBehaviour
 		if (synchronisedShooter != null)
 		{
 			twoWeaponMode = true;
-			cooldownTime = 30f / (float)fireRate;
+			cooldownTime = 30f / fireRate;
 		}
 		else
 		{
 			twoWeaponMode = false;
-			cooldownTime = 60f / (float)fireRate;
+			cooldownTime = 60f / fireRate;
 		}
 	}
 

@@ -98,7 +98,7 @@ public class ShooterBullet : Shooter
 					// The spread multiplier uses integer division and goes 1 then 2 once the queue
 					// reaches maxBulletInQueue; for example with max 5, queue 0 to 4 gives
 					// spreadX, and queue 5 gives 2 * spreadX.
-					barrelEndRotation = Quaternion.Euler(UnityEngine.Random.Range(0f - spreadX, spreadX) * (float)(1 + bulletInQueue / maxBulletInQueue), UnityEngine.Random.Range(0f - spreadY, spreadY) * (float)(1 + bulletInQueue / maxBulletInQueue), 0f);
+					barrelEndRotation = Quaternion.Euler(UnityEngine.Random.Range(0f - spreadX, spreadX) * (1 + bulletInQueue / maxBulletInQueue), UnityEngine.Random.Range(0f - spreadY, spreadY) * (1 + bulletInQueue / maxBulletInQueue), 0f);
 					if (bulletsAtOnce > 1)
 					{
 						bulletInQueue = ((bulletInQueue >= maxBulletInQueue) ? maxBulletInQueue : (bulletInQueue + 1));
@@ -109,7 +109,7 @@ public class ShooterBullet : Shooter
 					// Fixed spread fans pellets evenly across spreadY, centred on zero; with 3
 					// pellets and spreadY 3 the angles are -1.5, 0 and 1.5 degrees. A single
 					// pellet flies straight.
-					barrelEndRotation = ((bulletsAtOnce > 1) ? Quaternion.Euler(0f, spreadY * ((float)bulletNum * 1f / ((float)bulletsAtOnce * 1f - 1f) - 0.5f), 0f) : Quaternion.identity);
+					barrelEndRotation = ((bulletsAtOnce > 1) ? Quaternion.Euler(0f, spreadY * (bulletNum / (bulletsAtOnce - 1f) - 0.5f), 0f) : Quaternion.identity);
 				}
 				// A valid network rotation replaces the random spread so every client fires the
 				// same direction.
@@ -222,7 +222,7 @@ public class ShooterBullet : Shooter
 		{
 			// The 0.7 power damps the animation speed for fast weapons: 600 rpm gives 10^0.7,
 			// about 5x, not 10x.
-			weaponAnimator.SetFloat(animationSpeedId, Mathf.Pow((float)fireRate / 60f, 0.7f));
+			weaponAnimator.SetFloat(animationSpeedId, Mathf.Pow(fireRate / 60f, 0.7f));
 			weaponAnimator.SetInteger(animationIndexId, recoilAnimIndex);
 		}
 	}
@@ -278,7 +278,7 @@ public class ShooterBullet : Shooter
 		ammoInClip = clipSize;
 		if (weaponAnimator != null)
 		{
-			weaponAnimator.SetFloat(animationSpeedId, (float)fireRate / 60f);
+			weaponAnimator.SetFloat(animationSpeedId, fireRate / 60f);
 			weaponAnimator.SetInteger(animationIndexId, recoilAnimIndex);
 		}
 		if (shootLight != null)
@@ -320,7 +320,7 @@ public class ShooterBullet : Shooter
 		}
 		// The spread queue cap is fireRate / 30, clamped to 1..5; at 90 rpm it is 3 and at 600 rpm
 		// it is 5.
-		maxBulletInQueue = (int)((float)fireRate / 30f);
+		maxBulletInQueue = (int)(fireRate / 30f);
 		maxBulletInQueue = ((maxBulletInQueue < 5) ? maxBulletInQueue : 5);
 		maxBulletInQueue = ((maxBulletInQueue != 0) ? maxBulletInQueue : 1);
 		// The muzzle flash and recoil pose last half the shot interval.
