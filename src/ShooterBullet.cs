@@ -98,7 +98,7 @@ public class ShooterBullet : Shooter
 					// The spread multiplier uses integer division and goes 1 then 2 once the queue
 					// reaches maxBulletInQueue; for example with max 5, queue 0 to 4 gives
 					// spreadX, and queue 5 gives 2 * spreadX.
-					barrelEndRotation = Quaternion.Euler(UnityEngine.Random.Range(0f - spreadX, spreadX) * (1 + bulletInQueue / maxBulletInQueue), UnityEngine.Random.Range(0f - spreadY, spreadY) * (1 + bulletInQueue / maxBulletInQueue), 0f);
+					barrelEndRotation = Quaternion.Euler(UnityEngine.Random.Range(-spreadX, spreadX) * (1 + bulletInQueue / maxBulletInQueue), UnityEngine.Random.Range(-spreadY, spreadY) * (1 + bulletInQueue / maxBulletInQueue), 0f);
 					if (bulletsAtOnce > 1)
 					{
 						bulletInQueue = ((bulletInQueue >= maxBulletInQueue) ? maxBulletInQueue : (bulletInQueue + 1));
@@ -125,7 +125,7 @@ public class ShooterBullet : Shooter
 							// Mortar shells land at least minMortarHitDistance away, scattered by
 							// the spread, at the target's height.
 							magnitude = ((!(magnitude < minMortarHitDistance)) ? magnitude : minMortarHitDistance);
-							offsetToTarget = offsetToTarget.normalized * magnitude + new Vector3(UnityEngine.Random.Range(0f - spreadX, spreadX), 0f, UnityEngine.Random.Range(0f - spreadY, spreadY));
+							offsetToTarget = offsetToTarget.normalized * magnitude + new Vector3(UnityEngine.Random.Range(-spreadX, spreadX), 0f, UnityEngine.Random.Range(-spreadY, spreadY));
 							barrelEndPosition = base.transform.position + offsetToTarget;
 							barrelEndPosition.y = ai.TargetPositionCorrected.y;
 						}
@@ -150,7 +150,7 @@ public class ShooterBullet : Shooter
 		}
 		if (weaponManager != null)
 		{
-			weaponManager.UpdateAmmo(0f - bulletsConsuption);
+			weaponManager.UpdateAmmo(-bulletsConsuption);
 		}
 		if (weaponAnimator != null)
 		{
