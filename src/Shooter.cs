@@ -438,7 +438,7 @@ public class Shooter : MonoBehaviour
 
 	public void ResetWeaponAnimation()
 	{
-		if (!(weaponAnimator == null))
+		if (weaponAnimator != null)
 		{
 			weaponAnimator.SetInteger(animationIndexId, 0);
 		}

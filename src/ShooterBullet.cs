@@ -113,7 +113,7 @@ public class ShooterBullet : Shooter
 				}
 				// A valid network rotation replaces the random spread so every client fires the
 				// same direction.
-				barrelEndRotation = ((!(rpcBulletDir == Quaternion.identity)) ? rpcBulletDir : (barrelEndRotation * barrelEndTransform.rotation));
+				barrelEndRotation = ((rpcBulletDir != Quaternion.identity) ? rpcBulletDir : (barrelEndRotation * barrelEndTransform.rotation));
 				if (rpcBulletPos == Vector3.zero)
 				{
 					if (isMortar)
