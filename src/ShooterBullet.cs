@@ -242,26 +242,25 @@ public class ShooterBullet : Shooter
 			startPitch = gunAudio.pitch;
 		}
 		SetBullet();
-		Transform[] componentsInChildren = GetComponentsInChildren<Transform>(true);
-		foreach (Transform transform in componentsInChildren)
+		foreach (Transform child in GetComponentsInChildren<Transform>(true))
 		{
 			// The first child whose name contains each keyword wins; the else-if chain means one
 			// transform fills at most one role.
-			if (shootParticles == null && transform.name.IndexOf("ShootParticle", StringComparison.OrdinalIgnoreCase) != -1)
+			if (shootParticles == null && child.name.IndexOf("ShootParticle", StringComparison.OrdinalIgnoreCase) != -1)
 			{
-				shootParticles = transform.gameObject;
+				shootParticles = child.gameObject;
 			}
-			else if (barrelEndTransform == null && transform.name.IndexOf("BarrelEnd", StringComparison.OrdinalIgnoreCase) != -1)
+			else if (barrelEndTransform == null && child.name.IndexOf("BarrelEnd", StringComparison.OrdinalIgnoreCase) != -1)
 			{
-				barrelEndTransform = transform;
+				barrelEndTransform = child;
 			}
-			else if (shellOutTransform == null && transform.name.IndexOf("ShellOut", StringComparison.OrdinalIgnoreCase) != -1)
+			else if (shellOutTransform == null && child.name.IndexOf("ShellOut", StringComparison.OrdinalIgnoreCase) != -1)
 			{
-				shellOutTransform = transform;
+				shellOutTransform = child;
 			}
-			else if (bulletPrefab == null && bulletStatic == null && transform.name.IndexOf("BulletStatic", StringComparison.OrdinalIgnoreCase) != -1)
+			else if (bulletPrefab == null && bulletStatic == null && child.name.IndexOf("BulletStatic", StringComparison.OrdinalIgnoreCase) != -1)
 			{
-				bulletStatic = transform.gameObject;
+				bulletStatic = child.gameObject;
 			}
 		}
 		if (bulletStatic != null)
