@@ -139,7 +139,7 @@ public class BulletShockWave : Bullet
     {
         base.FindComponents();
         myTransform = GetComponent<Transform>();
-        myRenderer = (Renderer)myTransform.GetComponent<MeshRenderer>();
+        myRenderer = myTransform.GetComponent<MeshRenderer>();
         if (myRenderer == null)
         {
             myRenderer = GetComponentInChildren<MeshRenderer>();

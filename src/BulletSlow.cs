@@ -242,7 +242,7 @@ public class BulletSlow : Bullet
 
         myTransform = GetComponent<Transform>();
 
-        myRenderer = (Renderer)myTransform.GetComponent<MeshRenderer>();
+        myRenderer = myTransform.GetComponent<MeshRenderer>();
         if (myRenderer == null)
         {
             myRenderer = GetComponentInChildren<MeshRenderer>();
