@@ -60,7 +60,7 @@ public class BulletRailgun : Bullet
         System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
         rcHit = new RaycastHit();
         int counter = 0;
-        float distance = 0.0f;
+        float relativeDistance = 0.0f;
 
         if(hits.Length > 0)
         {
@@ -81,15 +81,15 @@ public class BulletRailgun : Bullet
                 {
                     // Damage is full up to 60% of shootDistance, then falls linearly and is
                     // clamped at 0.1. At 0.8 of the distance the factor is 0.5.
-                    distance = Vector3.Distance(hits[counter].point, myTransform.position) / shootDistance;
+                    relativeDistance = Vector3.Distance(hits[counter].point, myTransform.position) / shootDistance;
 
-                    if (distance < 0.6f)
+                    if (relativeDistance < 0.6f)
                     {
                         distanceDamageReduceCoeff = 1.0f;
                     }
                     else
                     {
-                        distanceDamageReduceCoeff = (1.0f - distance) / 0.4f;
+                        distanceDamageReduceCoeff = (1.0f - relativeDistance) / 0.4f;
                         distanceDamageReduceCoeff = Mathf.Clamp(distanceDamageReduceCoeff, 0.1f, 1.0f);
                     }
                 }
@@ -115,14 +115,14 @@ public class BulletRailgun : Bullet
             }
         }
 
-        float senter = 0;
+        float fadeTime = 0;
 
-        while (senter < maxLifeTime)
+        while (fadeTime < maxLifeTime)
         {
-            senter += Time.deltaTime;
+            fadeTime += Time.deltaTime;
 
             // Width fades linearly from maxBeamPower to 0 over maxLifeTime.
-            beamPower = ((maxLifeTime - senter) / maxLifeTime) * maxBeamPower;
+            beamPower = ((maxLifeTime - fadeTime) / maxLifeTime) * maxBeamPower;
             lr.startWidth = beamPower;
             lr.endWidth = beamPower;
 
