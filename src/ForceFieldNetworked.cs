@@ -17,7 +17,7 @@ public class ForceFieldNetworked : ForceField {
 
 	public float startDelay;
 
-	float hp;
+	float absorbedDamage;
 	float collapseCoef;
 	float lifetime;
 	float timeFromLastHit;
@@ -142,8 +142,8 @@ public class ForceFieldNetworked : ForceField {
 		if (localControl) {
 			// Half the damage is taken; with startHp 300 and startSize 1, a 120 hit removes 60 /
 			// 360, about 0.167 of the scale.
-			hp = damage * 0.5f;
-			forceFieldScale -= startSize * (hp / (startHp * 1.2f));
+			absorbedDamage = damage * 0.5f;
+			forceFieldScale -= startSize * (absorbedDamage / (startHp * 1.2f));
 			forceFieldScale = (forceFieldScale < 0) ? 0 : forceFieldScale;
 			// Each hit adds 3 s before regen, capped at timeUntillRegen.
 			timeFromLastHit += 3;
