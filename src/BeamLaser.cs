@@ -60,14 +60,14 @@ public class BeamLaser : Bullet {
     IEnumerator RotateBeamRandom () {
         rotateLifetime = 0;
         randomLifeTime = 0;
-        Vector3 vec3 = Vector3.zero;
+        Vector3 randomAngles = Vector3.zero;
         while (rotateLifetime < maxLifeTime) {
             // Picks a new random offset about ten times a second and holds it between picks.
             if (randomLifeTime > 0.1f){
                 randomLifeTime = 0;
-                vec3 = new Vector3(Random.Range(-rotateAngle,rotateAngle),Random.Range(-rotateAngle,rotateAngle),Random.Range(-rotateAngle,rotateAngle));
+                randomAngles = new Vector3(Random.Range(-rotateAngle,rotateAngle),Random.Range(-rotateAngle,rotateAngle),Random.Range(-rotateAngle,rotateAngle));
             }
-            myTransform.localEulerAngles = vec3;
+            myTransform.localEulerAngles = randomAngles;
             randomLifeTime += Time.deltaTime;
             rotateLifetime += Time.deltaTime;
             yield return null;
