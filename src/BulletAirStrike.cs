@@ -61,7 +61,7 @@ public class BulletAirStrike : Bullet
 			}
 			if(timeBetweenHitEffects > maxTimeBetweenHitEffects)
 			{					
-				posNum = Random.Range(0, hitPosCount);;
+				posNum = Random.Range(0, hitPosCount);
 				hitTransform = hitPositions[posNum];
 				hitPoint = hitTransform.position;
 				upperPointTransform = upperHitPositions[posNum];

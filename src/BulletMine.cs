@@ -109,7 +109,7 @@ public class BulletMine : Bullet
 
         while (lifeTime < maxLifeTime)
         {
-            lifeTime += Time.deltaTime; ;
+            lifeTime += Time.deltaTime;
             yield return null;
         }
 
