@@ -243,7 +243,7 @@ public class CharacterStats : MonoBehaviour
             bool isTeammate = (myTeamId == PlayerSpawner.TeamId);
             if (healthSlider == null)
             {
-                GameObject healthBar = (GameObject)Instantiate(healthBarPrefab);
+                GameObject healthBar = Instantiate(healthBarPrefab);
                 healthSlider = healthBar.GetComponent<HealthSlider>();
             }
 

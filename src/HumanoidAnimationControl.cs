@@ -193,8 +193,8 @@ public class HumanoidAnimationControl : MonoBehaviour
 
     void OnAnimatorIK()
    	{
-		// The explicit bool cast uses Unity's check, which also catches a destroyed Animator.
-		if ((bool)animator) 
+		// Testing the Animator as a bool uses Unity's check, which also catches a destroyed Animator.
+		if (animator) 
 		{
 			if(ikActive)
 			{

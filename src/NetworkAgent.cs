@@ -551,7 +551,7 @@ public class NetworkAgent : NetworkedMonoBehavior
 
     void UpdateScores(ulong killerId)
     {
-        if ((object)ScoreCounter.ScoreCounters == null) return;
+        if (ScoreCounter.ScoreCounters == null) return;
 
         if (killerId == PlayerSpawner.PlayerId) NetworkMsgVisualizer.ShowKillMessage(killerId, teamId, KillMessage.KillMessageType.MyFrag);
         else if (killerId == GameSettings.NEUTRAL_TEAM_ID) NetworkMsgVisualizer.ShowKillMessage(killerId, teamId, KillMessage.KillMessageType.Regular);

@@ -240,7 +240,7 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
                 break;
         }
 
-        var go = (GameObject)Instantiate(dc, Vector3.zero, Quaternion.identity);
+        var go = Instantiate(dc, Vector3.zero, Quaternion.identity);
         // Clients pass false from SetServerScene, so their director is created but DirectorStart
         // is not run.
         if (activate) {
@@ -582,7 +582,7 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
             }
         }
         else {
-            ownerPlayer = (GameObject)Instantiate(models[activeModel], spawnPosTransform.position, spawnPosTransform.rotation);
+            ownerPlayer = Instantiate(models[activeModel], spawnPosTransform.position, spawnPosTransform.rotation);
             var aiInDemo = ownerPlayer.GetComponent<Ai>();
             if (aiInDemo != null) {
                 aiInDemo.enabled = demo;
