@@ -273,7 +273,7 @@ public class PlayerController : MonoBehaviour
 
 			if(turnToMoveDirection || !controlStarted)
 
-				weaponPlatform.forward = Vector3.Lerp(weaponPlatform.forward, speed.normalized, Time.deltaTime * playerSpeed * 1f);
+				weaponPlatform.forward = Vector3.Lerp(weaponPlatform.forward, speed.normalized, Time.deltaTime * playerSpeed);
 				
 		}
 		else
