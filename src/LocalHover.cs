@@ -23,8 +23,7 @@ public class LocalHover : MonoBehaviour {
             currentLerpTime = 0;
         }
 
-        float lintOffset = Mathf.Sin(currentLerpTime) * hoverDiap;
-        float offsetY = lintOffset;
+        float offsetY = Mathf.Sin(currentLerpTime) * hoverDiap;
 
         targetPosition = new Vector3(transform.localPosition.x, offsetY, transform.localPosition.z);
 
