@@ -201,46 +201,46 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
         }
 
 
-        GameObject dc;
+        GameObject directorPrefab;
         switch (gm) {
             case "demo":
-                dc = directorDemo;
+                directorPrefab = directorDemo;
                 teamId = 0;
                 break;
             case "single":
-                dc = directorPVE;
+                directorPrefab = directorPVE;
                 teamId = 0;
                 break;
             case "PVE":
-                dc = directorPVE;
+                directorPrefab = directorPVE;
                 teamId = 0;
                 break;
             // In PVP every player is their own team, so teamId equals playerId. All other modes
             // share team 0.
             case "PVP":
-                dc = directorPVP;
+                directorPrefab = directorPVP;
                 teamId = playerId;
                 break;
             case "Assault":
-                dc = directorAssault;
+                directorPrefab = directorAssault;
                 teamId = 0;
                 break;
             case "singleAssault":
-                dc = directorAssault;
+                directorPrefab = directorAssault;
                 teamId = 0;
                 break;
             case "training":
-                dc = directorTraining;
+                directorPrefab = directorTraining;
                 teamId = 0;
                 break;
             // Unknown or empty mode strings get the PVE director.
             default:
-                dc = directorPVE;
+                directorPrefab = directorPVE;
                 teamId = 0;
                 break;
         }
 
-        var go = Instantiate(dc, Vector3.zero, Quaternion.identity);
+        var go = Instantiate(directorPrefab, Vector3.zero, Quaternion.identity);
         // Clients pass false from SetServerScene, so their director is created but DirectorStart
         // is not run.
         if (activate) {
@@ -684,9 +684,9 @@ public class PlayerSpawner : SimpleNetworkedMonoBehavior {
             demo = false;
         }
 
-        var playerCount = GameObject.Find("PlayerCountText");
-        if (playerCount != null) {
-            playerCountText = playerCount.GetComponent<Text>();
+        var playerCountObject = GameObject.Find("PlayerCountText");
+        if (playerCountObject != null) {
+            playerCountText = playerCountObject.GetComponent<Text>();
         }
 
         respawnPositions = GameObject.FindGameObjectsWithTag("Respawn");
