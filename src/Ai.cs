@@ -90,7 +90,7 @@ public class Ai : MonoBehaviour
     private Vector3 rayDirection;
     private Vector3 randomPos;
     private Vector3 dir;
-    private Vector3 tp;
+    private Vector3 destination;
     private Transform myTransform;
     private Transform weaponPlatform;
     private Transform battlePlatform;
@@ -473,10 +473,10 @@ public class Ai : MonoBehaviour
                 randomPos = myTransform.position + myTransform.forward * 20f;
                 randomRot = Random.Range(0f, 360f);
                 randomPos = Quaternion.Euler(0f, randomRot, 0f) * randomPos;
-                tp = randomPos;
+                destination = randomPos;
             }
             else {
-                tp = targetPositionCorrectedWalk;
+                destination = targetPositionCorrectedWalk;
 
                 if (alwaysMove) {
                     // Circling units aim for a point 50 to 90% of the shooting radius away from
@@ -485,7 +485,7 @@ public class Ai : MonoBehaviour
                     randomPos = randomPos * shootRadius * Random.Range(0.5f, 0.9f);
                     randomRot = 30f * (Random.Range(0, 2) * 2 - 1);
                     randomPos = Quaternion.Euler(0, randomRot, 0) * randomPos;
-                    tp += randomPos;
+                    destination += randomPos;
                 }
                 else {
                     // A unit stops only when it is inside 80% of the stop radius and has line of
@@ -502,22 +502,22 @@ public class Ai : MonoBehaviour
                             // side, so the unit strafes instead of driving straight at the target.
                             randomRot = 135f * (Random.Range(0, 2) * 2 - 1);
                             randomPos = Quaternion.Euler(0, randomRot, 0) * randomPos;
-                            tp += randomPos / 2f;
+                            destination += randomPos / 2f;
                         }
                     }
                 }
             }
         } else {
-            tp = protectableObjectTransform.position;
+            destination = protectableObjectTransform.position;
         }
 
         // A NaN lead point from zero speed or distance would be passed to SetDestination, so it is
         // skipped.
-        if (float.IsNaN(tp.x)) {
+        if (float.IsNaN(destination.x)) {
             return;
         }
 
-        navMeshAgent.SetDestination(tp);
+        navMeshAgent.SetDestination(destination);
     }
     
     // Локальный запрос. Вернёт цель если нашёл и null если нет
@@ -531,8 +531,8 @@ public class Ai : MonoBehaviour
         searchableCharacters = CharacterStats.searhableCharacters;
 
         if (healer) {
-            float tmin = 0;
-            float h = 1;
+            float healthScore = 0;
+            float lowestScore = 1;
             float radius = 0f;
             if (protectableObjectTransform != null) {
                 radius = shootRadius;
@@ -552,9 +552,9 @@ public class Ai : MonoBehaviour
                 }
 
                 // Health ratio from 0 to 1; fully healed allies are skipped.
-                tmin = searchableCharacter.csCharacterStats.currentHealth / searchableCharacter.csCharacterStats.maxHealth;
+                healthScore = searchableCharacter.csCharacterStats.currentHealth / searchableCharacter.csCharacterStats.maxHealth;
 
-                if (tmin >= 1f) {
+                if (healthScore >= 1f) {
                     continue;
                 }
 
@@ -567,9 +567,9 @@ public class Ai : MonoBehaviour
                     // Cubing makes hurt players and bases rank much more urgent: a ratio of 0.8
                     // becomes 0.512. The unit's own player below 0.95 after cubing is picked at
                     // once.
-                    tmin = Mathf.Pow(tmin, 3);
+                    healthScore = Mathf.Pow(healthScore, 3);
 
-                    if (searchableCharacter.scPlayerId == myPlayerId && tmin < 0.95f) {
+                    if (searchableCharacter.scPlayerId == myPlayerId && healthScore < 0.95f) {
                         target = searchableCharacter.scTransform;
                         break;
                     }
@@ -578,10 +578,10 @@ public class Ai : MonoBehaviour
                 // Dividing by 1 + tan(pi/2 * (1 - d/r)) favours near allies: at the edge the score
                 // is unchanged, at half the radius it is halved, and at zero distance tan grows
                 // without bound so the score tends to zero.
-                tmin /= (1 + Mathf.Tan((Mathf.PI / 2f) * (1 - distance / radius)));
+                healthScore /= (1 + Mathf.Tan((Mathf.PI / 2f) * (1 - distance / radius)));
 
-                if(tmin < h) {
-                    h = tmin;
+                if(healthScore < lowestScore) {
+                    lowestScore = healthScore;
                     target = searchableCharacter.scTransform;
                 }
             }
