@@ -38,7 +38,7 @@ public class BaseSpawner : MonoBehaviour
     private CharacterStats characterStats;
 
     private GameObject spawnedObject; //создаваемый юнит
-    private int tierTemp;
+    private int previousTier;
     private int currentActorInListNum; //номер текущего юнита в списке
     private int spawnPosCount; //количество точек спавна
     private int currentSpawnPosNum; //номер текущей точки спавна
@@ -187,7 +187,7 @@ public class BaseSpawner : MonoBehaviour
         //health %
         float health = characterStats.currentHealth / characterStats.maxHealth;
 
-        tierTemp = currentTier;
+        previousTier = currentTier;
         // Reloads the list for the current tier so it is never stale or empty before the tier
         // changes.
         actorPrefabs = GetActorsColletion(currentTier);
@@ -232,9 +232,9 @@ public class BaseSpawner : MonoBehaviour
             currentPower = (startTier + 2) * 15;
         }
 
-        if (currentTier != tierTemp)
+        if (currentTier != previousTier)
         {
-            tierTemp = currentTier;
+            previousTier = currentTier;
             actorPrefabs = GetActorsColletion(currentTier);
             // A tier change restarts the list at a random unit.
             currentActorInListNum = Random.Range(0, actorPrefabs.Length);
@@ -326,7 +326,7 @@ public class BaseSpawner : MonoBehaviour
 
         cooldownWait = new WaitForSeconds(cooldownTime);
         characterStats = gameObject.GetComponent<CharacterStats>();
-        tierTemp = 0;
+        previousTier = 0;
 
         //берем имя активной сцены
         if (forcedLevelNum == 0)
