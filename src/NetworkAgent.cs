@@ -606,12 +606,12 @@ public class NetworkAgent : NetworkedMonoBehavior
 
     IEnumerator ControlShot()       // destroy object if NetworkTransform doesn't work (Shooter network runtime till ~ 2s)
     {
-        float timebeforedeath = 0f;
-        float timeafterdeath = 1f;
+        float elapsed = 0f;
+        float destroyDelay = 1f;
 
-        while(timebeforedeath < timeafterdeath)
+        while(elapsed < destroyDelay)
         {
-            timebeforedeath += Time.deltaTime;
+            elapsed += Time.deltaTime;
             yield return null;
         }
 
