@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class Director : MonoBehaviour
 {
-    public delegate void scoreChangeEvent(int scoreText);
+    public delegate void scoreChangeEvent(int score);
 
     public static event scoreChangeEvent ApplyScore;
 
