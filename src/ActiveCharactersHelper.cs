@@ -37,10 +37,10 @@ public sealed class ActiveCharactersHelper : MonoBehaviour
             }
         }
 
-        tempList = new List<string>(instance.activeCharacters.Keys);
+        activeCharacterTags = new List<string>(instance.activeCharacters.Keys);
     }
 
-    static List<string> tempList = new List<string>();
+    static List<string> activeCharacterTags = new List<string>();
 
     public static ActiveCharactersHelper instance
     {
