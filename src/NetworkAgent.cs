@@ -551,7 +551,7 @@ public class NetworkAgent : NetworkedMonoBehavior
 
     void UpdateScores(ulong killerId)
     {
-        if ((object)ScoreCounter.ScoreCounters == null) return;
+        if (ScoreCounter.ScoreCounters == null) return;
 
         if (killerId == PlayerSpawner.PlayerId) NetworkMsgVisualizer.ShowKillMessage(killerId, teamId, KillMessage.KillMessageType.MyFrag);
         else if (killerId == GameSettings.NEUTRAL_TEAM_ID) NetworkMsgVisualizer.ShowKillMessage(killerId, teamId, KillMessage.KillMessageType.Regular);
@@ -606,12 +606,12 @@ public class NetworkAgent : NetworkedMonoBehavior
 
     IEnumerator ControlShot()       // destroy object if NetworkTransform doesn't work (Shooter network runtime till ~ 2s)
     {
-        float timebeforedeath = 0f;
-        float timeafterdeath = 1f;
+        float elapsed = 0f;
+        float destroyDelay = 1f;
 
-        while(timebeforedeath < timeafterdeath)
+        while(elapsed < destroyDelay)
         {
-            timebeforedeath += Time.deltaTime;
+            elapsed += Time.deltaTime;
             yield return null;
         }
 
