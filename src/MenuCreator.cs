@@ -9,6 +9,6 @@ public class MenuCreator : MonoBehaviour {
 	/// </summary>
 	void Awake ()
 	{
-		GameObject g1 = (GameObject)Instantiate(menuPrefab);
+		Instantiate(menuPrefab);
 	}
 }

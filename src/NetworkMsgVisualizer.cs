@@ -28,7 +28,7 @@ public class NetworkMsgVisualizer : MonoBehaviour
         if (instance == null || instance.killMessagePrefab == null)
             return;
 
-        GameObject row = (GameObject)Instantiate(instance.killMessagePrefab, instance.transform);
+        GameObject row = Instantiate(instance.killMessagePrefab, instance.transform);
         row.GetComponent<KillMessage>().Initialize(instance.GetName(killerId), instance.GetName(teamId), GetSenderType(killerId, type));
     }
 
