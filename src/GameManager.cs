@@ -307,7 +307,7 @@ public class GameManager : UIManager {
         CrystalsManager.ChangeCrystalsCount(crystalsCount);
         if(crystalsCount > 0)
         {
-            ScreenFlashHandler(2);
+            ScreenFlashHandler((int)ScreenFlash.flashMode.bonus);
         }
         
     }
