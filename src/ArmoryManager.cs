@@ -558,26 +558,26 @@ public class ArmoryManager : MonoBehaviour
     protected void FindComponents()
     {
         armoryTypeButtons.Clear();
-        foreach (ArmoryTypeButton component in transform.GetComponentsInChildren<ArmoryTypeButton>(true))
+        foreach (ArmoryTypeButton typeButton in transform.GetComponentsInChildren<ArmoryTypeButton>(true))
         {
-            armoryTypeButtons.Add(component);
+            armoryTypeButtons.Add(typeButton);
         }
 
-        foreach (ArmoryItemList component in transform.GetComponentsInChildren<ArmoryItemList>(true))
+        foreach (ArmoryItemList itemList in transform.GetComponentsInChildren<ArmoryItemList>(true))
         {
-            armoryItemLists.Add(component);
+            armoryItemLists.Add(itemList);
         }
 
-        foreach (ArmoryItemButton component in transform.GetComponentsInChildren<ArmoryItemButton>(true))
+        foreach (ArmoryItemButton itemButton in transform.GetComponentsInChildren<ArmoryItemButton>(true))
         {
-            armoryItemButtons.Add(component);
+            armoryItemButtons.Add(itemButton);
         }
 
         if (demotransform != null)
         {
-            foreach (ArmoryItemVisualiser component in demotransform.GetComponentsInChildren<ArmoryItemVisualiser>(true))
+            foreach (ArmoryItemVisualiser visualiser in demotransform.GetComponentsInChildren<ArmoryItemVisualiser>(true))
             {
-                armoryItemVisualisers.Add(component);
+                armoryItemVisualisers.Add(visualiser);
             }
         }
 
