@@ -98,7 +98,7 @@ public class ExperienceVisualizer : MonoBehaviour {
 	/// </summary>
 	void GenerateExpTable(int _levelCap){
 		string prefValue;
-		bool isIntParsed;
+		bool isParsed;
 		float tempLevFloat = 0;
 		float tempRiseFloatVal = 0;
 		int tempInt = 0;
@@ -109,14 +109,14 @@ public class ExperienceVisualizer : MonoBehaviour {
 		if (PlayerPrefs.GetInt (RemoteSettingsManager.levSettingsUpdatedK,0) == 1) {
 			prefValue = PlayerPrefs.GetString (RemoteSettingsManager.prevProgrConstCountK);
 			prefValue = Assets.Scripts.Common.B64X.Decrypt (prefValue,CrystalsManager.expPswd);
-			isIntParsed = int.TryParse (prefValue, out startLevelExp);
-			if (isIntParsed == false) {
+			isParsed = int.TryParse (prefValue, out startLevelExp);
+			if (isParsed == false) {
 				startLevelExp = RemoteSettingsManager.defaultStartExpCount;
 			}
 			prefValue = PlayerPrefs.GetString (RemoteSettingsManager.prevProgrConstSpeedK);
 			prefValue = Assets.Scripts.Common.B64X.Decrypt (prefValue,CrystalsManager.expPswd);
-			isIntParsed = float.TryParse (prefValue, out levelRiseSpeed);
-			if (isIntParsed == false) {
+			isParsed = float.TryParse (prefValue, out levelRiseSpeed);
+			if (isParsed == false) {
 				levelRiseSpeed = RemoteSettingsManager.defaultLevelRiseSpeed;
 			}
 			Debug.Log ("ExperienceVisualizer: Building TEMP EXP table. StartXP: " + startLevelExp + " Rise Speed: " + levelRiseSpeed);
@@ -141,8 +141,8 @@ public class ExperienceVisualizer : MonoBehaviour {
 		if (PlayerPrefs.HasKey (RemoteSettingsManager.progrConstCountK)) {
 			prefValue = PlayerPrefs.GetString (RemoteSettingsManager.progrConstCountK);
 			prefValue = Assets.Scripts.Common.B64X.Decrypt (prefValue,CrystalsManager.expPswd);
-			isIntParsed = int.TryParse (prefValue, out startLevelExp);
-			if (isIntParsed == false) {
+			isParsed = int.TryParse (prefValue, out startLevelExp);
+			if (isParsed == false) {
 				startLevelExp = RemoteSettingsManager.defaultStartExpCount;
 			}
 		} else {
@@ -151,8 +151,8 @@ public class ExperienceVisualizer : MonoBehaviour {
 		if (PlayerPrefs.HasKey (RemoteSettingsManager.progrConstSpeedK)) {
 			prefValue = PlayerPrefs.GetString (RemoteSettingsManager.progrConstSpeedK);
 			prefValue = Assets.Scripts.Common.B64X.Decrypt (prefValue,CrystalsManager.expPswd);
-			isIntParsed = float.TryParse (prefValue, out levelRiseSpeed);
-			if (isIntParsed == false) {
+			isParsed = float.TryParse (prefValue, out levelRiseSpeed);
+			if (isParsed == false) {
 				levelRiseSpeed = RemoteSettingsManager.defaultLevelRiseSpeed;
 			}
 		} else {
