@@ -29,16 +29,16 @@ public class TimeManager : MonoBehaviour
 
 	private void ProcessRecievedTime(string recievedTime)
 	{
-		double parsedFloatValue = 0;
-		double.TryParse (recievedTime, out parsedFloatValue);
+		double serverTimeSeconds = 0;
+		double.TryParse (recievedTime, out serverTimeSeconds);
 
-		if(parsedFloatValue == 0)
+		if(serverTimeSeconds == 0)
 		{
 			Debug.LogError("Daily bonus process: RECIEVED TIME PARSE FAIL. SOURCE: " + recievedTime);
 			return;
 		}
 
-		double launchedDay = System.Math.Floor(parsedFloatValue / 86400);
+		double launchedDay = System.Math.Floor(serverTimeSeconds / 86400);
 
 		PlayerPrefs.SetString(DailyBonusManager.thisLaunchedDayKey,
 		                      Assets.Scripts.Common.B64X.Encrypt(launchedDay.ToString(), DailyBonusManager.dateFormat));
