@@ -9,7 +9,7 @@ public class LocalisationManager : MonoBehaviour
 	private GameObject translatableText;
 	private GameObject[] translatableTexts;
     private Text[] allTexts;
-	private string correntKey;
+	private string translatedText;
 	private string currentLang = string.Empty;
 
 
@@ -72,10 +72,10 @@ public class LocalisationManager : MonoBehaviour
 		{
 			try
 			{
-				correntKey = SmartLocalization.LanguageManager.Instance.GetTextValue(textObj.name);
+				translatedText = SmartLocalization.LanguageManager.Instance.GetTextValue(textObj.name);
 				
-				if (correntKey != null)
-			        textObj.GetComponent<Text>().text = correntKey;
+				if (translatedText != null)
+			        textObj.GetComponent<Text>().text = translatedText;
 
 		    }
 			catch
@@ -102,11 +102,11 @@ public class LocalisationManager : MonoBehaviour
             {
                 try
                 {
-                    correntKey = SmartLocalization.LanguageManager.Instance.GetTextValue(textObj.name);
+                    translatedText = SmartLocalization.LanguageManager.Instance.GetTextValue(textObj.name);
 
-                    if (correntKey != null)
+                    if (translatedText != null)
                         
-                        textObj.text = correntKey;
+                        textObj.text = translatedText;
                         
                 }
                 catch
@@ -126,10 +126,10 @@ public class LocalisationManager : MonoBehaviour
         currentLang = LanguageHelper.Get2LetterISOCodeFromSystemLanguage();
         SmartLocalization.LanguageManager.Instance.ChangeLanguage(currentLang);
 
-        correntKey = SmartLocalization.LanguageManager.Instance.GetTextValue(key);
+        translatedText = SmartLocalization.LanguageManager.Instance.GetTextValue(key);
 
-        if (correntKey != null)
-            return correntKey;
+        if (translatedText != null)
+            return translatedText;
         return string.Empty;
     }
 }
