@@ -131,7 +131,7 @@ public class CrystalsManager : MonoBehaviour
 
                 if (_instance == null)
                 {
-                    GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>("CrystalsManager"));
+                    GameObject go = Instantiate(Resources.Load<GameObject>("CrystalsManager"));
                     _instance = go.GetComponent<CrystalsManager>();
                     go.name = "(singleton) " + typeof(CrystalsManager).ToString();
                     DontDestroyOnLoad(go);

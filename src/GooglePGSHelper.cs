@@ -285,7 +285,7 @@ public class GooglePGSHelper : MonoBehaviour
                 if (data.PlayerScore == null) return;
                 // The level is stored as a score scaled by 1000, so 12345 becomes level 12.345.
                 long res = data.PlayerScore.value;
-                CrystalsManager.ReadCloudData(((float)(res / 1000.0f)).ToString());
+                CrystalsManager.ReadCloudData((res / 1000.0f).ToString());
            });
     }
 

@@ -28,7 +28,7 @@ public class LocalisationManager : MonoBehaviour
 				_instance = FindObjectOfType(typeof(LocalisationManager)) as LocalisationManager;
 				if (_instance == null)
 				{
-					GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>("LocalisationManager"));
+					GameObject go = Instantiate(Resources.Load<GameObject>("LocalisationManager"));
 					_instance = go.GetComponent<LocalisationManager>();
 					go.name = "(singleton) " + typeof(LocalisationManager);
 				

@@ -94,7 +94,7 @@ public class MaterialManager : MonoBehaviour
 			renderingObjectsStatic[i].SetDefaultMaterial(defaultMaterialMesh);
 
 			// Mesh renderers receive the mesh material and line renderers the laser material.
-			if((int)renderingObjectsStatic[i].rendererType == (int)RendererType.Mesh)
+			if(renderingObjectsStatic[i].rendererType == RendererType.Mesh)
 				renderingObjectsStatic[i].SetDefaultMaterial(defaultMaterialMesh);
 			else
 				renderingObjectsStatic[i].SetDefaultMaterial(defaultMaterialLaser);

@@ -27,7 +27,7 @@ public class ScoreManager : MonoBehaviour
                 if (_instance == null)
                 {
                     GameObject autoSingleton = (GameObject)Instantiate(Resources.Load("ScoreManager"));
-                    _instance = (ScoreManager)autoSingleton.GetComponent<ScoreManager>();
+                    _instance = autoSingleton.GetComponent<ScoreManager>();
                     autoSingleton.name = "(singleton) " + typeof(ScoreManager).ToString();
                     DontDestroyOnLoad(autoSingleton);
                 }
