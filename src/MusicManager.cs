@@ -16,11 +16,11 @@ public class MusicManager : MonoBehaviour
     float pauseEndTime;
     float pauseStartTime;
 
-    AudioSource audio1;
-    AudioSource audio2;
+    AudioSource fadeOutMusic;
+    AudioSource fadeInMusic;
 
-    float volume1;
-    float volume2;
+    float fadeOutVolume;
+    float fadeInVolume;
 
 	private static MusicManager _instance;
     
@@ -54,24 +54,24 @@ public class MusicManager : MonoBehaviour
     {
         modeIntence = intence;
         
-        audio1 = !intence ? intenceMusic : regularMusic;
-        audio2 = !intence ? regularMusic : intenceMusic;
+        fadeOutMusic = !intence ? intenceMusic : regularMusic;
+        fadeInMusic = !intence ? regularMusic : intenceMusic;
         
-        volume1 = !intence ? startVolIntence : startVolRegular;
-        volume2 = !intence ? startVolRegular : startVolIntence;
+        fadeOutVolume = !intence ? startVolIntence : startVolRegular;
+        fadeInVolume = !intence ? startVolRegular : startVolIntence;
         
-        audio1.volume = volume1;
-        audio2.volume = 0;
+        fadeOutMusic.volume = fadeOutVolume;
+        fadeInMusic.volume = 0;
         
-        audio1.enabled = true;
-        audio2.enabled = true;
+        fadeOutMusic.enabled = true;
+        fadeInMusic.enabled = true;
         
         pauseEndTime = Time.realtimeSinceStartup + mixTime;
         pauseStartTime = Time.realtimeSinceStartup;
         
         while (Time.realtimeSinceStartup <= pauseEndTime)
         {
-            audio2.volume = volume2 * ((Time.realtimeSinceStartup - pauseStartTime) / mixTime);
+            fadeInMusic.volume = fadeInVolume * ((Time.realtimeSinceStartup - pauseStartTime) / mixTime);
             
             yield return null;
         }
@@ -80,12 +80,12 @@ public class MusicManager : MonoBehaviour
         
         while (Time.realtimeSinceStartup <= pauseEndTime)
         {
-            audio1.volume = volume1 * ((pauseEndTime - Time.realtimeSinceStartup) / mixTime);
+            fadeOutMusic.volume = fadeOutVolume * ((pauseEndTime - Time.realtimeSinceStartup) / mixTime);
             
             yield return null;
         }
         
-        audio1.enabled = false;
+        fadeOutMusic.enabled = false;
     }
     
     public static void SwitchMusicMode(bool _intence)
