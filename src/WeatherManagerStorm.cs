@@ -33,11 +33,11 @@ public class WeatherManagerStorm : MonoBehaviour {
             #region storm lightning
 
             // The integer upper bound is exclusive, so each storm gives 2 or 3 flashes.
-            int x = UnityEngine.Random.Range (2, 4);
-            int y = 0;
+            int flashCount = UnityEngine.Random.Range (2, 4);
+            int flashesDone = 0;
 
 
-            while (y < x) {
+            while (flashesDone < flashCount) {
                 lifetime = 0;
                 partTime = UnityEngine.Random.Range (0.5f, 1.5f) * lightningTime;
                 // Each flash adds 5 to 10 times the base intensity; base 1 peaks at 6 to 11.
@@ -53,7 +53,7 @@ public class WeatherManagerStorm : MonoBehaviour {
                     lifetime += Time.deltaTime;
                     yield return null;
                 }
-                y++;
+                flashesDone++;
             }
 
             // thunded begin ===================================
