@@ -46,7 +46,7 @@ public class WeatherManagerStorm : MonoBehaviour {
                 while (lifetime < partTime) {
                     // The cosine rises from near 0 to 1 at mid-flash and falls back, making one
                     // pulse per flash.
-                    ratio = 1 * Mathf.Cos (3.14f * (lifetime / partTime - 0.5f));
+                    ratio = Mathf.Cos (3.14f * (lifetime / partTime - 0.5f));
 
                     mainGameLight.intensity = effectOffLightPower + effectOnLightPower * ratio;
 
