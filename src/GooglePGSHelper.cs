@@ -533,17 +533,17 @@ public class GooglePGSHelper : MonoBehaviour
     {
         char separator = ';';
         loadedUnlocksContent = _loadedString.Split(separator);
-        string tmp = null;
+        string unlockKey = null;
         for (int i = 0; i < loadedUnlocksContent.Length; i++)
         {
-            tmp = loadedUnlocksContent[i];
-            if (tmp.Length > 0)
+            unlockKey = loadedUnlocksContent[i];
+            if (unlockKey.Length > 0)
             {
                 // The merge only adds unlocks: a key set locally is never reset, and any key found
                 // in the data becomes 1.
-                if (PlayerPrefs.GetInt(tmp, 0) == 0)
+                if (PlayerPrefs.GetInt(unlockKey, 0) == 0)
                 {
-                    PlayerPrefs.SetInt(tmp, 1);
+                    PlayerPrefs.SetInt(unlockKey, 1);
                 }
             }
         }
