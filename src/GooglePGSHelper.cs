@@ -472,8 +472,7 @@ public class GooglePGSHelper : MonoBehaviour
         if (Social.localUser.authenticated)
         {
             long scoreToPost = (long)(ExperienceVisualizer.GetLevelFloat() * 1000.0f);
-            string leaderboard_id = levelHigscoreId;
-            Social.ReportScore(scoreToPost, leaderboard_id, (bool success) =>
+            Social.ReportScore(scoreToPost, levelHigscoreId, (bool success) =>
                 {
                     if (success)
                     {
