@@ -154,7 +154,7 @@ public class GameDataContainer : MonoBehaviour
     public const string pathPlayerModels = "CyberspheresStatsCollection";
     public const string pathSupportDrones = "SupportDronesStatsCollection";
     public const string pathWeapons = "WeaponsStatsCollection";
-    public const string meleeWeapons = "MeleeWeaponsStatsCollection";
+    public const string pathMeleeWeapons = "MeleeWeaponsStatsCollection";
     public const string pathMaterials = "MaterialsCollection";
     public const string pathLevelsPVEStatsContainer = "LevelsPVEStatsCollection";
 
