@@ -91,15 +91,15 @@ public class GDPRmanager : MonoBehaviour {
 
         switch(_concentStatus) {
             case ConsentStatus.unknown:
-                PlayerPrefs.SetInt(GDPRConsentKey,0);
+                PlayerPrefs.SetInt(GDPRConsentKey, (int)ConsentStatus.unknown);
                 DisablePersonalDataCollection();
                 break;
             case ConsentStatus.declined:
-                PlayerPrefs.SetInt(GDPRConsentKey, 1);
+                PlayerPrefs.SetInt(GDPRConsentKey, (int)ConsentStatus.declined);
                 DisablePersonalDataCollection();
                 break;
             case ConsentStatus.accepted:
-                PlayerPrefs.SetInt(GDPRConsentKey, 2);
+                PlayerPrefs.SetInt(GDPRConsentKey, (int)ConsentStatus.accepted);
                 EnablePersonalDataCollection();
 
                 break;
