@@ -285,7 +285,7 @@ public class GooglePGSHelper : MonoBehaviour
                 if (data.PlayerScore == null) return;
                 // The level is stored as a score scaled by 1000, so 12345 becomes level 12.345.
                 long res = data.PlayerScore.value;
-                CrystalsManager.ReadCloudData(((float)(res / 1000.0f)).ToString());
+                CrystalsManager.ReadCloudData((res / 1000.0f).ToString());
            });
     }
 
@@ -472,8 +472,7 @@ public class GooglePGSHelper : MonoBehaviour
         if (Social.localUser.authenticated)
         {
             long scoreToPost = (long)(ExperienceVisualizer.GetLevelFloat() * 1000.0f);
-            string leaderboard_id = levelHigscoreId;
-            Social.ReportScore(scoreToPost, leaderboard_id, (bool success) =>
+            Social.ReportScore(scoreToPost, levelHigscoreId, (bool success) =>
                 {
                     if (success)
                     {
@@ -533,17 +532,17 @@ public class GooglePGSHelper : MonoBehaviour
     {
         char separator = ';';
         loadedUnlocksContent = _loadedString.Split(separator);
-        string tmp = null;
+        string unlockKey = null;
         for (int i = 0; i < loadedUnlocksContent.Length; i++)
         {
-            tmp = loadedUnlocksContent[i];
-            if (tmp.Length > 0)
+            unlockKey = loadedUnlocksContent[i];
+            if (unlockKey.Length > 0)
             {
                 // The merge only adds unlocks: a key set locally is never reset, and any key found
                 // in the data becomes 1.
-                if (PlayerPrefs.GetInt(tmp, 0) == 0)
+                if (PlayerPrefs.GetInt(unlockKey, 0) == 0)
                 {
-                    PlayerPrefs.SetInt(tmp, 1);
+                    PlayerPrefs.SetInt(unlockKey, 1);
                 }
             }
         }

@@ -33,11 +33,11 @@ public class WeatherManagerStorm : MonoBehaviour {
             #region storm lightning
 
             // The integer upper bound is exclusive, so each storm gives 2 or 3 flashes.
-            int x = UnityEngine.Random.Range (2, 4);
-            int y = 0;
+            int flashCount = UnityEngine.Random.Range (2, 4);
+            int flashesDone = 0;
 
 
-            while (y < x) {
+            while (flashesDone < flashCount) {
                 lifetime = 0;
                 partTime = UnityEngine.Random.Range (0.5f, 1.5f) * lightningTime;
                 // Each flash adds 5 to 10 times the base intensity; base 1 peaks at 6 to 11.
@@ -46,14 +46,14 @@ public class WeatherManagerStorm : MonoBehaviour {
                 while (lifetime < partTime) {
                     // The cosine rises from near 0 to 1 at mid-flash and falls back, making one
                     // pulse per flash.
-                    ratio = 1 * Mathf.Cos (3.14f * (lifetime / partTime - 0.5f));
+                    ratio = Mathf.Cos (3.14f * (lifetime / partTime - 0.5f));
 
                     mainGameLight.intensity = effectOffLightPower + effectOnLightPower * ratio;
 
                     lifetime += Time.deltaTime;
                     yield return null;
                 }
-                y++;
+                flashesDone++;
             }
 
             // thunded begin ===================================
