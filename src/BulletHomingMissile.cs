@@ -148,7 +148,7 @@ public class BulletHomingMissile : BulletSlow {
 
 		foreach (SearchableCharacter sc in CharacterStats.searhableCharacters) {
 			// skip checking if it's about me
-			if (sc.scTransform == base.transform) {
+			if (sc.scTransform == transform) {
 				continue;
 			}
 
@@ -187,7 +187,7 @@ public class BulletHomingMissile : BulletSlow {
 		scTemp.Clear ();
 		foreach (SearchableCharacter sc in CharacterStats.searhableCharacters) {
 			// skip checking if it's about me
-			if (sc.scTransform == base.transform) {
+			if (sc.scTransform == transform) {
 				continue;
 			}
 			
@@ -269,7 +269,7 @@ public class BulletHomingMissile : BulletSlow {
 		hitEffectPrefab.Spawn (myTransform.position, myTransform.rotation);
 		
 		colliders = null; // erase previous array
-		colliders = Physics.OverlapSphere (base.transform.position, explosionRadius, hittableLayerMask); // get all colliders in explosion sphere (explosion radius)
+		colliders = Physics.OverlapSphere (transform.position, explosionRadius, hittableLayerMask); // get all colliders in explosion sphere (explosion radius)
 
 		maxHits = 5; // maximum hit count
 

@@ -241,7 +241,7 @@ public class Shooter : MonoBehaviour
 		{
 			mainCameraTransform = mainCamera.transform;
 		}
-		myTransform = base.transform;
+		myTransform = transform;
 		if (synchronisedWeapon != null)
 		{
 			synchronisedShooter = synchronisedWeapon.GetComponent<Shooter>();
@@ -285,7 +285,7 @@ public class Shooter : MonoBehaviour
 
 	public void StartFire()
 	{
-		if (slave || !base.isActiveAndEnabled)
+		if (slave || !isActiveAndEnabled)
 		{
 			return;
 		}
@@ -500,7 +500,7 @@ public class Shooter : MonoBehaviour
 	{
 		if (networkAgent == null)
 		{
-			networkAgent = base.transform.root.GetComponent<NetworkAgent>();
+			networkAgent = transform.root.GetComponent<NetworkAgent>();
 		}
 		if (networkAgent != null)
 		{

@@ -120,13 +120,13 @@ public class ShooterBullet : Shooter
 					{
 						if (ai.isActiveAndEnabled)
 						{
-							Vector3 offsetToTarget = ai.TargetPositionCorrected - base.transform.position;
+							Vector3 offsetToTarget = ai.TargetPositionCorrected - transform.position;
 							float magnitude = offsetToTarget.magnitude;
 							// Mortar shells land at least minMortarHitDistance away, scattered by
 							// the spread, at the target's height.
 							magnitude = ((!(magnitude < minMortarHitDistance)) ? magnitude : minMortarHitDistance);
 							offsetToTarget = offsetToTarget.normalized * magnitude + new Vector3(UnityEngine.Random.Range(-spreadX, spreadX), 0f, UnityEngine.Random.Range(-spreadY, spreadY));
-							barrelEndPosition = base.transform.position + offsetToTarget;
+							barrelEndPosition = transform.position + offsetToTarget;
 							barrelEndPosition.y = ai.TargetPositionCorrected.y;
 						}
 					}
@@ -324,7 +324,7 @@ public class ShooterBullet : Shooter
 		maxBulletInQueue = ((maxBulletInQueue != 0) ? maxBulletInQueue : 1);
 		// The muzzle flash and recoil pose last half the shot interval.
 		shootFireWait = new WaitForSeconds(cooldownTime / 2f);
-		myGameObject = base.gameObject;
+		myGameObject = gameObject;
 	}
 
 	protected override void DeactivateWeapon()
